@@ -1,0 +1,7 @@
+namespace WellFired.Shared
+{
+	public interface IOpen
+	{
+		void OpenFolderToDisplayFile(string filePath);
+	}
+}

@@ -1,0 +1,4 @@
+namespace Behaviors.Scaled
+{
+    public delegate T Behavior<T>();
+}

@@ -1,0 +1,4 @@
+namespace Behaviors.Unscaled
+{
+    public delegate T Behavior<T>();
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ExampleData : MonoBehaviour {
+  [SerializeField]
+  int testA;
+
+  [SerializeField]
+  float testB;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class RandomBiasDiscreteTest : MonoBehaviour {
+  [SerializeField]
+  RandomBias.DiscreteInt discrete;
+
+  private void OnGUI() {
+  }
+}

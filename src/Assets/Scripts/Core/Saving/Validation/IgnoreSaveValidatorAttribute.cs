@@ -1,0 +1,10 @@
+using System;
+
+[AttributeUsage(
+  AttributeTargets.Class |
+  AttributeTargets.Field,
+  Inherited = true,
+  AllowMultiple = false
+)]
+public class IgnoreSaveValidatorAttribute : Attribute {
+}

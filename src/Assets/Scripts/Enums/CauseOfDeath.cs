@@ -1,0 +1,16 @@
+public enum CauseOfDeath
+{
+    Unassigned,
+    OldAge,
+    NoFood,
+    Drowned, 
+    HomehutFlood,
+    NotAllowedToEat,
+    Cannibalized, 
+    CantGoAnywhere,
+    KilledByLion,
+    KilledByHyena,
+    KilledByHippo,
+    KilledByFollower,
+    Count
+}

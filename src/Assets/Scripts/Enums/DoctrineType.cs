@@ -1,0 +1,1 @@
+public enum DoctrineType {Hegemony, Profiteers, United, Maintainers, Flexible, Preservers, Count,Undefined}

@@ -1,0 +1,36 @@
+namespace Skynet
+{
+	public enum FollowerActionType
+	{
+		BuildCity,
+		BuildFarm,
+		BuildMine,
+		DestroyFish,
+		DestroyFishInSchool,
+		EatFollower,
+		Farm,
+		FeedAnimal,
+		FeedFish,
+		FishAtSea,
+		FollowerDecide,
+		FollowerHunt,
+		FollowerKillAnimal,
+		GatherWater,
+		KillFollower,
+		Mine,
+		Move,
+		MoveChildren,
+		Rest,
+		Rite,
+		SocialiseRite,
+		SpawnSocialisePartner,
+		SwitchHut,
+		ScareAnimal,
+		Terraform,
+		ProgressBuildProject,
+		ErectMonument,
+        PickBerries,
+        PlantBerries,
+        DestroyBerries
+	}
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// The type of mining of a mine.
+/// </summary>
+public enum OreType
+{
+	NoOre,
+	Metal,
+	Gem,
+    Obsidian,
+    Gold
+}

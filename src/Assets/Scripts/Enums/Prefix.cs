@@ -1,0 +1,6 @@
+public enum Prefix
+{
+	None,
+	Add,
+	Subtrakt
+}

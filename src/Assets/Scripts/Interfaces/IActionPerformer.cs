@@ -1,0 +1,8 @@
+namespace Skynet
+{
+    public interface IActionPerformer
+    {
+        int GetMaxTimeUnits { get; }
+        int TimeUnits { get; }
+    }
+}

@@ -1,0 +1,5 @@
+public struct PropertyModifier
+{
+    public int ticks;
+    public int modifier;
+}

@@ -1,0 +1,5 @@
+public struct TileAndDistance
+{
+    public float distance;
+    public Tile tile;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class DisableRaycastFilter : MonoBehaviour, ICanvasRaycastFilter {
+	public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) {
+		return false;
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Steamworks;
+
+public class SteamHeartbeat : MonoBehaviour
+{
+    void Update()
+    {
+        SteamInventory.SendItemDropHeartbeat();
+    }
+}

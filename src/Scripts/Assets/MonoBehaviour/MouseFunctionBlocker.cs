@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MouseFunctionBlocker : MonoBehaviour
+{
+	public bool blocksZoom = true;
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class Child : MonoBehaviour
+{
+	public GameObject babyModel;
+	public GameObject childModel;
+	public FollowerAnimation animation;
+
+	void Awake()
+	{
+		if(!animation)
+			animation = GetComponent<FollowerAnimation>();
+	}
+}

@@ -1,0 +1,10 @@
+public enum AnimalType
+{
+    Antelope,
+    Lion,
+    Ostrich,
+    Hyena,
+	Hippo,
+	
+	Count
+}

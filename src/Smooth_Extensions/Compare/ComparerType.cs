@@ -1,0 +1,9 @@
+namespace Smooth.Compare
+{
+    public enum ComparerType
+    {
+        None = 0,
+        Comparer = 1,
+        EqualityComparer = 2
+    }
+}

@@ -1,0 +1,45 @@
+using UnityEngine;
+
+public class WordHighlight : MonoBehaviour
+{
+	private void OnDisable()
+	{
+		int count = this.map.followers.Count;
+		for (int i = 0; i < count; i++)
+		{
+			Hut homeHut = this.map.followers[i].homeHut;
+			if (homeHut)
+			{
+				homeHut.HighlightHut(Hut.HighlightedBy.WordHighlight, false);
+			}
+		}
+	}
+
+	private void Update()
+	{
+		Word condition = this.cmdManager.hoverCmd.foundation.condition;
+		Word condition2 = this.cmdManager.currentCmd.foundation.condition;
+		int count = this.map.followers.Count;
+		for (int i = 0; i < count; i++)
+		{
+			Follower follower = this.map.followers[i];
+			if (follower.homeHut)
+			{
+				if ((condition != Word.NULL && follower.IsApplicable(condition)) || (condition2 != Word.NULL && follower.IsApplicable(condition2)))
+				{
+					follower.homeHut.HighlightHut(Hut.HighlightedBy.WordHighlight, true);
+				}
+				else
+				{
+					follower.homeHut.HighlightHut(Hut.HighlightedBy.WordHighlight, false);
+				}
+			}
+		}
+	}
+
+	[SerializeField]
+	private Map map;
+
+	[SerializeField]
+	private CommandmentManager cmdManager;
+}
