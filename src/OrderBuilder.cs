@@ -141,7 +141,7 @@ namespace Skynet
 								}
 							}
 
-							Maybe<Tuple<Tile, IEnumerable<Tile>>> cityLocation = IslandGetters.FindCityLocation( island, follower.homeCity.centerTile, word, wordList );
+							Maybe<Smooth.Algebraics.Tuple<Tile, IEnumerable<Tile>>> cityLocation = IslandGetters.FindCityLocation( island, follower.homeCity.centerTile, word, wordList );
 
 							if ( cityLocation.HasValue )
 							{
@@ -294,7 +294,7 @@ namespace Skynet
 									}
 								}
 
-								Maybe<Tuple<Tile, IEnumerable<Tile>>> cityLocation = IslandGetters.FindCityLocation( randomUninhabitedIsland, coastTile, word, wordList );
+								Maybe<Smooth.Algebraics.Tuple<Tile, IEnumerable<Tile>>> cityLocation = IslandGetters.FindCityLocation( randomUninhabitedIsland, coastTile, word, wordList );
 
 								if ( cityLocation.HasValue )
 								{
@@ -1067,7 +1067,7 @@ namespace Skynet
 						}
 
 						order.AddAction( Action.Create<WalkToTarget>().Set( TileHelpers.Distance( waterTile.item ?? lastTile, terraformTile ), false, terraformTile ) );
-						order.AddAction( Action.Create<global::Skynet.Actions.Terraform>().Set( true, terraformTile, currentProject, isWaterTile : false ) );
+						order.AddAction( Action.Create<global::Skynet.Actions.Terraform>().Set( true, terraformTile, currentProject, pourGatheredWater : false ) );
 
 						if ( !agent.AddOrder( order ) )
 							break;
@@ -1147,7 +1147,7 @@ namespace Skynet
 						foreach ( var opinion in opinions )
 						{
 							CityFeelings feeling = opinion.GetCurrentFeeling();
-							if ( !opinion.allianceCommandedByGod && feeling == CityFeelings.Neutral )
+							if ( !opinion.allianceCommandedByGod && feeling == CityFeelings.Indifference )
 							{
 								if(opinion.Concern < DiplomacyRules.instance.minimumConcernToAllianceOrWar)
 								{
@@ -1619,7 +1619,7 @@ namespace Skynet
 					{
 						bool b = lastTile == follower.homeHut.centerTile;
 
-						FollowerOrder order = FollowerOrder.Create().SetAndClear( Task.DoNothing, null, tasks.GetCommandments( potentialAction ), b ? FollowerModel.IdleHut : FollowerModel.IdleWander, FollowerOrder.Reason.Default);
+						FollowerOrder order = FollowerOrder.Create().SetAndClear( Task.DoNothing, null, tasks.GetCommandments( potentialAction ), FollowerModel.None, FollowerOrder.Reason.Default);
 
 						if ( !b )
 						{

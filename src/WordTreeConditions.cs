@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Skynet;
+using Action = System.Action;
 using Smooth.Collections;
 using Smooth.Pools;
 

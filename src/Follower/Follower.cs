@@ -6,13 +6,13 @@ using System.Linq;
 using System.Text;
 using ProtoBuf;
 using Skynet;
+using Action = Skynet.Action;
 using Skynet.Actions;
 using Skynet.Faith;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Serialization;
 
-namespace Skynet {
     [ProtoContract(AsReferenceDefault = true)]
     public class Follower : MonoBehaviour, IFollower, IWordApplicable, ICityID, IWalkable, ITarget, IClaimable {
         #region Initialization
@@ -402,7 +402,7 @@ namespace Skynet {
             agent.CancelAllOrders();
 
             var dying = Memory.New<FollowerOrder>().SetAndClear(Task.Rest, model: FollowerModel.Keep);
-            dying.AddAction(Action.Create<WaitForever>().Set(finishWhenDone: false));
+            dying.AddAction(Action.Create<WaitForever>().Set(false));
             agent.AddOrder(dying);
 
             if (isActiveFollower) {
@@ -484,7 +484,7 @@ namespace Skynet {
 
         void Update() {
             if (associationTimer.AddTime(Time.deltaTime)) {
-                CommandmentAssociations associations = homeCity.cProps.associations;
+                CityAssociations associations = homeCity.cProps.associations;
                 for (int i = 0; i < cmdManager.commandments.Count; i++) {
                     Commandment commandment = cmdManager.commandments[i];
 
@@ -502,8 +502,8 @@ namespace Skynet {
 
                     if (foundationMatch) {
                         CityFaith faith = homeCity.cProps.faith;
-                        CommandmentLikedState likeState = faith.GetCommandmentLikedStateAndJudgeItIfNew(commandment);
-                        int currentFaith = faith.GetCurrentFaithUnits();
+                        CityFaith.CommandmentLikeState likeState = faith.GetCommandmentLikedStateAndJudgeItIfNew(commandment);
+                        float currentFaith = faith.GetCurrentFaithUnits();
                         float risk = CommandmentAssociation.CalculateAssociationRisk(likeState, currentFaith, partialBoredomValue);
                         float randomValue = UnityEngine.Random.Range(0.0f, 1.0f);
                         if (randomValue <= risk) {
@@ -511,8 +511,8 @@ namespace Skynet {
                                 homeCity.cProps.associations.AddShellAssociationForCommandment(commandment);
                             }
 
-                            CommandmentAssociation association = homeCity.cProps.associations.GetShellAssociationByCommandment(commandment);
-                            association.Associate(homeCity.cProps.associations);
+                            ShellAssociation association = homeCity.cProps.associations.GetShellAssociationByCommandment(commandment);
+                            association.Associate(homeCity.cProps.associations, false);
                         }
                     } else if (isRebellious) {
                         if (!homeCity.cProps.associations.IsDefyingCommandment(commandment))
@@ -697,11 +697,11 @@ namespace Skynet {
                     var run = island.GetTile(halfPath[halfPath.Count / 2]); //half way home
 
                     var fleeFromAnimal = FollowerOrder.Create().SetAndClear(Task.FleeFromAnimal, model: FollowerModel.Keep, reason: FollowerOrder.Reason.Survival);
-                    fleeFromAnimal.AddAction(Action.Create<WalkToTarget>().Set(halfPath.Count / 2, requireResources: false, target: run, offPath: true, ignoreStamina: false, requirePath: true));
+                    fleeFromAnimal.AddAction(Action.Create<WalkToTarget>().Set(halfPath.Count / 2, target: run));
                     agent.AddOrderNoStaminaCost(fleeFromAnimal);
 
                     var impactStamina = CurrentStamina == 0;
-                    OrderBuilder.AddDecideOrderToFollowerAgent(this, traced: impactStamina);
+                    OrderBuilder.AddDecideOrderToFollowerAgent(this, alsoWalkHome: impactStamina);
                 }
             }
         }
@@ -767,7 +767,7 @@ namespace Skynet {
 
         #region Tasks
 
-        public void SpendResource(Resource resource, float amount, bool showNotification) {
+        public void SpendResource(Resource resource, float amount, bool showNotification = false) {
             switch (resource) {
                 case Resource.Food:
                     RemoveFood(amount);
@@ -785,7 +785,7 @@ namespace Skynet {
             }
         }
 
-        public void AddResource(Resource resource, float amount, bool showNotification) {
+        public void AddResource(Resource resource, float amount, bool showNotification = false) {
             switch (resource) {
                 case Resource.Food:
                     homeCity.cProps.storage.AddFood((int) amount);
@@ -856,9 +856,9 @@ namespace Skynet {
                     _food = 0;
                 }
                 if(homeCity) {
-                    if(value < 0)
+                    if(change < 0)
                         homeCity.cProps.predictionAverages.AddToFoodGained(Mathf.Abs(change));
-                    else if(value > 0)
+                    else if(change > 0)
                         homeCity.cProps.predictionAverages.AddToFoodLost(change);
                 }
             }
@@ -1051,7 +1051,7 @@ namespace Skynet {
                 age += 1;
 
                 float hungerChange = followerVals.hungerPerTurn.RandomValue();
-                hunger += hunger < 0 ? hungerChange : followerVals.hungerPerTurnOverfed*hungerChange;
+                hunger += hunger < 0 ? followerVals.hungerPerTurnOverfed*hungerChange : hungerChange;
 
                 if (hunger >= hungerLevel)
                     Eat();
@@ -1083,4 +1083,3 @@ namespace Skynet {
 
         #endregion
     }
-}

@@ -8,9 +8,9 @@ public class CityNeeds : MonoBehaviour
     public MinMaxFloat mediumRange;
 
     [System.NonSerialized]
-    public NeedValues[] needValues = new NeedValues[]{ new NeedValues(Need.Offspring, false), new NeedValues(Need.Sustenance, false),
-                                                                new NeedValues(Need.Fellowship, false), new NeedValues(Need.Safety, false),
-                                                                new NeedValues(Need.Abundance, false), new NeedValues(Need.Esteem, false) };
+    public NeedValues[] needValues = new NeedValues[]{ new NeedValues(Need.Sustenance, false), new NeedValues(Need.Offspring, false),
+                                                                new NeedValues(Need.Fellowship, false), new NeedValues(Need.Abundance, false),
+                                                                new NeedValues(Need.Esteem, false), new NeedValues(Need.Safety, false) };
 
     float diplomacyWarRatio = 0;
     public float DiplomacyWarRatio

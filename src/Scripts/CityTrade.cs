@@ -433,7 +433,7 @@ public class CityTrade : GameTimeSystem, IAgeUpdate {
                             .AddAction(Action.Create<WalkToTarget>().Set(0, false, tileInYourTurf, false))
                             .AddAction(Action.Create<SignalSemaphore>().Set(arrivedInTerritory, false))
                             .AddAction(Action.Create<WaitForSemaphore>().Set(leavingTerritory, false, true, ourFollower))
-                            .AddAction(Action.Create<Trader>().Set(true, theirFollower, 6, false))
+                            .AddAction(Action.Create<Trader>().Set(true, ourFollower, 6, false))
                             .AddAction(Action.Create<Wait>().Set(false, 3, false))
                             .AddAction(Action.Create<WalkToTarget>().Set(0, false, partner, false))
                             .AddAction(Action.Create<DestroySelf>());

@@ -280,7 +280,7 @@ public class DiplomacyRelationsDrawer : MonoBehaviour {
 
         line.thisLineRenderer.startColor = setColor;
         line.thisLineRenderer.endColor = setColor;
-        line.SetProgress(pos1, pos2);
+        line.SetProgress(pos1, pos2, 0f);
         line.SetLineEndIcon(pos1, pos2, towards.centerTile.point, setColor, line.thisLineRenderer);
     }
 }

@@ -37,8 +37,7 @@ namespace Skynet.Actions
             this.skipIfFailure = skipIfFailure;
             this.target = target;
             this.foodCost = foodCost;
-            if (task == Task.FeedDangerous)
-                feedDangerous = true;
+            feedDangerous = task == Task.FeedDangerous;
             return this;
         }
 
@@ -65,7 +64,7 @@ namespace Skynet.Actions
             {
                 followerAnimation.DisableAllTools();
                 int toolIndex = feedDangerous ? 3 : 2;
-                follower.followerAnimation.EnableTool(toolIndex);
+                follower.followerAnimation.EnableTool(toolIndex, true);
             }
 
             return Status.Running;

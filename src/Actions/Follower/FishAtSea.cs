@@ -110,7 +110,6 @@ namespace Skynet.Actions
 
             if (follower.food == Values.storage.foodMax)
             {
-                target.ReturnReservedTime(TimeUnits);
                 PlayFoodSuccessAnimation();
                 return Status.Success;
             }

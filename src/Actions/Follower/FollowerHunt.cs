@@ -108,7 +108,7 @@ namespace Skynet.Actions
 
 
             followerAnimation.DisableAllTools();
-            followerAnimation.EnableTool(1);
+            followerAnimation.EnableTool(1, true);
             followerAnimation.Stop();
 
             return Status.Success;

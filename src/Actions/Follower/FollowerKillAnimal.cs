@@ -53,7 +53,7 @@ namespace Skynet.Actions
                 return Status.Running;
 
             bool success = !target.FightOrFlight(follower);
-            if (!success)
+            if (success)
             {
                 target.Die();
             }

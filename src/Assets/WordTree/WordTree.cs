@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using SmartLocalization;
 using UnityEngine;
 using Skynet;
+using Action = System.Action;
 using System.Linq;
 using Logs;
 using ProtoBuf;
@@ -128,7 +129,7 @@ public class WordTreeDiscovery : GameTimeSystem, ITimeUnitUpdate, ICycleUpdate {
 			if(undiscoveredWord.Value()) newUnlockedWords.Add(undiscoveredWord.Key);
 		}
 		foreach(var w in newUnlockedWords) {
-			WordDiscovery.instance.SetWordToDiscovered(w);
+			WordDiscovery.instance.SetWordToDiscovered(w, false);
 		}
 		ListPool<Word>.Instance.Release(newUnlockedWords);
 	}

@@ -195,7 +195,7 @@ public class CityFaith : MonoBehaviour
 	{
 		bool lastTime = isAboveDislikeFaith;	
 		CurrentFaithUnits = Mathf.Clamp(CurrentFaithUnits + p_change, 0, Values.cityFaith.maximumFaithUnits);
-		isAboveDislikeFaith = CurrentFaithUnits > Values.cityFaith.dislikedCommandmentEffect;
+		isAboveDislikeFaith = CurrentFaithUnits > Values.cityFaith.hateFaithUnitThreshold;
 		
 		if(lastTime && !isAboveDislikeFaith)
 		{	

@@ -101,7 +101,7 @@ public class CityAssociations : MonoBehaviour
 		for (int i = 0; i < this.cmdManager.commandments.Count; i++)
 		{
 			Commandment commandment = this.cmdManager.commandments[i];
-			commandment.AddCityToFollowingOriginal(this.cProps.ourCity, followOnlyPrimary: true);
+			commandment.AddCityToFollowingOriginal(this.cProps.ourCity, true, false);
 			commandment.OrderRemovalOfNotFollowedAssociations();
 		}
 	}
@@ -116,7 +116,7 @@ public class CityAssociations : MonoBehaviour
 		if (!this.defiedCommandments.Contains(p_commandment))
 		{
 			this.defiedCommandments.Add(p_commandment);
-			p_commandment.AddCityToFollowingOriginal(this.cProps.ourCity, followOnlyPrimary : true, isCityDefyingCommandment : true);
+			p_commandment.AddCityToFollowingOriginal(this.cProps.ourCity, true, true);
 			p_commandment.OrderRemovalOfNotFollowedAssociations();
 		}
 	}
@@ -290,9 +290,9 @@ public class CityAssociations : MonoBehaviour
 
 		priest.agent.AddOrder(Skynet.Order.Create().SetAndClear(Skynet.Task.SpreadReligion)
 			.AddAction(Skynet.Action.Create<Skynet.Actions.WalkToTarget>().Set(0, false, walkTowardsTile, false, false, false))
-			.AddAction(Skynet.Action.Create<Skynet.Actions.Wait>().Set(randomize: true, seconds: 1))
+			.AddAction(Skynet.Action.Create<Skynet.Actions.Wait>().Set(false, 1))
 			.AddAction(Skynet.Action.Create<Skynet.Actions.Priest>().Set(this.city, toCity, finalAssociation, priestModel, 6, true))
-			.AddAction(Skynet.Action.Create<Skynet.Actions.Wait>().Set(randomize: true, seconds: 2))
+			.AddAction(Skynet.Action.Create<Skynet.Actions.Wait>().Set(false, 2))
 			.AddAction(Skynet.Action.Create<Skynet.Actions.WalkToTarget>().Set(0, false, this.city))
 			.AddAction(Skynet.Action.Create<Skynet.Actions.DestroySelf>().Set(false))
 		);

@@ -43,12 +43,13 @@ public class MultiClaimable : IClaimable, IEnumerable
 		}
 	}
 	
-	public void Add (IClaimable claimable)
+	public MultiClaimable Add (IClaimable claimable)
 	{
 		claimables.Add(claimable);
+		return this;
 	}
 
-	public void Add<T> (ICollection<T> collection)
+	public MultiClaimable Add<T> (ICollection<T> collection)
 		where T : IClaimable
 	{
 		claimables.Reserve(collection.Count);
@@ -57,6 +58,7 @@ public class MultiClaimable : IClaimable, IEnumerable
 		{
 			Add(item);
 		}
+		return this;
 	}
 	
 	public void Clear ()
@@ -135,9 +137,10 @@ namespace Skynet
 			return this;
 		}
 
-		public void AddAction (Action action)
+		public Order AddAction (Action action)
 		{
 			actions.Add(action);
+			return this;
 		}
 		
 		public override string ToString ()
@@ -190,6 +193,12 @@ namespace Skynet
 		public static new FollowerOrder Create ()
 		{
 			return pool.Borrow();
+		}
+
+		public new FollowerOrder AddAction (Action action)
+		{
+			base.AddAction(action);
+			return this;
 		}
 		
 		public FollowerOrder SetAndClear (Task actionType = Task.Unassigned, IClaimable claim = null, List<CommandmentFoundation> affectedBy = null, FollowerModel model = FollowerModel.None, Reason reason = Reason.Default)

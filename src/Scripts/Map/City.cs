@@ -797,12 +797,12 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
             case Word.Gold:
             case Word.Obsidian: {
                     var oreType = 
-                    (property == Word.Metals) ? OreType.Metals : 
-                        (property == Word.Gems) ? OreType.Gems : 
+                    (property == Word.Metals) ? OreType.Metal : 
+                        (property == Word.Gems) ? OreType.Gem : 
                         (property == Word.Gold) ? OreType.Gold :
-                        (property == Word.Obsidian) ? OreType.Obsidian : OreType.Default;
+                        (property == Word.Obsidian) ? OreType.Obsidian : OreType.NoOre;
                         
-                    if (oreType == OreType.Default)
+                    if (oreType == OreType.NoOre)
                     {
                         return false;
                     }
@@ -1177,7 +1177,7 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
             var relationsLine = drawTradeRelationsLine.allRelationLines[i];
             if (relationsLine.city == this || relationsLine.otherCity == this) {
                 drawTradeRelationsLine.allRelationLines.RemoveAt(i);
-                GameObject.Destroy(relationsLine);
+                GameObject.Destroy(relationsLine.gameObject);
                 i--;
             }
         }

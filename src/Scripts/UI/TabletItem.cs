@@ -143,15 +143,15 @@ public class TabletItem : MonoBehaviour {
         set {
             votes = value;
             if (votes <= -2) {
-                currentCommandment.cmdLikeState = this.cmdLikeState = CityFaith.CommandmentLikeState.WideDislike;
+                currentCommandment.cmdLikeState = this.cmdLikeState = CityFaith.CommandmentLikeState.Unpopular;
             } else if (votes < 0) {
-                currentCommandment.cmdLikeState = this.cmdLikeState = CityFaith.CommandmentLikeState.Dislike;
+                currentCommandment.cmdLikeState = this.cmdLikeState = CityFaith.CommandmentLikeState.Disliked;
             } else if (votes == 0) {
                 currentCommandment.cmdLikeState = this.cmdLikeState = CityFaith.CommandmentLikeState.Neutral;
             } else if (votes >= 2) {
-                currentCommandment.cmdLikeState = this.cmdLikeState = CityFaith.CommandmentLikeState.WideLike;
+                currentCommandment.cmdLikeState = this.cmdLikeState = CityFaith.CommandmentLikeState.Popular;
             } else {
-                currentCommandment.cmdLikeState = this.cmdLikeState = CityFaith.CommandmentLikeState.Like;
+                currentCommandment.cmdLikeState = this.cmdLikeState = CityFaith.CommandmentLikeState.Liked;
             }
         }
     }

@@ -25,7 +25,7 @@ public class WordHighlight : MonoBehaviour
 			Follower follower = this.map.followers[i];
 			if (follower.homeHut)
 			{
-				if ((condition != Word.NULL && follower.IsApplicable(condition)) || (condition2 != Word.NULL && follower.IsApplicable(condition2)))
+				if ((condition != Word.Unassigned && follower.IsApplicable(condition)) || (condition2 != Word.Unassigned && follower.IsApplicable(condition2)))
 				{
 					follower.homeHut.HighlightHut(Hut.HighlightedBy.WordHighlight, true);
 				}

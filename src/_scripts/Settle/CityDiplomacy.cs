@@ -126,12 +126,12 @@ public class CityDiplomacy : MonoBehaviour {
             || reason == ReasonForWar.Count
             || opinion.DoctrineMatchBonus() < highestModifier)
         {
-            return reason = ReasonForWar.Power;
+            return reason = ReasonForWar.Ambition;
         }
 
         if (thisCity.cProps.doctrine.currentDoctrine == DoctrineType.Profiteers)
         {
-            return reason = ReasonForWar.Gold;
+            return reason = ReasonForWar.Resources;
         }
 
         switch (affectedBy)

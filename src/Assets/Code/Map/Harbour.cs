@@ -1,4 +1,5 @@
 using Smooth.Collections;
+using Smooth.Pools;
 using System.Collections.Generic;
 using UnityEngine;
 using System;

@@ -155,8 +155,8 @@ public static class ChroniclerSaveData
 	{
 		try
 		{
-			model.SerializeWithLengthPrefix(output, data.header, typeof(Header), PrefixStyle.Base128, fieldNumber: 1).ExecuteCoroutineNow();
-			model.Serialize(output, data.body).ExecuteCoroutineNow();
+			model.SerializeWithLengthPrefix(output, data.header, typeof(Header), PrefixStyle.Base128, fieldNumber: 1);
+			model.Serialize(output, data.body);
 		}
 		catch (Exception exception)
 		{

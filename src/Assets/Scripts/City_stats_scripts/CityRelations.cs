@@ -221,7 +221,7 @@ public class CityRelations : GameTimeSystem, IAgeUpdate
 		{
 			opinion.ourCity.cProps.diplomacy.TryCreateWar(opinion);
 		}
-		else if (opinion.warInclination > rules.minWarInclinationNeededHegemony && thisCity.cProps.doctrine.currentDoctrine == Doctrine.Type.Hegemony)
+		else if (opinion.warInclination > rules.minWarInclinationNeededHegemony && thisCity.cProps.doctrine.currentDoctrine == DoctrineType.Hegemony)
 		{
 			opinion.ourCity.cProps.diplomacy.TryCreateWar(opinion);
 		}

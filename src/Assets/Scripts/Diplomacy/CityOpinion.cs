@@ -132,7 +132,7 @@ public class CityOpinion
         return opinion >= rules.loveMinValue ?
                 CityFeelings.Love :
                     opinion >= rules.indifferenceMaxValue ?
-                        CityFeelings.Liking :
+                        CityFeelings.Like :
                             opinion >= rules.indifferenceMinValue ?
                                 CityFeelings.Indifference :
                                     opinion >= rules.hateMaxValue ?

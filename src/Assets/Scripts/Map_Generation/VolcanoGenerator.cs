@@ -36,6 +36,7 @@ public class VolcanoGenerator : MonoBehaviour
 				var maximumValidVolcanoTiles = size * 2;
 				var minimumValidVolcanoTiles = size;
 
+				insertTiles.Clear();
 				if (startTile != null)
 				{
 					AreaGenerator.instance.GetRandomArea(startTile, island, insertTiles, maximumValidVolcanoTiles, minimumValidVolcanoTiles);

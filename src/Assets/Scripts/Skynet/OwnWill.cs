@@ -31,7 +31,7 @@ namespace Skynet
             tasks.move.veto = areWeWaitingForVillager; // haha. "Would you like to move left or right?" "I'd like to STAY!"
             tasks.moveIsland.veto = tasks.move.veto;
 
-            tasks.move.veto = follower.agent.GetLastMainActionType() == Task.Move;
+            tasks.move.veto |= follower.agent.GetLastMainActionType() == Task.Move;
 
             // Farming is vetoed if food is maxed out
             var foodStored = follower.food == Values.storage.foodMax;

@@ -440,7 +440,7 @@ namespace Skynet
                     break;
                 case ExpertiseType.Trading:
                     // focus on trade
-                    if (!discovery.IsWordDiscovered(Word.Trade))
+                    if (discovery.IsWordDiscovered(Word.Trade))
                     {
                         trade.AddPriority(priority * expertiseWeight, reason);
                     }

@@ -55,7 +55,8 @@ public class AreaGenerator : MonoBehaviour
             seed = Time.time.ToString();
         }
 
-        System.Random rand = new System.Random(seed.GetHashCode());
+        int seedHash = 0; foreach (char c in seed) seedHash = seedHash * 31 + c; // string.GetHashCode differs from run to run
+        System.Random rand = new System.Random(seedHash);
 
         for (int x = 0; x < width; x++)
         {

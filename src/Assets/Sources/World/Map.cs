@@ -899,7 +899,7 @@ public class Map : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate
 
 			foreach (AnimalType eatType in animalValues.eatTargets)
 			{
-				herbivoreHabitats.AddRange(GetHabitatsByAnimalType(eatType));
+				herbivoreHabitats.AddRange(GetHabitatsByAnimalType(eatType).Where(habitat => habitat.island == island));
 			}
 
 			for (int i = 0; i < herbivoreHabitats.Count; ++i)
@@ -1082,7 +1082,7 @@ public class Map : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate
 			}
 			else
 			{
-				areaTiles.RemoveAt(0);
+				areaTiles.Remove(centerTile);
 			}
 		}
 

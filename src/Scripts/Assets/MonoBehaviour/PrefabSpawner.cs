@@ -7,7 +7,12 @@ using Object = UnityEngine.Object;
 /// </summary>
 public static class PrefabHelper
 {
-	public static T Spawn<T>(GameObject prefab, Transform parent) where T : Component
+	public static T Spawn<T>(GameObject prefab) where T : Component
+	{
+		return Spawn<T>(prefab, null);
+	}
+
+	public static T Spawn<T>(this GameObject prefab, Transform parent) where T : Component
 	{
 		// clone prefab into the scene
 		var gameObject = Object.Instantiate(prefab, parent);
@@ -19,7 +24,7 @@ public static class PrefabHelper
 		return component;
 	}
 
-	public static T Spawn<T>(GameObject prefab, Vector3 position, Quaternion rotation, Transform parent) where T : Component
+	public static T Spawn<T>(this GameObject prefab, Vector3 position, Quaternion rotation, Transform parent) where T : Component
 	{
 		// clone prefab into the scene
 		var gameObject = Object.Instantiate(prefab, position, rotation, parent);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using StringExtension = Helpers.StringExtension;
 using UnityEngine;
 using UnityEngine.UI;
 using SmartLocalization;

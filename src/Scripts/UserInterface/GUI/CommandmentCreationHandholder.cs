@@ -443,7 +443,7 @@ public class CommandmentCreationHandholder : MonoBehaviour
     private void RestrictAllWords(bool enable = true)
     {
         currentlyRestrictedWords.Clear();
-        for (int word = (int)Word.Node; word <= (int)Word.Cross; word += 0x10000) {
+        for (int word = (int)Word.Desert; word <= (int)Word.Berries; word += 0x10000) {
             Word foundationWord = (Word)word;
             if (enable == false) {
                 currentlyRestrictedWords.Add(foundationWord);
@@ -455,10 +455,10 @@ public class CommandmentCreationHandholder : MonoBehaviour
     private void RestrictAllVerbs(bool enable = true)
     {
         int verbIterator = 5;
-        for (int verb = (int)Verb.NotBuild, i = 1; i <= verb; i++) {
+        for (int verb = (int)Verb.NotDistribute, i = 1; i <= verb; i++) {
             verbArray.EnableVerb((Verb)i, enable);
             if (i == verbIterator) {
-                i = (int)Verb.Switch;
+                i = (int)Verb.NotProduce;
                 verbArray.EnableVerb((Verb)i, enable);
             }
         }
@@ -480,11 +480,11 @@ public class CommandmentCreationHandholder : MonoBehaviour
     private void DisableAllVerbsExceptOne(Verb theOne)
     {
         int verbIterator = 5;
-        for (int v = (int)Verb.NotBuild, i = 1; i <= v; i++) {
+        for (int v = (int)Verb.NotDistribute, i = 1; i <= v; i++) {
             Verb verb = (Verb)i;
             verbArray.EnableVerb(verb, verb == theOne ? true : false);
             if (i == verbIterator) {
-                i = (int)Verb.Switch;
+                i = (int)Verb.NotProduce;
                 verb = (Verb)i;
                 verbArray.EnableVerb(verb, verb == theOne ? true : false);
             }

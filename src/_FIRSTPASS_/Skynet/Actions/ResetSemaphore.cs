@@ -40,7 +40,7 @@ namespace Skynet.Actions
             return Status.Success;
         }
 
-        public override Skynet.ITarget GetTarget()
+        public override ITarget GetTarget()
         {
             return null;
         }

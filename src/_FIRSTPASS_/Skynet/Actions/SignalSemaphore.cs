@@ -49,7 +49,7 @@ namespace Skynet.Actions
             }
         }
 
-        public override Skynet.ITarget GetTarget()
+        public override ITarget GetTarget()
         {
             return null;
         }

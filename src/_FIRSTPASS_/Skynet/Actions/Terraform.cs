@@ -205,7 +205,7 @@ namespace Skynet.Actions
             return Status.Success;
         }
 
-        public override Skynet.ITarget GetTarget()
+        public override ITarget GetTarget()
         {
             return targetTile;
         }

@@ -36,7 +36,7 @@ namespace Skynet.Actions
             return Status.Running;
         }
 
-        public override Skynet.ITarget GetTarget()
+        public override ITarget GetTarget()
         {
             return null;
         }

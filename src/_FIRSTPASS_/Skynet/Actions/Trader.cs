@@ -118,7 +118,7 @@ namespace Skynet.Actions
             return target;
         }
 
-        public override Skynet.ITarget GetTarget()
+        public override ITarget GetTarget()
         {
             return null;
         }

@@ -64,7 +64,7 @@ namespace Skynet.Actions
             }
         }
 
-        public override Skynet.ITarget GetTarget()
+        public override ITarget GetTarget()
         {
             return lookAt;
         }

@@ -24,7 +24,7 @@ namespace Skynet.Actions
         {
         }
 
-        public override Skynet.ITarget GetTarget()
+        public override ITarget GetTarget()
         {
             return null;
         }

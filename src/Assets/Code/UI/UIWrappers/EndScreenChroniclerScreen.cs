@@ -174,13 +174,13 @@ public class EndScreenChroniclerScreen : MonoBehaviour
 		spiral.SetOverlayButtons(HistoryEventButtons);
 		if (!firstTime && HistoryEventButtons.Count == 0)
 		{
-			historyEventOverview.Show(visible: false, time: spiralRotationTime);
+			historyEventOverview.Show(false, spiralRotationTime);
 			chroniclerSpeechBubble.Hide(spiralRotationTime);
 			chronicler.Idle();
 		}
 		else if (firstTime && HistoryEventButtons.Count > 0)
 		{
-			historyEventOverview.Show(time: spiralRotationTime);
+			historyEventOverview.Show(true, spiralRotationTime);
 			chroniclerSpeechBubble.Show(spiralRotationTime);
 			chronicler.Talk();
 		}
@@ -224,7 +224,7 @@ public class EndScreenChroniclerScreen : MonoBehaviour
 
 		if (HistoryEventButtons.Count > 0)
 		{
-			historyEventOverview.Show(time: spiralRotationTime);
+			historyEventOverview.Show(true, spiralRotationTime);
 			chroniclerSpeechBubble.Show(spiralRotationTime);
 		}
 	}

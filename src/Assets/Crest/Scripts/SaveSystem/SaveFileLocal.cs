@@ -88,6 +88,7 @@ public class SaveFileLocal : SaveFile
         Stream file = null;
         try
         {
+            Directory.CreateDirectory(Path.GetDirectoryName(context.savePath));
             file = File.Open(context.savePath, FileMode.Create, FileAccess.Write, FileShare.None);
         }
         catch (FileNotFoundException e)

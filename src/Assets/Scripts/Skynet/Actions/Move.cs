@@ -35,6 +35,7 @@ namespace Skynet.Actions
 		{
 			this.targetCity     = null;
 			this.movingInFollower = null;
+			this.successfullMove = false;
 		}
 
 		/// <summary>

@@ -130,7 +130,7 @@ namespace Skynet.Actions
 
 				animation.Success();
 				association.commandment.RemoveCityCompletelyFromFollowing(city2);
-				association.AddCityToFollowingAndRemoveFromOriginal(city2);
+				association.AddCityToFollowingAndRemoveFromOriginal(city2, true);
 				association.commandment.OrderRemovalOfNotFollowedAssociations();
 				
 				animation.Stop();

@@ -117,7 +117,7 @@ namespace Skynet
 
 		static bool TileIsInvalid (Tile tile)
 		{
-			return tile == null || tile.height <= Tile.Height.WaterHole || tile.height >= Tile.Height.Mountain && tile.type != Tile.Type.MountainEdge;
+			return tile == null || tile.height <= Tile.Height.BelowSea || tile.height >= Tile.Height.Mountain && tile.type != Tile.Type.MountainEdge;
 		}
 
 		static readonly Predicate<Animal> animalIsDead = AnimalIsDead;

@@ -494,7 +494,7 @@ public class CommandmentManager : GameTimeSystem, ITimeUpdate
                 if (p_followingCity != null && !p_followingCity.isRazed) {
                     p_cmd.RemoveCityCompletelyFromFollowing(p_followingCity);
                     newAssociation.AddCityToFollowingAndRemoveFromOriginal(p_followingCity, true);
-                    p_cmd.SetVisualsDirty();
+                    p_cmd.SetVisualsDirty(true);
                 }
                 else {
                     Debug.Log("Bad city.");

@@ -27,6 +27,7 @@ namespace Skynet.Actions {
 			tiles = null;
 			domain = null;
 			site = null;
+			forceDoctrine = DoctrineType.Undefined;
 		}
 
 		public static bool IsValidTarget(Tile target) {
@@ -74,7 +75,7 @@ namespace Skynet.Actions {
 
 		protected override Status Begin () {
 			SetTimeUnits((int)(TimeUnits * ((100f - (follower.homeCity.cProps.expertise.GetLevel(ExpertiseType.Construction) * Values.follower.constructionPerExpertiseBonus)) / 100f)));
-			site = PrefabHelper.Spawn(follower.map.constructionSitePrefab, follower.map.constructionSiteFolder);
+			site = PrefabHelper.Spawn<ConstructionSite>(follower.map.constructionSitePrefab, follower.map.constructionSiteFolder);
 			site.Initialize(target, ConstructionSite.Type.City);
 			site.AddDefaultDecorationTiles(follower.island);
 			site.Decorate(TimeUnits);

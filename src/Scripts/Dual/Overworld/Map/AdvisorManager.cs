@@ -485,7 +485,7 @@ public class AdvisorManager : MonoBehaviour
                 topic.need = (Need)i;
             }
         }
-        for (int i = 0; i < (int)AdviceHolder.Amount.Count; i++)
+        for (int i = 0; i < (int)AdviceHolder.Amount.Unassigned; i++)
         {
             if (key.ToUpper().Contains(((AdviceHolder.Amount)i).ToString().ToUpper()))
             {

@@ -481,7 +481,7 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable
         bool compareAfter = map.GetThrivingByAnimalType(animalType);
         if (!compareBefore && compareAfter)
         {
-            KeyString title = KeyString.FromParams(new[]
+            KeyString[] title = KeyString.FromParams(new[]
             {
                 KeyString.Key("ANIMALTYPE_PLURAL_" + animalType.ToString().ToUpper()),
                 KeyString.Key("BULLETIN_MSG_ANIMALSTHRIVING_TITLE")
@@ -489,7 +489,7 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable
             KeyString text1 = KeyString.Key("BULLETIN_MSG_ANIMALSTHRIVING_TEXT1");
             KeyString animalName = KeyString.Key("ANIMALTYPE_PLURAL_" + animalType.ToString().ToUpper());
             KeyString text2 = KeyString.Key("BULLETIN_MSG_ANIMALSTHRIVING_TEXT2");
-            KeyString text = KeyString.FromParams(new[]
+            KeyString[] text = KeyString.FromParams(new[]
             { text1, animalName, text2 });
             Sprite wordSprite = CommandmentManager.instance.GetWordSprite(GetWordFromAnimalType(animalType));
             BulletinBoard.instance.AddMessage(new BulletinMessage(BulletinMessage.MessageCategory.Nature, title, text, wordSprite,
@@ -565,7 +565,7 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable
 
         if (nInhabitants == 2)
         {
-            KeyString title = KeyString.FromParams(new[]
+            KeyString[] title = KeyString.FromParams(new[]
             {
                 KeyString.Key("ANIMALTYPE_PLURAL_" + animalType.ToString().ToUpper()),
                 KeyString.Key("BULLETIN_MSG_ANIMALSDYINGOUT_TITLE")
@@ -573,7 +573,7 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable
             KeyString text1 = KeyString.Key("BULLETIN_MSG_ANIMALSDYINGOUT_TEXT1");
             KeyString animalName = KeyString.Key("ANIMALTYPE_PLURAL_" + animalType.ToString().ToUpper());
             KeyString text2 = KeyString.Key("BULLETIN_MSG_ANIMALSDYINGOUT_TEXT2");
-            KeyString text = KeyString.FromParams(new[]
+            KeyString[] text = KeyString.FromParams(new[]
             { text1, animalName, text2 });
             Sprite wordSprite = CommandmentManager.instance.GetWordSprite(GetWordFromAnimalType(animalType));
             BulletinBoard.instance.AddMessage(new BulletinMessage(BulletinMessage.MessageCategory.Nature, title, text, wordSprite, BulletinBoard.instance.wordSpriteSize
@@ -783,6 +783,7 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable
                 order.AddAction(Action.Create<Skynet.Actions.WalkToTarget>().Set(0, false, tile, true, false, true));
                 AddDecideActionToOrder(order);
                 agent.AddOrder(order);
+                break;
             }
             ListPool<Tile>.Instance.Release(tilesListFurthestAwayFromAttacker);
 
@@ -1021,6 +1022,7 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable
     {
         bool foundEdible = false;
         bool keepwalking = false;
+        finalTile = fromTile;
 
         int closestDist = int.MaxValue;
 
@@ -1092,7 +1094,6 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable
             SetNewHabitat();
         }
 
-        finalTile = fromTile;
         return keepwalking;
     }
 
@@ -1112,7 +1113,7 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable
             var claim = new MultiClaimable(2);
             claim.Add(this);
             claim.Add(partner);
-            var order = Order.Create().SetAndClear(Task.Unassigned, partner);
+            var order = Order.Create().SetAndClear(Task.Unassigned, claim);
             order.AddAction(Action.Create<Skynet.Actions.WalkToTarget>().Set(0, false, partner, false, false, true));
             order.AddAction(Action.Create<Skynet.Actions.InterruptMatePartner>().Set(true, lossPerAgeUnderPressure, partner));
             order.AddAction(Action.Create<Skynet.Actions.Mate>().Set(true, lossPerAgeUnderPressure, partner));

@@ -348,7 +348,7 @@ public class Commandment {
 			SetVisualsDirty(true);
 
 			if (p_showBalloon && !UnaffectedCities.Contains(p_city)) {
-				p_city.cityLeaderAnimator.ShowAssociationBalloon(foundation);
+				p_city.cityLeaderAnimator.ShowAssociationBalloon(foundation, foundation, true);
 			}
 		}
 	}

@@ -27,7 +27,7 @@ public abstract class SaveFile
     {
         if (instanceCache == null)
         {
-            instanceCache = Memory.New<SaveFileSteam>();
+            instanceCache = Memory.New<SaveFileLocal>();
         }
 
         return instanceCache;

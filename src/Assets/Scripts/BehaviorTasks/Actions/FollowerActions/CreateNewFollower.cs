@@ -70,7 +70,7 @@ namespace Skynet.Actions
 
             follower.SetStamina(follower.MaxStamina * 0.7f);
 
-            newHomeCity.fillerHuts.ActivateFillerHutGroupByParentTile(homeTile);
+            newHomeCity.fillerHuts.ActivateFillerHutGroupByParentTile(homeTile, true);
 
             newHomeCity.AddFollower(follower);
             map.followers.Add(follower);

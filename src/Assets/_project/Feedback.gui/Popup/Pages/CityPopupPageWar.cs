@@ -45,7 +45,7 @@ public class CityPopupPageWar : CityPopupPage
 		offenseStrengthText.text = defenseStrengthText.text = popup.GetResourceLabelByPercentage(defense);
 		foodResourceText.text = popup.GetResourceLabelByPercentage(popup.GetCityResourcePercentage(CityPopup.Resource.Food));
 		metalResourceText.text = popup.GetResourceLabelByPercentage(popup.GetCityResourcePercentage(CityPopup.Resource.Metal));
-		expertiseResourceText.text = popup.GetResourceLabelByPercentage(popup.currentCity.cProps.expertise.GetLevel(ExpertiseType.Warfare) / 5);
+		expertiseResourceText.text = popup.GetResourceLabelByPercentage(popup.currentCity.cProps.expertise.GetLevel(ExpertiseType.Warfare) / 5f);
 	}
 	#endregion
 }

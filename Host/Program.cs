@@ -1,0 +1,61 @@
+// The start of Crest: `dotnet run --project Host -- [--scene Boot|Menu|Game|...] [--seed N] [--frames N]
+// [--input FILE] [--data DIR]`. Plays Unity's part: registers the scene builders, loads the first scene and runs
+// the frame loop until the frames are spent or the game quits.
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Crest.Host
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			var options = new Options();
+			for (int i = 0; i < args.Length; i++)
+			{
+				string value = i + 1 < args.Length ? args[i + 1] : null;
+				switch (args[i])
+				{
+					case "--scene": options.scene = value; i++; break;
+					case "--seed": options.seed = int.Parse(value); i++; break;
+					case "--frames": options.frames = int.Parse(value); i++; break;
+					case "--input": options.input = value; i++; break;
+					case "--data": options.data = value; i++; break;
+					default:
+						Console.Error.WriteLine("usage: Crest [--scene Boot|Menu|Game|EndScreen|Underworld|Testers] [--seed N] [--frames N] [--input FILE] [--data DIR]");
+						return 2;
+				}
+			}
+			Session.Start(options);
+			int frames = Engine.Run(options.frames);
+			Engine.Shutdown();
+			Console.WriteLine("(run ended after " + frames + " frames)");
+			return 0;
+		}
+	}
+
+	public class Options
+	{
+		public string scene = "Boot";
+		public int seed = 1;
+		public int frames = 1000;
+		public string input;
+		public string data = Path.Combine(Path.GetTempPath(), "crest-data");
+	}
+
+	/// <summary>One run of the player: what Main does before the frame loop, for the tests too.</summary>
+	public static class Session
+	{
+		public static void Start(Options options)
+		{
+			Engine.PersistentDataPath = Path.GetFullPath(options.data);
+			Directory.CreateDirectory(Engine.PersistentDataPath);
+			Engine.Reset();
+			Scenes.Register();
+			UnityEngine.Random.InitState(options.seed);
+			if (options.input != null) UnityEngine.Input.PlayFile(options.input);
+			Engine.LoadScene(options.scene);
+		}
+	}
+}

@@ -1,0 +1,14 @@
+// The scenes of Crest as Unity's editor saved them, rebuilt in code: each builder creates the objects, components
+// and inspector references that the game's code looks up, and the prefabs they spawn.
+using UnityEngine;
+
+namespace Crest.Host
+{
+	public static partial class Scenes
+	{
+		public static void Register()
+		{
+			Engine.RegisterScene("Boot", Boot);
+		}
+	}
+}

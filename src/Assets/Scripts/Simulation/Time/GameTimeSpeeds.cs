@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using ProtoBuf;
+using UnityEngine;
+
+/// <summary>
+/// The game speed chosen by the player (keys Speed1, Speed2, Speed3 and Pause) and the speeds that
+/// other parts of the game force for a while (PushOverrideSpeed/PopOverrideSpeed, latest first).
+/// Speed 0 is paused.
+/// </summary>
+[ProtoContract]
+public class GameTimeSpeeds : MonoBehaviour
+{
+	[Tooltip("Time scale of each speed: paused, speed 1, speed 2, speed 3")]
+	[SerializeField]
+	private float[] timeScales = { 0f, 1f, 2f, 3f };
+
+	[Tooltip("Speed of a new game")]
+	[SerializeField]
+	private int defaultSpeed = 1;
+
+	[NonSerialized]
+	[ProtoMember(1)]
+	private int speed;
+
+	[NonSerialized]
+	[ProtoMember(2)]
+	private int speedBeforePause;
+
+	private readonly Stack<int> overrideSpeeds = new Stack<int>();
+
+	void Update()
+	{
+		if (cInput.GetKeyDown(KeyAction.Speed1))
+			SetSpeed(1);
+		if (cInput.GetKeyDown(KeyAction.Speed2))
+			SetSpeed(2);
+		if (cInput.GetKeyDown(KeyAction.Speed3))
+			SetSpeed(3);
+		if (cInput.GetKeyDown(KeyAction.Pause))
+			TogglePause();
+	}
+
+	public void SetDefaultSpeed()
+	{
+		speedBeforePause = defaultSpeed;
+		SetSpeed(defaultSpeed);
+	}
+
+	public void OnDeserialized()
+	{
+		Apply();
+	}
+
+	/// <summary>
+	/// Sets the speed chosen by the player (0 pauses).
+	/// </summary>
+	public void SetSpeed(int speed)
+	{
+		if (this.speed != 0)
+			speedBeforePause = this.speed;
+		this.speed = speed;
+		Apply();
+	}
+
+	/// <summary>
+	/// Pauses, or goes back to the speed before the pause.
+	/// </summary>
+	public void TogglePause()
+	{
+		SetSpeed(speed == 0 ? Mathf.Max(speedBeforePause, 1) : 0);
+	}
+
+	/// <summary>
+	/// Runs the game at this speed until PopOverrideSpeed, whatever the player chooses meanwhile.
+	/// </summary>
+	public void PushOverrideSpeed(int speed)
+	{
+		overrideSpeeds.Push(speed);
+		Apply();
+	}
+
+	/// <summary>
+	/// Ends the latest PushOverrideSpeed: the speed before it is back.
+	/// </summary>
+	public void PopOverrideSpeed()
+	{
+		overrideSpeeds.Pop();
+		Apply();
+	}
+
+	private void Apply()
+	{
+		int current = overrideSpeeds.Count > 0 ? overrideSpeeds.Peek() : speed;
+		GameTime.GetInstance().timeScale = timeScales[current];
+	}
+}

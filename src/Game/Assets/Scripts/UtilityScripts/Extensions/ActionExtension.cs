@@ -1,0 +1,25 @@
+using System;
+
+public static class ActionExtension
+{
+	/// <summary>
+	/// Invokes the action if anything listens to it.
+	/// </summary>
+	public static void SafeInvoke(this Action action)
+	{
+		if (action != null)
+			action();
+	}
+
+	public static void SafeInvoke<T>(this Action<T> action, T arg)
+	{
+		if (action != null)
+			action(arg);
+	}
+
+	public static void SafeInvoke<T1, T2>(this Action<T1, T2> action, T1 arg1, T2 arg2)
+	{
+		if (action != null)
+			action(arg1, arg2);
+	}
+}

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using ProtoBuf;
+using Random = UnityEngine.Random;
+
+/// <summary>
+/// Lays out the seasons of each cycle's periods and tells listeners when the season changes.
+/// </summary>
+[ProtoContract(AsReferenceDefault = true)]
+public class SeasonManager : GameTimeSystem, IAgeUpdate
+{
+	public static SeasonManager instance { get; private set; }
+
+	private static SeasonValues _values;
+	public static SeasonValues values
+	{
+		get
+		{
+			if (_values == null)
+			{
+				_values = Resources.Load<SeasonValues>("Values/SeasonValues");
+			}
+			return _values;
+		}
+	}
+
+	public event Action<SeasonType> OnSeasonChange = season => { };
+
+	[ProtoMember(1)]
+	private List<SeasonType> periodSeasons = Memory.New<List<SeasonType>>();
+
+	[ProtoMember(2)]
+	private SeasonType currentSeason;
+
+	public SeasonType CurrentSeasonType { get { return currentSeason; } }
+
+	private void Awake()
+	{
+		instance = this;
+	}
+
+	private void OnDestroy()
+	{
+		instance = null;
+	}
+
+	public void Init()
+	{
+		LayOutSeasons();
+		currentSeason = GetSeasonInPeriod(CalendarProgressionSystem.instance.currentPeriod);
+		OnSeasonChange(currentSeason);
+	}
+
+	public void OnNewCycle()
+	{
+		LayOutSeasons();
+	}
+
+	/// <summary>
+	/// Returns the season of a period (1 to periodsPerCycle) of the current cycle.
+	/// </summary>
+	public SeasonType GetSeasonInPeriod(int period)
+	{
+		return periodSeasons[period - 1];
+	}
+
+	public void AgeUpdate()
+	{
+		if (periodSeasons.Count == 0)
+		{
+			return;
+		}
+
+		SeasonType season = GetSeasonInPeriod(CalendarProgressionSystem.instance.currentPeriod);
+		if (season != currentSeason)
+		{
+			currentSeason = season;
+			OnSeasonChange(currentSeason);
+		}
+	}
+
+	private void LayOutSeasons()
+	{
+		int periods = CalendarProgressionSystem.periodsPerCycle;
+		int rainPeriods = values.rainSeasonPeriods.RandomValue();
+		int dryPeriods = values.drySeasonPeriods.RandomValue();
+		int dryStart = periods / 2;
+		int rainStart = Random.Range(0, periods);
+
+		periodSeasons.Clear();
+		for (int i = 0; i < periods; i++)
+		{
+			periodSeasons.Add(SeasonType.Temperate);
+		}
+
+		for (int i = 0; i < periods; i++)
+		{
+			if (i < rainPeriods)
+			{
+				periodSeasons[(rainStart + i) % periods] = SeasonType.Rain;
+			}
+			else if (i >= dryStart && i < dryStart + dryPeriods)
+			{
+				periodSeasons[(rainStart + i) % periods] = SeasonType.Dry;
+			}
+		}
+	}
+}

@@ -1,0 +1,392 @@
+// Stand-in for UnityEngine.Animator, AnimatorStateInfo, RuntimeAnimatorController and StateMachineBehaviour (Unity
+// engine): the animator keeps its parameters (by name or by hash, the same hash as Unity's) and layer weights; there
+// is no state machine, so no state is ever entered. Each frame an animator with a controller sends OnAnimatorMove to
+// the scripts on its object, with the root motion that the controller stand-in gives (none unless the host set it).
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+	public class Animator : Behaviour
+	{
+		[SerializeField]
+		RuntimeAnimatorController m_Controller;
+		[SerializeField]
+		bool m_ApplyRootMotion;
+		[SerializeField]
+		AnimatorUpdateMode m_UpdateMode;
+		[SerializeField]
+		AnimatorCullingMode m_CullingMode;
+		float m_Speed = 1f;
+		readonly Dictionary<int, float> floats = new Dictionary<int, float>();
+		readonly Dictionary<int, int> ints = new Dictionary<int, int>();
+		readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
+		readonly List<string> layerNames = new List<string> { "Base Layer" };
+		readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
+
+		/// <summary>Unity's hash of a state or parameter name: the CRC-32 of its UTF-8 bytes.</summary>
+		public static int StringToHash(string name)
+		{
+			uint crc = 0xFFFFFFFFu;
+			foreach (byte b in Encoding.UTF8.GetBytes(name ?? ""))
+			{
+				crc ^= b;
+				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
+			}
+			return (int)~crc;
+		}
+
+		public RuntimeAnimatorController runtimeAnimatorController
+		{
+			get { return m_Controller; }
+			set { m_Controller = value; }
+		}
+
+		public bool applyRootMotion
+		{
+			get { return m_ApplyRootMotion; }
+			set { m_ApplyRootMotion = value; }
+		}
+
+		public AnimatorUpdateMode updateMode
+		{
+			get { return m_UpdateMode; }
+			set { m_UpdateMode = value; }
+		}
+
+		public AnimatorCullingMode cullingMode
+		{
+			get { return m_CullingMode; }
+			set { m_CullingMode = value; }
+		}
+
+		public float speed
+		{
+			get { return m_Speed; }
+			set { m_Speed = value; }
+		}
+
+		public bool isInitialized
+		{
+			get { return isActiveAndEnabled; }
+		}
+
+		Vector3 m_DeltaPosition;
+
+		/// <summary>The root motion of this frame: zero unless the controller stand-in has a rule for the parameters set.</summary>
+		public Vector3 deltaPosition
+		{
+			get { return m_DeltaPosition; }
+		}
+
+		public Quaternion deltaRotation
+		{
+			get { return Quaternion.identity; }
+		}
+
+		public int layerCount
+		{
+			get { return layerNames.Count; }
+		}
+
+		public void SetFloat(string name, float value)
+		{
+			SetFloat(StringToHash(name), value);
+		}
+
+		public void SetFloat(int id, float value)
+		{
+			floats[id] = value;
+		}
+
+		public float GetFloat(string name)
+		{
+			return GetFloat(StringToHash(name));
+		}
+
+		public float GetFloat(int id)
+		{
+			return floats.TryGetValue(id, out var v) ? v : 0f;
+		}
+
+		public void SetInteger(string name, int value)
+		{
+			SetInteger(StringToHash(name), value);
+		}
+
+		public void SetInteger(int id, int value)
+		{
+			ints[id] = value;
+		}
+
+		public int GetInteger(string name)
+		{
+			return GetInteger(StringToHash(name));
+		}
+
+		public int GetInteger(int id)
+		{
+			return ints.TryGetValue(id, out var v) ? v : 0;
+		}
+
+		public void SetBool(string name, bool value)
+		{
+			SetBool(StringToHash(name), value);
+		}
+
+		public void SetBool(int id, bool value)
+		{
+			bools[id] = value;
+		}
+
+		public bool GetBool(string name)
+		{
+			return GetBool(StringToHash(name));
+		}
+
+		public bool GetBool(int id)
+		{
+			return bools.TryGetValue(id, out var v) && v;
+		}
+
+		/// <summary>A trigger is a bool that stays set until reset (no transition consumes it here).</summary>
+		public void SetTrigger(string name)
+		{
+			SetTrigger(StringToHash(name));
+		}
+
+		public void SetTrigger(int id)
+		{
+			bools[id] = true;
+		}
+
+		public void ResetTrigger(string name)
+		{
+			ResetTrigger(StringToHash(name));
+		}
+
+		public void ResetTrigger(int id)
+		{
+			bools[id] = false;
+		}
+
+		/// <summary>Layer 0 is "Base Layer"; other names get the next index on first request, as if the controller had them.</summary>
+		public int GetLayerIndex(string layerName)
+		{
+			if (string.IsNullOrEmpty(layerName)) return -1;
+			int index = layerNames.IndexOf(layerName);
+			if (index < 0)
+			{
+				layerNames.Add(layerName);
+				index = layerNames.Count - 1;
+			}
+			return index;
+		}
+
+		public string GetLayerName(int layerIndex)
+		{
+			return layerIndex >= 0 && layerIndex < layerNames.Count ? layerNames[layerIndex] : null;
+		}
+
+		public void SetLayerWeight(int layerIndex, float weight)
+		{
+			layerWeights[layerIndex] = weight;
+		}
+
+		/// <summary>The base layer weighs 1, the others 0 until set.</summary>
+		public float GetLayerWeight(int layerIndex)
+		{
+			return layerWeights.TryGetValue(layerIndex, out var w) ? w : layerIndex == 0 ? 1f : 0f;
+		}
+
+		/// <summary>No state is ever entered: the info names no state and has no tag.</summary>
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			return new AnimatorStateInfo();
+		}
+
+		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
+		{
+			return new AnimatorStateInfo();
+		}
+
+		public bool IsInTransition(int layerIndex)
+		{
+			return false;
+		}
+
+		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+		}
+
+		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+		}
+
+		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1)
+		{
+		}
+
+		public void StopPlayback()
+		{
+		}
+
+		public void StartPlayback()
+		{
+		}
+
+		/// <summary>Back to the defaults: every parameter and layer weight is cleared.</summary>
+		public void Rebind()
+		{
+			floats.Clear();
+			ints.Clear();
+			bools.Clear();
+			layerWeights.Clear();
+		}
+
+		/// <summary>Advances by deltaTime: computes the root motion and sends OnAnimatorMove (or applies the motion).</summary>
+		public void Update(float deltaTime)
+		{
+			m_DeltaPosition = Vector3.zero;
+			if (m_Controller == null) return;
+			var rule = m_Controller.rootMotion.LastOrDefault(r => GetBool(r.parameter));
+			if (rule != null)
+			{
+				float multiplier = rule.speedParameter != 0 && floats.TryGetValue(rule.speedParameter, out var m) ? m : 1f;
+				m_DeltaPosition = transform.forward * (rule.metresPerSecond * multiplier * m_Speed * deltaTime);
+			}
+			bool handled = false;
+			foreach (var mb in gameObject.GetComponents<MonoBehaviour>())
+			{
+				if (mb.isActiveAndEnabled) handled |= Engine.CallMessage(mb, "OnAnimatorMove", null);
+			}
+			if (!handled && m_ApplyRootMotion) transform.position += m_DeltaPosition;
+		}
+
+		// Called by the frame loop after Update and the coroutines, before LateUpdate, as Unity animates.
+		internal static void StepAll()
+		{
+			foreach (var go in Engine.SceneObjects().Where(g => g.activeInHierarchy).ToArray())
+			{
+				foreach (var animator in go.GetComponents<Animator>())
+				{
+					if (animator.isActiveAndEnabled && animator.m_Controller != null)
+					{
+						animator.Update(animator.m_UpdateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime);
+					}
+				}
+			}
+		}
+	}
+
+	public struct AnimatorStateInfo
+	{
+		public bool IsName(string name)
+		{
+			return false;
+		}
+
+		public bool IsTag(string tag)
+		{
+			return false;
+		}
+
+		public int fullPathHash
+		{
+			get { return 0; }
+		}
+
+		public int shortNameHash
+		{
+			get { return 0; }
+		}
+
+		public int tagHash
+		{
+			get { return 0; }
+		}
+
+		public float normalizedTime
+		{
+			get { return 0f; }
+		}
+
+		public float length
+		{
+			get { return 0f; }
+		}
+
+		public float speed
+		{
+			get { return 1f; }
+		}
+
+		public bool loop
+		{
+			get { return false; }
+		}
+	}
+
+	public enum AnimatorUpdateMode
+	{
+		Normal = 0,
+		AnimatePhysics = 1,
+		UnscaledTime = 2
+	}
+
+	public enum AnimatorCullingMode
+	{
+		AlwaysAnimate = 0,
+		CullUpdateTransforms = 1,
+		CullCompletely = 2
+	}
+
+	/// <summary>The controller asset: here only a name and, stand-in only, the root motion of its moving states.</summary>
+	public class RuntimeAnimatorController : Object
+	{
+		internal sealed class RootMotion
+		{
+			public int parameter;
+			public float metresPerSecond;
+			public int speedParameter;
+		}
+
+		internal readonly List<RootMotion> rootMotion = new List<RootMotion>();
+
+		public RuntimeAnimatorController()
+		{
+		}
+
+		/// <summary>
+		/// Stand-in only, for the host: while the bool (or trigger) parameter is set, the animated object moves forward
+		/// at this speed, times the float speedParameter if given and set, times Animator.speed. When several are set, the
+		/// rule added last wins (add walking before running).
+		/// </summary>
+		public void AddRootMotion(string boolParameter, float metresPerSecond, string speedParameter = null)
+		{
+			rootMotion.Add(new RootMotion
+			{
+				parameter = Animator.StringToHash(boolParameter),
+				metresPerSecond = metresPerSecond,
+				speedParameter = string.IsNullOrEmpty(speedParameter) ? 0 : Animator.StringToHash(speedParameter)
+			});
+		}
+	}
+
+	/// <summary>Called by the state machine, which this stand-in does not have: the callbacks never run.</summary>
+	public abstract class StateMachineBehaviour : ScriptableObject
+	{
+		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+		{
+		}
+
+		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+		{
+		}
+
+		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+		{
+		}
+	}
+}

@@ -1,0 +1,247 @@
+// Stand-in for UnityEngine.MonoBehaviour, ScriptableObject and the yield instructions (Unity engine): coroutines
+// (by IEnumerator or by method name), Invoke/InvokeRepeating/CancelInvoke by name, all run by Engine's frame loop.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public class MonoBehaviour : Behaviour
+	{
+		internal bool awoken;
+		internal bool started;
+		internal bool enableSent;
+
+		public bool useGUILayout { get; set; } = true;
+
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			if (routine == null) throw new NullReferenceException("routine is null");
+			if (!gameObject.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				return null;
+			}
+			return Engine.StartCoroutine(this, routine, null);
+		}
+
+		public Coroutine StartCoroutine(string methodName)
+		{
+			return StartCoroutine(methodName, null);
+		}
+
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			var method = Engine.FindMethod(GetType(), methodName);
+			if (method == null)
+			{
+				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+				return null;
+			}
+			var args = method.GetParameters().Length == 0 ? null : new[] { value };
+			var routine = (IEnumerator)method.Invoke(this, args);
+			if (!gameObject.activeInHierarchy) return null;
+			return Engine.StartCoroutine(this, routine, methodName);
+		}
+
+		public void StopCoroutine(Coroutine routine)
+		{
+			if (routine != null) routine.stopped = true;
+		}
+
+		public void StopCoroutine(IEnumerator routine)
+		{
+			Engine.StopCoroutines(this, c => c.root == routine);
+		}
+
+		public void StopCoroutine(string methodName)
+		{
+			Engine.StopCoroutines(this, c => c.methodName == methodName);
+		}
+
+		public void StopAllCoroutines()
+		{
+			Engine.StopCoroutines(this, c => true);
+		}
+
+		public void Invoke(string methodName, float time)
+		{
+			Engine.AddInvoke(this, methodName, time, -1f);
+		}
+
+		public void InvokeRepeating(string methodName, float time, float repeatRate)
+		{
+			Engine.AddInvoke(this, methodName, time, repeatRate);
+		}
+
+		public void CancelInvoke()
+		{
+			Engine.CancelInvokes(this, null);
+		}
+
+		public void CancelInvoke(string methodName)
+		{
+			Engine.CancelInvokes(this, methodName);
+		}
+
+		public bool IsInvoking(string methodName)
+		{
+			return Engine.IsInvoking(this, methodName);
+		}
+
+		public static void print(object message)
+		{
+			Debug.Log(message);
+		}
+	}
+
+	public class ScriptableObject : Object
+	{
+		public static T CreateInstance<T>() where T : ScriptableObject
+		{
+			return (T)CreateInstance(typeof(T));
+		}
+
+		public static ScriptableObject CreateInstance(Type type)
+		{
+			var so = (ScriptableObject)Activator.CreateInstance(type, true);
+			Cloner.FillSerializedDefaults(so);
+			so.name = "";
+			Engine.CallMessage(so, "Awake", null);
+			Engine.CallMessage(so, "OnEnable", null);
+			return so;
+		}
+	}
+
+	public class YieldInstruction
+	{
+	}
+
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal MonoBehaviour owner;
+		internal IEnumerator root;
+		internal string methodName;
+		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+		internal object waitingOn;
+		internal float resumeTime;
+		internal bool stopped;
+		internal bool done;
+
+		internal Coroutine()
+		{
+		}
+	}
+
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal readonly float seconds;
+
+		public WaitForSeconds(float seconds)
+		{
+			this.seconds = seconds;
+		}
+	}
+
+	public class WaitForSecondsRealtime : CustomYieldInstruction
+	{
+		readonly float until;
+
+		public WaitForSecondsRealtime(float time)
+		{
+			until = Time.realtimeSinceStartup + time;
+		}
+
+		public override bool keepWaiting
+		{
+			get { return Time.realtimeSinceStartup < until; }
+		}
+	}
+
+	public sealed class WaitForEndOfFrame : YieldInstruction
+	{
+	}
+
+	public sealed class WaitForFixedUpdate : YieldInstruction
+	{
+	}
+
+	public abstract class CustomYieldInstruction : IEnumerator
+	{
+		public abstract bool keepWaiting { get; }
+
+		public object Current
+		{
+			get { return null; }
+		}
+
+		public bool MoveNext()
+		{
+			return keepWaiting;
+		}
+
+		public virtual void Reset()
+		{
+		}
+	}
+
+	public sealed class WaitUntil : CustomYieldInstruction
+	{
+		readonly Func<bool> predicate;
+
+		public WaitUntil(Func<bool> predicate)
+		{
+			this.predicate = predicate;
+		}
+
+		public override bool keepWaiting
+		{
+			get { return !predicate(); }
+		}
+	}
+
+	public sealed class WaitWhile : CustomYieldInstruction
+	{
+		readonly Func<bool> predicate;
+
+		public WaitWhile(Func<bool> predicate)
+		{
+			this.predicate = predicate;
+		}
+
+		public override bool keepWaiting
+		{
+			get { return predicate(); }
+		}
+	}
+
+	public class AsyncOperation : YieldInstruction
+	{
+		internal bool finished;
+		internal float progressValue;
+
+		public bool isDone
+		{
+			get { return finished; }
+		}
+
+		public float progress
+		{
+			get { return finished ? 1f : progressValue; }
+		}
+
+		public bool allowSceneActivation { get; set; } = true;
+
+		public int priority { get; set; }
+
+		public event Action<AsyncOperation> completed;
+
+		internal void Finish()
+		{
+			finished = true;
+			completed?.Invoke(this);
+		}
+	}
+}

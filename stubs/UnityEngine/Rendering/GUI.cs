@@ -1,0 +1,251 @@
+// Stand-in for UnityEngine.GUI, GUILayout, GUIStyle, GUISkin, GUIContent, GL and Gizmos (Unity engine): immediate-mode
+// drawing draws nothing; controls return their value unchanged (buttons are never pressed).
+namespace UnityEngine
+{
+	public static class GUI
+	{
+		public static Color color { get; set; } = Color.white;
+
+		public static Color backgroundColor { get; set; } = Color.white;
+
+		public static bool enabled { get; set; } = true;
+
+		public static int depth { get; set; }
+
+		public static GUISkin skin { get; set; } = new GUISkin();
+
+		public static void DrawTexture(Rect position, Texture image)
+		{
+		}
+
+		public static void Label(Rect position, string text)
+		{
+		}
+
+		public static void Box(Rect position, string text)
+		{
+		}
+
+		public static bool Button(Rect position, string text)
+		{
+			return false;
+		}
+	}
+
+	public static class GUILayout
+	{
+		public static void Label(string text, params GUILayoutOption[] options)
+		{
+		}
+
+		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options)
+		{
+		}
+
+		public static bool Button(string text, params GUILayoutOption[] options)
+		{
+			return false;
+		}
+
+		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
+		{
+			return false;
+		}
+
+		public static bool Toggle(bool value, string text, params GUILayoutOption[] options)
+		{
+			return value;
+		}
+
+		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options)
+		{
+			return value;
+		}
+
+		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options)
+		{
+			return value;
+		}
+
+		public static void Space(float pixels)
+		{
+		}
+
+		public static void FlexibleSpace()
+		{
+		}
+
+		public static void BeginArea(Rect screenRect)
+		{
+		}
+
+		public static void BeginArea(Rect screenRect, GUIStyle style)
+		{
+		}
+
+		public static void EndArea()
+		{
+		}
+
+		public static void BeginHorizontal(params GUILayoutOption[] options)
+		{
+		}
+
+		public static void EndHorizontal()
+		{
+		}
+
+		public static void BeginVertical(params GUILayoutOption[] options)
+		{
+		}
+
+		public static void EndVertical()
+		{
+		}
+
+		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options)
+		{
+			return scrollPosition;
+		}
+
+		public static void EndScrollView()
+		{
+		}
+
+		public static GUILayoutOption Width(float width)
+		{
+			return new GUILayoutOption();
+		}
+
+		public static GUILayoutOption Height(float height)
+		{
+			return new GUILayoutOption();
+		}
+	}
+
+	public sealed class GUILayoutOption
+	{
+		internal GUILayoutOption()
+		{
+		}
+	}
+
+	public class GUIStyle
+	{
+		public GUIStyle()
+		{
+		}
+
+		public GUIStyle(GUIStyle other)
+		{
+			name = other.name;
+			fontSize = other.fontSize;
+		}
+
+		public string name { get; set; } = "";
+
+		public int fontSize { get; set; }
+
+		public static implicit operator GUIStyle(string name)
+		{
+			return new GUIStyle { name = name };
+		}
+	}
+
+	public sealed class GUISkin : ScriptableObject
+	{
+		public GUIStyle box { get; set; } = new GUIStyle { name = "box" };
+
+		public GUIStyle button { get; set; } = new GUIStyle { name = "button" };
+
+		public GUIStyle label { get; set; } = new GUIStyle { name = "label" };
+	}
+
+	public class GUIContent
+	{
+		public string text { get; set; } = "";
+
+		public Texture image { get; set; }
+
+		public string tooltip { get; set; } = "";
+
+		public GUIContent()
+		{
+		}
+
+		public GUIContent(string text)
+		{
+			this.text = text;
+		}
+	}
+
+	public static class GL
+	{
+		public const int LINES = 1;
+		public const int LINE_STRIP = 2;
+		public const int TRIANGLES = 4;
+		public const int TRIANGLE_STRIP = 5;
+		public const int QUADS = 7;
+
+		public static void Begin(int mode)
+		{
+		}
+
+		public static void End()
+		{
+		}
+
+		public static void Vertex(Vector3 v)
+		{
+		}
+
+		public static void Vertex3(float x, float y, float z)
+		{
+		}
+
+		public static void Color(Color c)
+		{
+		}
+
+		public static void PushMatrix()
+		{
+		}
+
+		public static void PopMatrix()
+		{
+		}
+
+		public static void LoadOrtho()
+		{
+		}
+	}
+
+	public static class Gizmos
+	{
+		public static Color color { get; set; } = Color.white;
+
+		public static void DrawLine(Vector3 from, Vector3 to)
+		{
+		}
+
+		public static void DrawRay(Vector3 from, Vector3 direction)
+		{
+		}
+
+		public static void DrawWireCube(Vector3 center, Vector3 size)
+		{
+		}
+
+		public static void DrawCube(Vector3 center, Vector3 size)
+		{
+		}
+
+		public static void DrawWireSphere(Vector3 center, float radius)
+		{
+		}
+
+		public static void DrawSphere(Vector3 center, float radius)
+		{
+		}
+	}
+}

@@ -1,0 +1,244 @@
+// Stand-in for UnityEngine.UI's graphics (Unity engine): Graphic, MaskableGraphic, Text, Image, RawImage and
+// VertexHelper hold what is set on them and draw nothing; an active, enabled Text is what `screen` prints.
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public abstract class Graphic : UIBehaviour
+	{
+		[SerializeField]
+		Color m_Color = Color.white;
+		[SerializeField]
+		bool m_RaycastTarget = true;
+		[SerializeField]
+		protected Material m_Material;
+
+		public virtual Color color
+		{
+			get { return m_Color; }
+			set { m_Color = value; }
+		}
+
+		public virtual bool raycastTarget
+		{
+			get { return m_RaycastTarget; }
+			set { m_RaycastTarget = value; }
+		}
+
+		public virtual Material material
+		{
+			get { return m_Material; }
+			set { m_Material = value; }
+		}
+
+		public RectTransform rectTransform
+		{
+			get { return transform as RectTransform; }
+		}
+
+		public CanvasRenderer canvasRenderer
+		{
+			get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); }
+		}
+
+		public Canvas canvas
+		{
+			get { return GetComponentInParent<Canvas>(); }
+		}
+
+		public virtual bool Raycast(Vector2 sp, Camera eventCamera)
+		{
+			return isActiveAndEnabled;
+		}
+
+		public virtual void SetVerticesDirty()
+		{
+		}
+
+		public virtual void SetMaterialDirty()
+		{
+		}
+
+		public virtual void SetAllDirty()
+		{
+			SetVerticesDirty();
+			SetMaterialDirty();
+		}
+
+		protected virtual void OnPopulateMesh(VertexHelper vh)
+		{
+			vh.Clear();
+		}
+
+		public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
+		{
+			canvasRenderer.SetAlpha(alpha);
+		}
+
+		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
+		{
+			color = useAlpha ? targetColor : new Color(targetColor.r, targetColor.g, targetColor.b, color.a);
+		}
+	}
+
+	public abstract class MaskableGraphic : Graphic
+	{
+		public bool maskable { get; set; } = true;
+	}
+
+	public class Text : MaskableGraphic, IScreenText
+	{
+		[SerializeField]
+		string m_Text = "";
+		public Font font;
+		public int fontSize = 14;
+		public FontStyle fontStyle;
+		public TextAnchor alignment;
+		public bool supportRichText = true;
+		public bool resizeTextForBestFit;
+		public float lineSpacing = 1f;
+		public HorizontalWrapMode horizontalOverflow;
+		public VerticalWrapMode verticalOverflow;
+
+		public virtual string text
+		{
+			get { return m_Text; }
+			set { m_Text = value ?? ""; }
+		}
+
+		public float preferredWidth
+		{
+			get { return m_Text.Length * fontSize * 0.5f; }
+		}
+
+		public float preferredHeight
+		{
+			get { return (m_Text.Split('\n').Length) * fontSize * lineSpacing; }
+		}
+
+		string IScreenText.ScreenText
+		{
+			get { return m_Text; }
+		}
+
+		bool IScreenText.Visible
+		{
+			get { return isActiveAndEnabled; }
+		}
+	}
+
+	public class Image : MaskableGraphic
+	{
+		public enum Type
+		{
+			Simple = 0,
+			Sliced = 1,
+			Tiled = 2,
+			Filled = 3
+		}
+
+		public enum FillMethod
+		{
+			Horizontal = 0,
+			Vertical = 1,
+			Radial90 = 2,
+			Radial180 = 3,
+			Radial360 = 4
+		}
+
+		[SerializeField]
+		Sprite m_Sprite;
+		public Type type;
+		public FillMethod fillMethod;
+		public bool preserveAspect;
+		public bool fillClockwise = true;
+		public int fillOrigin;
+		[SerializeField]
+		float m_FillAmount = 1f;
+
+		public Sprite sprite
+		{
+			get { return m_Sprite; }
+			set { m_Sprite = value; }
+		}
+
+		public Sprite overrideSprite
+		{
+			get { return m_Sprite; }
+			set { m_Sprite = value; }
+		}
+
+		public float fillAmount
+		{
+			get { return m_FillAmount; }
+			set { m_FillAmount = Mathf.Clamp01(value); }
+		}
+	}
+
+	public class RawImage : MaskableGraphic
+	{
+		public Texture texture;
+		public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
+	}
+
+	public class VertexHelper
+	{
+		readonly List<Vector3> positions = new List<Vector3>();
+
+		public int currentVertCount
+		{
+			get { return positions.Count; }
+		}
+
+		public void Clear()
+		{
+			positions.Clear();
+		}
+
+		public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
+		{
+			positions.Add(position);
+		}
+
+		public void AddTriangle(int idx0, int idx1, int idx2)
+		{
+		}
+	}
+
+	public enum HorizontalWrapMode
+	{
+		Wrap = 0,
+		Overflow = 1
+	}
+
+	public enum VerticalWrapMode
+	{
+		Truncate = 0,
+		Overflow = 1
+	}
+}
+
+namespace UnityEngine
+{
+	public enum FontStyle
+	{
+		Normal = 0,
+		Bold = 1,
+		Italic = 2,
+		BoldAndItalic = 3
+	}
+
+	public enum TextAnchor
+	{
+		UpperLeft = 0,
+		UpperCenter = 1,
+		UpperRight = 2,
+		MiddleLeft = 3,
+		MiddleCenter = 4,
+		MiddleRight = 5,
+		LowerLeft = 6,
+		LowerCenter = 7,
+		LowerRight = 8
+	}
+}
