@@ -11,7 +11,7 @@ namespace Crest.Host
 	{
 		public static int Main(string[] args)
 		{
-			var options = new Options();
+			var options = new RunOptions();
 			for (int i = 0; i < args.Length; i++)
 			{
 				string value = i + 1 < args.Length ? args[i + 1] : null;
@@ -35,7 +35,7 @@ namespace Crest.Host
 		}
 	}
 
-	public class Options
+	public class RunOptions
 	{
 		public string scene = "Boot";
 		public int seed = 1;
@@ -47,7 +47,7 @@ namespace Crest.Host
 	/// <summary>One run of the player: what Main does before the frame loop, for the tests too.</summary>
 	public static class Session
 	{
-		public static void Start(Options options)
+		public static void Start(RunOptions options)
 		{
 			Engine.PersistentDataPath = Path.GetFullPath(options.data);
 			Directory.CreateDirectory(Engine.PersistentDataPath);
