@@ -55,7 +55,25 @@ namespace Crest.Host
 			Scenes.Register();
 			UnityEngine.Random.InitState(options.seed);
 			if (options.input != null) UnityEngine.Input.PlayFile(options.input);
-			Engine.LoadScene(options.scene);
+			if (options.scene != "Boot")
+			{
+				// Behind the Steam check, as the editor plays a later scene: what Startup sets up, without Steam.
+				Startup.SetupInput();
+				global::Options.Load();
+				SaveData.Init();
+				ChroniclerSaveData.Init();
+				SmartLocalization.LanguageManager.SetDontDestroyOnLoad();
+			}
+			if (options.scene == "Game")
+			{
+				// Playing the Game scene starts a new game, as the menu's New Game does.
+				Engine.LoadScene("Empty");
+				GameInitializer.SwitchNewGame();
+			}
+			else
+			{
+				Engine.LoadScene(options.scene);
+			}
 		}
 	}
 }

@@ -8,7 +8,10 @@ namespace Crest.Host
 	{
 		public static void Register()
 		{
+			Engine.RegisterScene("Empty", () => { });
 			Engine.RegisterScene("Boot", Boot);
+			Engine.RegisterScene("Menu", Menu);
+			Engine.RegisterScene("Game", Game);
 		}
 	}
 }

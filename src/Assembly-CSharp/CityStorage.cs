@@ -45,9 +45,8 @@ public class CityStorage : MonoBehaviour
 
 	public void AddFood(int amount)
 	{
-		float before = food;
 		food = Mathf.Min(food + amount, Values.storage.maxStoredFoodInCity);
-		OnFoodGained(food - before);
+		OnFoodGained(amount);
 	}
 
 	/// <summary>

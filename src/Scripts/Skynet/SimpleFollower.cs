@@ -65,13 +65,13 @@ public class SimpleFollower : MonoBehaviour, IFollower, IActionPerformer, IWalka
 	}
 	[ProtoMember(2)]
 	private Vector3 objectPosition {
-		set { transform.localPosition = value; }
-		get { return transform.localPosition; }
+		set { transform.position = value; }
+		get { return transform.position; }
 	}
 	[ProtoMember(3)]
 	private Quaternion objectRotation {
-		set { transform.localRotation = value; }
-		get { return transform.localRotation; }
+		set { transform.rotation = value; }
+		get { return transform.rotation; }
 	}
 
 	[ProtoMember(4)]
@@ -161,6 +161,7 @@ public class SimpleFollower : MonoBehaviour, IFollower, IActionPerformer, IWalka
 
 	public void OnDeserializedPostCity()
 	{
+		transform.SetParent(city.transform, true);
 		agent.OnDeserialized();
 	}
 
@@ -248,10 +249,5 @@ public class SimpleFollower : MonoBehaviour, IFollower, IActionPerformer, IWalka
 			highlightedByObjects.Add(highlightingObject);
 			selectNotification.SetActive(true);
 		}
-	}
-
-	public override string ToString()
-	{
-		return name;
 	}
 }

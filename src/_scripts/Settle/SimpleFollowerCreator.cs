@@ -14,7 +14,7 @@ public class SimpleFollowerCreator
     /// A partner walks from the city center to the meeting tile, tells the follower it has arrived, waits for the
     /// follower, socialises with it for the given time units and walks back to vanish in the city.
     /// </summary>
-    public SimpleFollower CreateSocialiserFollower(Follower follower, Map map, Island island, Tile from, Tile to,
+    public void CreateSocialiserFollower(Follower follower, Map map, Island island, Tile from, Tile to,
         Semaphore triggerSemaphore, Semaphore waitingSemaphore, bool talking, int timeUnits)
     {
         SimpleFollower partner = Spawn(map, SimpleFollower.Model.Socialiser, follower.homeCity, from, island);
@@ -27,8 +27,6 @@ public class SimpleFollowerCreator
         order.AddAction(Action.Create<WalkToTarget>().Set(0, false, from));
         order.AddAction(Action.Create<DestroySelf>());
         partner.agent.AddOrder(order);
-
-        return partner;
     }
 
     /// <summary>
