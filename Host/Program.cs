@@ -53,6 +53,7 @@ namespace Crest.Host
 			Directory.CreateDirectory(Engine.PersistentDataPath);
 			Engine.Reset();
 			Scenes.Register();
+			Build.RegisterPlaceholderSprites();
 			UnityEngine.Random.InitState(options.seed);
 			if (options.input != null) UnityEngine.Input.PlayFile(options.input);
 			if (options.scene != "Boot")

@@ -12,6 +12,8 @@ namespace Crest.Host
 			Engine.RegisterScene("Boot", Boot);
 			Engine.RegisterScene("Menu", Menu);
 			Engine.RegisterScene("Game", Game);
+			Engine.RegisterScene("EndScreen", EndScreen);
+			Engine.RegisterScene("Underworld", Underworld);
 		}
 	}
 }

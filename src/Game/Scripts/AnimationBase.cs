@@ -419,8 +419,11 @@ public abstract class AnimationBase : MonoBehaviour {
                 var p = points[0];
                 return a => p;
             }
-        case 2:
-            return t => Vector3.Lerp(points[0], points[1], t);
+        case 2: {
+                var p0 = points[0];
+                var p1 = points[1];
+                return t => Vector3.Lerp(p0, p1, t);
+            }
         default: {
                 var curves = points.Select3((x, y, z) => {
                     var p1 = Vector3.Lerp(x, y, 0.5f);

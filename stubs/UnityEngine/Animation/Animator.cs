@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Animator, AnimatorStateInfo, RuntimeAnimatorController and StateMachineBehaviour (Unity
-// engine): the animator keeps its parameters (by name or by hash, the same hash as Unity's) and layer weights; there
-// is no state machine, so no state is ever entered. Each frame an animator with a controller sends OnAnimatorMove to
+// engine): the animator keeps its parameters (by name or by hash, the same hash as Unity's) and layer weights. The
+// state machine is only what the host gives a controller (stand-in only: AddState, AddTransition): named, tagged states
+// on the base layer, entered through a trigger (consumed) or a bool; without states no state is ever entered. Each frame an animator with a controller sends OnAnimatorMove to
 // the scripts on its object, with the root motion that the controller stand-in gives (none unless the host set it).
 using System.Collections.Generic;
 using System.Linq;
@@ -24,6 +25,8 @@ namespace UnityEngine
 		readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
 		readonly List<string> layerNames = new List<string> { "Base Layer" };
 		readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
+		readonly HashSet<int> triggers = new HashSet<int>();
+		int m_State = -1;
 
 		/// <summary>Unity's hash of a state or parameter name: the CRC-32 of its UTF-8 bytes.</summary>
 		public static int StringToHash(string name)
@@ -159,6 +162,7 @@ namespace UnityEngine
 		public void SetTrigger(int id)
 		{
 			bools[id] = true;
+			triggers.Add(id);
 		}
 
 		public void ResetTrigger(string name)
@@ -169,6 +173,7 @@ namespace UnityEngine
 		public void ResetTrigger(int id)
 		{
 			bools[id] = false;
+			triggers.Remove(id);
 		}
 
 		/// <summary>Layer 0 is "Base Layer"; other names get the next index on first request, as if the controller had them.</summary>
@@ -200,10 +205,13 @@ namespace UnityEngine
 			return layerWeights.TryGetValue(layerIndex, out var w) ? w : layerIndex == 0 ? 1f : 0f;
 		}
 
-		/// <summary>No state is ever entered: the info names no state and has no tag.</summary>
+		/// <summary>The state of the base layer when the controller has states (the first is the default one); else the
+		/// info names no state and has no tag.</summary>
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return new AnimatorStateInfo();
+			if (layerIndex != 0 || m_Controller == null || m_Controller.states.Count == 0) return new AnimatorStateInfo();
+			var state = m_Controller.states[Mathf.Max(m_State, 0)];
+			return new AnimatorStateInfo(state.nameHash, state.fullPathHash, state.tagHash);
 		}
 
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
@@ -218,10 +226,15 @@ namespace UnityEngine
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
 		{
+			Play(StringToHash(stateName), layer, normalizedTime);
 		}
 
+		/// <summary>Enters the controller's state of that name (or full path) at once, if it has one.</summary>
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
 		{
+			if (m_Controller == null) return;
+			int index = m_Controller.states.FindIndex(st => st.nameHash == stateNameHash || st.fullPathHash == stateNameHash);
+			if (index >= 0) m_State = index;
 		}
 
 		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1)
@@ -242,7 +255,25 @@ namespace UnityEngine
 			floats.Clear();
 			ints.Clear();
 			bools.Clear();
+			triggers.Clear();
 			layerWeights.Clear();
+			m_State = -1;
+		}
+
+		// Takes the first transition (from the current state or from any state) whose trigger or bool is set; a trigger
+		// is consumed, a bool leading to the state the animator is in is not taken. One transition a frame, as Unity.
+		void StepStates()
+		{
+			if (m_Controller.states.Count == 0) return;
+			if (m_State < 0) m_State = 0;
+			foreach (var t in m_Controller.transitions)
+			{
+				if ((t.from >= 0 && t.from != m_State) || !GetBool(t.parameter)) continue;
+				if (triggers.Remove(t.parameter)) bools[t.parameter] = false;
+				else if (t.to == m_State) continue;
+				m_State = t.to;
+				return;
+			}
 		}
 
 		/// <summary>Advances by deltaTime: computes the root motion and sends OnAnimatorMove (or applies the motion).</summary>
@@ -250,6 +281,7 @@ namespace UnityEngine
 		{
 			m_DeltaPosition = Vector3.zero;
 			if (m_Controller == null) return;
+			StepStates();
 			var rule = m_Controller.rootMotion.LastOrDefault(r => GetBool(r.parameter));
 			if (rule != null)
 			{
@@ -282,29 +314,41 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
+		readonly int m_Name;
+		readonly int m_FullPath;
+		readonly int m_Tag;
+
+		internal AnimatorStateInfo(int nameHash, int fullPathHash, int tagHash)
+		{
+			m_Name = nameHash;
+			m_FullPath = fullPathHash;
+			m_Tag = tagHash;
+		}
+
 		public bool IsName(string name)
 		{
-			return false;
+			int hash = Animator.StringToHash(name);
+			return m_Name != 0 && (hash == m_Name || hash == m_FullPath);
 		}
 
 		public bool IsTag(string tag)
 		{
-			return false;
+			return m_Tag != 0 && Animator.StringToHash(tag) == m_Tag;
 		}
 
 		public int fullPathHash
 		{
-			get { return 0; }
+			get { return m_FullPath; }
 		}
 
 		public int shortNameHash
 		{
-			get { return 0; }
+			get { return m_Name; }
 		}
 
 		public int tagHash
 		{
-			get { return 0; }
+			get { return m_Tag; }
 		}
 
 		public float normalizedTime
@@ -342,9 +386,27 @@ namespace UnityEngine
 		CullCompletely = 2
 	}
 
-	/// <summary>The controller asset: here only a name and, stand-in only, the root motion of its moving states.</summary>
+	/// <summary>The controller asset: here only a name and, stand-in only, the states and transitions of its base layer
+	/// and the root motion of its moving states.</summary>
 	public class RuntimeAnimatorController : Object
 	{
+		internal sealed class State
+		{
+			public int nameHash;
+			public int fullPathHash;
+			public int tagHash;
+		}
+
+		internal sealed class Transition
+		{
+			public int from;
+			public int to;
+			public int parameter;
+		}
+
+		internal readonly List<State> states = new List<State>();
+		internal readonly List<Transition> transitions = new List<Transition>();
+
 		internal sealed class RootMotion
 		{
 			public int parameter;
@@ -356,6 +418,39 @@ namespace UnityEngine
 
 		public RuntimeAnimatorController()
 		{
+		}
+
+		/// <summary>Stand-in only, for the host: a state of the base layer, with its tag; the first added is the default.</summary>
+		public void AddState(string name, string tag = null)
+		{
+			states.Add(new State
+			{
+				nameHash = Animator.StringToHash(name),
+				fullPathHash = Animator.StringToHash("Base Layer." + name),
+				tagHash = string.IsNullOrEmpty(tag) ? 0 : Animator.StringToHash(tag)
+			});
+		}
+
+		/// <summary>
+		/// Stand-in only, for the host: a transition from the state (null: from any state) to another, taken when the
+		/// trigger or bool parameter is set. Transitions are tried in the order added.
+		/// </summary>
+		public void AddTransition(string fromState, string toState, string parameter)
+		{
+			transitions.Add(new Transition
+			{
+				from = fromState == null ? -1 : StateIndex(fromState),
+				to = StateIndex(toState),
+				parameter = Animator.StringToHash(parameter)
+			});
+		}
+
+		int StateIndex(string name)
+		{
+			int hash = Animator.StringToHash(name);
+			int index = states.FindIndex(s => s.nameHash == hash);
+			if (index < 0) throw new System.ArgumentException("no state " + name);
+			return index;
 		}
 
 		/// <summary>
@@ -374,7 +469,8 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Called by the state machine, which this stand-in does not have: the callbacks never run.</summary>
+	/// <summary>Called by Unity's state machine when a state has these behaviours; the stand-in's states have none: the
+	/// callbacks never run.</summary>
 	public abstract class StateMachineBehaviour : ScriptableObject
 	{
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)

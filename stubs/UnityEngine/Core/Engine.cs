@@ -237,8 +237,10 @@ namespace UnityEngine
 			if (obj.destroyed) return;
 			if (obj is GameObject go)
 			{
-				foreach (var child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
+				SendDisable(go);
+				// As Unity: the object's own scripts get OnDestroy first, while its children are still there.
 				foreach (var c in go.components.ToArray()) DestroyComponent(c);
+				foreach (var child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
 				go.transform.parent?.children.Remove(go.transform);
 				go.destroyed = true;
 				sceneObjects.Remove(go);
@@ -258,6 +260,21 @@ namespace UnityEngine
 				CallMessage(obj, "OnDestroy", null);
 				obj.destroyed = true;
 			}
+		}
+
+		// As Unity deactivates a hierarchy before it destroys it: every enabled script of it gets OnDisable (parent first)
+		// while all its objects and components are still there, then each is destroyed.
+		static void SendDisable(GameObject go)
+		{
+			foreach (var c in go.components.ToArray())
+			{
+				if (c is MonoBehaviour mb && mb.enableSent && !mb.destroyed)
+				{
+					mb.enableSent = false;
+					CallMessage(mb, "OnDisable", null);
+				}
+			}
+			foreach (var child in go.transform.children.ToArray()) SendDisable(child.gameObject);
 		}
 
 		static void DestroyComponent(Component c)
@@ -364,8 +381,17 @@ namespace UnityEngine
 						c.done = true;
 						return;
 					}
+					if (top == c.fresh)
+					{
+						// As Unity: a yielded IEnumerator that ends without yielding resumes its parent on the next frame.
+						c.fresh = null;
+						c.waitingOn = null;
+						c.resumeTime = Time.frameCount;
+						return;
+					}
 					continue;
 				}
+				if (top == c.fresh) c.fresh = null;
 				var y = top.Current;
 				c.waitingOn = y;
 				switch (y)
@@ -384,6 +410,7 @@ namespace UnityEngine
 						return;
 					case IEnumerator nested:
 						c.stack.Push(nested);
+						c.fresh = nested;
 						continue;
 					case WaitForEndOfFrame _:
 						return;

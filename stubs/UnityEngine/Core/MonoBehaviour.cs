@@ -125,6 +125,8 @@ namespace UnityEngine
 		internal IEnumerator root;
 		internal string methodName;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+		// The nested IEnumerator on top of the stack that has not yielded yet
+		internal IEnumerator fresh;
 		internal object waitingOn;
 		internal float resumeTime;
 		internal bool stopped;

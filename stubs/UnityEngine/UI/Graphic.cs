@@ -5,6 +5,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
+	[RequireComponent(typeof(RectTransform))]
 	public abstract class Graphic : UIBehaviour
 	{
 		[SerializeField]
@@ -122,9 +123,26 @@ namespace UnityEngine.UI
 			get { return m_Text; }
 		}
 
+		/// <summary>Seen: active and enabled, under no disabled Canvas and no faded-out CanvasGroup.</summary>
 		bool IScreenText.Visible
 		{
-			get { return isActiveAndEnabled; }
+			get
+			{
+				if (!isActiveAndEnabled) return false;
+				bool groupsCount = true;
+				for (var t = transform; t != null; t = t.parent)
+				{
+					var canvas = t.GetComponent<Canvas>();
+					if (canvas != null && !canvas.enabled) return false;
+					var group = t.GetComponent<CanvasGroup>();
+					if (groupsCount && group != null && group.enabled)
+					{
+						if (group.alpha <= 0f) return false;
+						if (group.ignoreParentGroups) groupsCount = false;
+					}
+				}
+				return true;
+			}
 		}
 	}
 
