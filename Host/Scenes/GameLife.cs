@@ -31,6 +31,7 @@ namespace Crest.Host
 		public WordArray cmdTabletWordArray;
 		public ScreenFade screenFade;
 		public CityPopup cityPopup;
+		public TooltipGraphic tooltip;
 	}
 
 	public static partial class Scenes
@@ -55,12 +56,17 @@ namespace Crest.Host
 
 			// ---- WordDiscovery (+ WordTreeDiscovery) and the commandment tablet's word array ----
 			var wordsObject = Build.Obj("WordDiscovery", g.managers);
-			g.wordDiscovery = wordsObject.AddComponent<WordDiscovery>();
+			// Discovery on: the start words are known, the word tree's words come as their conditions are met
+			g.wordDiscovery = Build.Add<WordDiscovery>(wordsObject, "IsWordDiscoveryEnabled", true,
+				"startWords", new[] { Word.Savannah, Word.Desert, Word.Jungle, Word.Food, Word.Birth, Word.Coast, Word.Metals, Word.Berries },
+				"validWordsForDiscovery", new List<Word> { Word.Alliance, Word.Antelope, Word.Coast, Word.Death, Word.Farm, Word.Fish,
+					Word.Gems, Word.Gold, Word.Happy, Word.Hippo, Word.Hungry, Word.Hyena, Word.Lion, Word.MiddleAged, Word.Obsidian,
+					Word.Ocean, Word.Old, Word.Ostrich, Word.Overfed, Word.Socialise, Word.Trade, Word.Unhappy, Word.Volcanic, Word.War,
+					Word.Young });
 			wordsObject.AddComponent<WordTreeDiscovery>();
 			var wordArrayObject = Build.Ui("WordArray", ui);
 			g.cmdTabletWordArray = Build.Add<WordArray>(wordArrayObject, "words", new WordArray.Item[0], "notifyer", g.wordTabletNotifier);
 			Build.Set(g.wordDiscovery, "cmdTabletWordArray", g.cmdTabletWordArray);
-			Build.Set(g.wordDiscovery, "wdValues", ScriptableObject.CreateInstance<WordDiscoveryValues>());
 
 			// ---- DoctrineManager (tag DoctrineManager): the doctrines' values ----
 			g.doctrineManager = Build.Add<DoctrineManager>(Build.Obj("DoctrineManager", g.managers, "DoctrineManager"),
@@ -83,7 +89,8 @@ namespace Crest.Host
 			var tabletObject = Build.Ui("CommandmentTablet", ui);
 			tabletObject.SetActive(false);
 			var tabletItem = Build.Prefab("TabletItem", go => go.AddComponent<RectTransform>().sizeDelta = new Vector2(400f, 80f));
-			g.tablet = Build.Add<TabletGUI>(tabletObject, "itemPrefab", tabletItem,
+			g.tablet = Build.Add<TabletGUI>(tabletObject, "itemPrefab", tabletItem, "itemSpacing", 10f, "itemMargin", 10f,
+				"charactersPerLine", 30, "tabletItemRepositionTime", 0.3f,
 				"noCommandmentsText", Build.Label("NoCommandments", tabletObject.transform, "No commandments").gameObject,
 				"discoPanelNotifyer", g.cmdTabletNotifier,
 				"sortDropdown", Build.Ui("Sort", tabletObject.transform).AddComponent<Dropdown>(),
@@ -98,6 +105,9 @@ namespace Crest.Host
 			var creation = Build.Ui("CommandmentCreation", ui);
 			var proclaim = Build.Button("Proclaim", creation.transform, "Proclaim");
 			proclaim.gameObject.AddComponent<LocalizedTooltip>();
+			var conditionSlot = WordSlot("ConditionSlot", creation.transform, global::WordSlot.Type.Condition);
+			var actionSlot = WordSlot("ActionSlot", creation.transform, global::WordSlot.Type.Action);
+			var targetSlot = WordSlot("TargetSlot", creation.transform, global::WordSlot.Type.Target);
 			g.cmdManager = Build.Add<CommandmentManager>(cmdObject, "map", g.map, "AddCommandmentButton", proclaim,
 				"enabledProclaimButtonTooltipKey", "CMDTABLET_TOOLTIP_PROCLAIM", "disabledProclaimButtonTooltipKey", "CMDTABLET_TOOLTIP_PROCLAIM_DISABLED",
 				"doctrineManager", g.doctrineManager, "wordDiscovery", g.wordDiscovery,
@@ -105,11 +115,11 @@ namespace Crest.Host
 				"currencyCostText", Build.Label("Cost", creation.transform),
 				"commandmentTabletToggle", Build.Ui("CommandmentTabletToggle", ui).AddComponent<Toggle>(),
 				"tablet", g.tablet,
-				"conditionImage", Build.Ui("Condition", creation.transform).AddComponent<Image>(),
-				"conditionImageBackground", Build.Ui("ConditionBackground", creation.transform).AddComponent<Image>(),
-				"actionImage", Build.Ui("Action", creation.transform).AddComponent<Image>(),
-				"targetImage", Build.Ui("Target", creation.transform).AddComponent<Image>(),
-				"targetImageBackground", Build.Ui("TargetBackground", creation.transform).AddComponent<Image>());
+				"conditionImage", Build.Ui("Condition", conditionSlot.transform).AddComponent<Image>(),
+				"conditionImageBackground", conditionSlot.image, "actionImage", actionSlot.image,
+				"targetImage", Build.Ui("Target", targetSlot.transform).AddComponent<Image>(),
+				"targetImageBackground", targetSlot.image);
+			conditionSlot.cmdManager = actionSlot.cmdManager = targetSlot.cmdManager = g.cmdManager;
 			Build.Set(g.tablet, "cmdManager", g.cmdManager);
 			Build.Set(g.cmdTabletWordArray, "commandmentManager", g.cmdManager);
 			g.map.cmdManager = g.cmdManager;
@@ -120,7 +130,10 @@ namespace Crest.Host
 
 			// ---- HistoryManager with its trackers: the chronicle's events ----
 			g.historyManager = Build.Add<HistoryManager>(Build.Obj("HistoryManager", g.managers),
-				"values", Build.Asset<ChroniclerValues>("Values/ChroniclerValues"), "tabletGui", g.tablet);
+				"values", Build.Asset<ChroniclerValues>("Values/ChroniclerValues"), "tabletGui", g.tablet,
+				"supportedDeathTypes", new List<CauseOfDeath> { CauseOfDeath.OldAge, CauseOfDeath.NoFood, CauseOfDeath.Drowned,
+					CauseOfDeath.HomehutFlood, CauseOfDeath.NotAllowedToEat, CauseOfDeath.Cannibalized, CauseOfDeath.CantGoAnywhere,
+					CauseOfDeath.KilledByLion, CauseOfDeath.KilledByHyena, CauseOfDeath.KilledByHippo, CauseOfDeath.KilledByFollower });
 			Build.Set(g.map, "historyManager", g.historyManager);
 
 			// ---- SeasonManager is in GameWorld; CalendarProgressionSystem: periods and cycles ----
@@ -182,11 +195,23 @@ namespace Crest.Host
 				"rainSeasonSprite", Build.Sprite("Rain"), "drySeasonSprite", Build.Sprite("Dry"), "temperateSeasonSprite", Build.Sprite("Temperate"),
 				"influenceSprite", Build.Sprite("Influence"));
 			g.context.bulletinBoard = g.bulletinBoard;
+			Build.Get<UnityEngine.Events.UnityEvent>(list.GetComponent<EscapeMenuItem>(), "onEscape").AddPersistentListener(g.bulletinBoard, "ShowMessageList", false);
 
 			// ---- GodCurrency: the god's influence ----
 			g.godCurrency = Build.Add<GodCurrency>(Build.Obj("GodCurrency", g.managers), "map", g.map,
 				"currentInfluenceText", Build.Label("Influence", ui), "bulletinBoard", g.bulletinBoard);
 			Build.Set(g.map, "godCurrency", g.godCurrency);
+			var currencyNotification = Build.Ui("GodCurrencyNotification", ui);
+			var currencyPopup = Build.Prefab("GodCurrencyNotificationPopup", go =>
+			{
+				go.AddComponent<RectTransform>();
+				Build.Add<GodCurrencyNotificationPopup>(go, "canvasGroupControl", go.AddComponent<CanvasGroupController>(),
+					"text", Build.Label("Text", go.transform), "displayTime", 2f, "fadeInTime", 0.25f, "fadeOutTime", 0.5f,
+					"floatSpeed", new Vector3(0f, 20f, 0f));
+			});
+			Build.Add<GodCurrencyNotification>(currencyNotification, "canvasGroupControl", currencyNotification.AddComponent<CanvasGroupController>(),
+				"text", Build.Label("Text", currencyNotification.transform), "popupParent", (RectTransform)ui,
+				"mouseNotifyPrefab", currencyPopup.GetComponent<GodCurrencyNotificationPopup>(), "mouseOffset", new Vector2(0f, 30f));
 
 			// ---- Statistics (tag Statistics) ----
 			g.statistics = Build.Add<Statistics>(Build.Obj("Statistics", g.managers, Statistics.TAG), "map", g.map,
@@ -195,7 +220,9 @@ namespace Crest.Host
 
 			// ---- ScreenFade and GameOverUI: when the last follower dies ----
 			var fade = Build.Ui("ScreenFade", ui);
-			g.screenFade = Build.Add<ScreenFade>(fade, "canvasGroup", fade.AddComponent<CanvasGroup>());
+			var black = Inactive(Build.Ui("Black", fade.transform));
+			g.screenFade = Build.Add<ScreenFade>(fade, "canvasGroup", black.AddComponent<CanvasGroup>());
+			g.screenFade.canvasGroup.alpha = 0f;
 			var gameOverPanel = Build.Ui("GameOver", ui);
 			gameOverPanel.SetActive(false);
 			g.gameOver = Build.Add<GameOverUI>(Build.Obj("GameOverUI", g.managers), "map", g.map, "gameTime", g.speeds,
@@ -219,7 +246,29 @@ namespace Crest.Host
 				Build.Add<CityNameplate>(go, "nameText", Build.Label("Name", go.transform),
 					"citySymbol", Build.Ui("Symbol", go.transform).AddComponent<Image>(), "offset", new Vector3(0f, 8f, 0f));
 			});
+			var feedbackLayer = ScriptableObject.CreateInstance<FeedbackLayer>();
+			feedbackLayer.maxDistance = 300f;
+			var tooltipObject = Build.Ui("Tooltip", ui);
+			g.tooltip = Build.Add<TooltipGraphic>(tooltipObject, "label", Build.Label("Label", tooltipObject.transform));
+			Build.Set(g.tablet, "tooltip", g.tooltip);
+			Build.Set(g.cmdTabletWordArray, "tooltip", g.tooltip);
+			var progressIcon = Build.Prefab("ProgressDisplay", go =>
+			{
+				go.AddComponent<RectTransform>();
+				Build.Add<ProgressDisplayIcon>(go, "image", go.AddComponent<Image>());
+			});
+			var hutFeedback = Build.Add<FollowerFeedback>(Build.Ui("FollowerFeedback", ui), "camera", g.camera, "map", g.map,
+				"feedbackLayer", feedbackLayer, "baseScale", 50f, "numPreloadUIs", 4, "barPrefab", progressIcon, "iconsPrefab", progressIcon,
+				"moodUnhappyIcon", Build.Sprite("Unhappy"), "moodNeutralIcon", Build.Sprite("Neutral"), "moodHappyIcon", Build.Sprite("Happy"),
+				"ageIcon", Build.Sprite("Age"), "hungerHungryIcon", Build.Sprite("Hungry"), "hungerFullIcon", Build.Sprite("Full"),
+				"hungerOverfedIcon", Build.Sprite("Overfed"), "fertilityIcon", Build.Sprite("Fertility"), "metalIcon", Build.Sprite("Metal"),
+				"gemsIcon", Build.Sprite("Gems"), "goldIcon", Build.Sprite("Gold"), "obsidianIcon", Build.Sprite("Obsidian"));
+			var deathHutFeedback = Build.Add<DeathHutFeedback>(Build.Ui("DeathHutFeedback", ui), "camera", g.camera, "map", g.map,
+				"feedbackLayer", feedbackLayer, "backgroundSprite", Build.Sprite("DeathHutBackground"),
+				"causeOfDeathSprite", Build.Sprite("CauseOfDeath"), "defaultTooltip", g.tooltip);
 			g.feedbackControls = Build.Add<FeedbackControls>(Build.Obj("FeedbackControls", g.managers), "camera", g.camera, "map", g.map,
+				"huts", hutFeedback, "deathHuts", deathHutFeedback,
+				"drawRelationsLine", Build.Obj("TradeRelationsLines", g.managers).AddComponent<DrawTradeRelationsLine>(), // line prefabs: relations area
 				"cityNameplateParent", nameplates.transform, "cityNameplatePrefab", nameplate);
 			Build.Set(g.map, "feedbackControls", g.feedbackControls);
 
@@ -365,12 +414,14 @@ namespace Crest.Host
 			var controller = new RuntimeAnimatorController();
 			controller.AddRootMotion("Walking", 3f, "Speed");
 			controller.AddRootMotion("Run", 6f, "Speed");
-			System.Func<string, GameObject> worker = name => Build.Prefab(name, go =>
+			System.Func<string, System.Action<GameObject>, GameObject> workerWith = (name, parts) => Build.Prefab(name, go =>
 			{
 				go.AddComponent<Animator>().runtimeAnimatorController = controller;
 				Build.Add<FollowerAnimation>(go, "walkSpeed", 3f, "runSpeed", 6f, "turnSpeed", 10f, "snapDistance", 1f,
 					"tools", new GameObject[0], "particles", new ParticleSystem[0]);
+				if (parts != null) parts(go);
 			});
+			System.Func<string, GameObject> worker = name => workerWith(name, null);
 			var commandmentInstance = Build.Prefab("CommandmentBalloonInstance", go =>
 			{
 				var freeWill = Build.Obj("FreeWill", go.transform);
@@ -381,6 +432,7 @@ namespace Crest.Host
 			map.followerPrefab = Build.Prefab("Follower", go =>
 			{
 				var t = go.transform;
+				go.AddComponent<BoxCollider>();
 				var follower = go.AddComponent<Follower>();
 				Build.Add<FollowerModels>(go, "farmerPrefab", worker("Farmer"), "minerPrefab", worker("Miner"),
 					"lovemakerPrefab", worker("Lovemaker"), "cannibalPrefab", worker("Cannibal"), "settlerPrefab", worker("Settler"),
@@ -411,10 +463,31 @@ namespace Crest.Host
 			});
 
 			// ---- SimpleFollower: children, priests, diplomats, generals, warriors, traders' cows and boats, socialisers ----
+			// the priest shows the commandment he converts with; the trade cow carries what it trades
+			var priest = workerWith("Priest", go =>
+			{
+				var balloon = Build.Obj("ConversionBalloon", go.transform);
+				var cmdGUI = Build.Obj("Commandment", balloon.transform);
+				Build.Add<PriestConversionBalloon>(balloon, "targetTransform", go.transform,
+					"canvasGroup", balloon.AddComponent<CanvasGroup>(), "feedbackLayer", balloonLayer,
+					"cmdGUI", Build.Add<CommandmentGUI>(cmdGUI, "conditionBackground", Build.Ui("ConditionBackground", cmdGUI.transform).AddComponent<Image>(),
+						"condition", Build.Ui("Condition", cmdGUI.transform).AddComponent<Image>(), "action", Build.Ui("Action", cmdGUI.transform).AddComponent<Image>(),
+						"targetBackground", Build.Ui("TargetBackground", cmdGUI.transform).AddComponent<Image>(),
+						"target", Build.Ui("Target", cmdGUI.transform).AddComponent<Image>()));
+			});
+			var cow = workerWith("Cow", go =>
+			{
+				var cargo = Build.Obj("Cargo", go.transform);
+				Build.Add<CowDetails>(go, "foodDetail", Inactive(Build.Obj("Food", cargo.transform)),
+					"metalDetail", Inactive(Build.Obj("Metal", cargo.transform)), "gemsDetail", Inactive(Build.Obj("Gems", cargo.transform)),
+					"goldDetail", Inactive(Build.Obj("Gold", cargo.transform)), "obsidianDetail", Inactive(Build.Obj("Obsidian", cargo.transform)),
+					"wealthDetail", Inactive(Build.Obj("Wealth", cargo.transform)), "expertiseDetail", Inactive(Build.Obj("Expertise", cargo.transform)));
+			});
 			map.simpleFollowerPrefab = Build.Prefab("SimpleFollower", go =>
 			{
-				Build.Add<SimpleFollower>(go, "priestPrefab", worker("Priest"), "diplomatPrefab", worker("Diplomat"),
-					"generalPrefab", worker("General"), "warriorPrefab", worker("SimpleWarrior"), "cowPrefab", worker("Cow"),
+				go.AddComponent<BoxCollider>();
+				Build.Add<SimpleFollower>(go, "priestPrefab", priest, "diplomatPrefab", worker("Diplomat"),
+					"generalPrefab", worker("General"), "warriorPrefab", worker("SimpleWarrior"), "cowPrefab", cow,
 					"traderPrefab", worker("Trader"), "tradeBoatPrefab", worker("TradeBoat"), "socialiserPrefab", worker("SimpleSocialiser"),
 					"childTierPrefabs", new[] { worker("Baby"), worker("Child") },
 					"selectNotification", Inactive(Build.Obj("Selected", go.transform)), "tutorialFocus", Build.Obj("TutorialFocus", go.transform).transform);
@@ -552,6 +625,17 @@ namespace Crest.Host
 				else if (f.FieldType == typeof(AudioClip[])) f.SetValue(store, new[] { Build.Clip(f.Name + " 1"), Build.Clip(f.Name + " 2") });
 			}
 			return store;
+		}
+
+		/// <summary>A slot of the commandment being built: a button showing the word, its subtitle and the unaffected mark.</summary>
+		static WordSlot WordSlot(string name, Transform parent, WordSlot.Type type)
+		{
+			var go = Build.Ui(name, parent);
+			var image = go.AddComponent<Image>();
+			go.AddComponent<Button>();
+			if (type == global::WordSlot.Type.Condition) go.AddComponent<Tooltip>();
+			return Build.Add<WordSlot>(go, "type", type, "image", image, "text", Build.Label("Subtitle", go.transform),
+				"unaffectedImage", Build.Ui("Unaffected", go.transform).AddComponent<Image>());
 		}
 
 		static Notifier Notifier(string name, Transform parent)

@@ -1,6 +1,6 @@
 // The Game scene, world part: the island prefab the WorldGenerator spawns (generator, water, volcanoes, colours, coast,
-// fish), the AreaGenerator, SeasonManager, the loading screen, the main camera's controller, GlobalFaith's values
-// and the Map's references, folders and values.
+// fish) and the fish school, WaterDangers, the AreaGenerator, SeasonManager, the main camera's controller, the debug
+// keys, the loading screen, GlobalFaith's values and the Map's references, folders and values.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -22,16 +22,19 @@ namespace Crest.Host
 			Build.Set(g.map.GetComponent<GlobalFaith>(), "values", Build.Asset<GlobalFaithValues>("Values/GlobalFaithValues"));
 
 			// ---- Island prefab: spawned 1-3 times by the WorldGenerator; Island.Awake finds its parts ----
+			// The island meshes' colliders are on the Terrain layer: the coast grid and the fish spawns cast against it.
+			int terrain = LayerMask.NameToLayer("Terrain");
+			var terrainMask = new LayerMask { value = 1 << terrain };
 			g.islandPrefab = Build.Prefab("Island", go =>
 			{
 				go.AddComponent<Island>();
-				Build.Add<FlatIslandGenerator>(go, "islandSize", 100, "tileDistance", 2f, "materials", new Material[0]);
+				Build.Add<FlatIslandGenerator>(go, "layer", terrain);
 				go.AddComponent<WaterGenerator>();
 				go.AddComponent<VolcanoGenerator>();
 				go.AddComponent<Colors>();
 				go.AddComponent<NewWater>();
-				Build.Add<IslandFishManager>(go, "fishValues", Build.Asset<FishValues>("Values/FishValues"));
-				Build.Add<CoastGrid>(go, "tileSize", 4f);
+				Build.Add<IslandFishManager>(go, "fishValues", Build.Asset<FishValues>("Values/FishValues"), "rayCastLayerMask", terrainMask);
+				Build.Add<CoastGrid>(go, "tileSize", 4f, "islandLayer", terrainMask);
 			});
 			Build.Set(g.worldGenerator, "islandPrefab", g.islandPrefab);
 
@@ -45,8 +48,12 @@ namespace Crest.Host
 				Build.Add<FishSchool>(go, "fishVisualObjects", fish, "seagullsVisualObjects", gulls);
 			});
 
+			// ---- WaterDangers: waves and storms around the islands that followers at sea must avoid ----
+			Build.Add<WaterDangers>(g.world.gameObject, "world", g.world,
+				"wavePrefab", Build.Prefab("Wave", go => { }), "stormPrefab", Build.Prefab("Storm", go => { }));
+
 			// ---- AreaGenerator: the volcanic areas' shapes ----
-			Build.Add<AreaGenerator>(Build.Obj("AreaGenerator"), "useRandomSeed", true, "fillPercent", 42);
+			Build.Add<AreaGenerator>(Build.Obj("AreaGenerator"), "useRandomSeed", true, "fillPercent", 40);
 
 			// ---- SeasonManager ----
 			g.seasonManager = Build.Obj("SeasonManager").AddComponent<SeasonManager>();
@@ -54,8 +61,8 @@ namespace Crest.Host
 
 			// ---- Main camera: CameraController and CameraTransform ----
 			var cam = g.camera.gameObject;
-			g.cameraController = Build.Add<CameraController>(cam, "wasdSpeed", 60f, "maxFocusPointDistance", 400f,
-				"minGroundDistance", 10f, "zoomSpeed", 60f, "wheelZoomSpeed", 20f, "rotateSpeed", 90f, "dragRotateSpeed", 0.3f);
+			cam.transform.SetPositionAndRotation(new Vector3(0f, 80f, -80f), Quaternion.Euler(45f, 0f, 0f));
+			g.cameraController = cam.AddComponent<CameraController>();
 			g.cameraTransform = cam.AddComponent<CameraTransform>();
 			g.context.camera = g.cameraTransform;
 

@@ -13,7 +13,7 @@ namespace Crest.Host
 			var canvas = Build.Canvas("Canvas").transform;
 			var menu = Build.Ui("Menu", canvas);
 			var fade = Build.Ui("ScreenFade", canvas);
-			var script = Build.Add<GameOverScript>(menu, "fader", fade.AddComponent<ScreenFade>());
+			var script = Build.Add<GameOverScript>(menu, "fader", Build.Add<ScreenFade>(fade, "canvasGroup", fade.AddComponent<CanvasGroup>()));
 			var newGame = Build.Button("NewGame", menu.transform, "New Game");
 			newGame.onClick.AddPersistentListener(script, "SwitchNewGame");
 			var cont = Build.Button("Continue", menu.transform, "Continue");
