@@ -16,7 +16,6 @@ namespace Crest.Host
 		public Map map;
 		public Camera camera;
 		public Transform canvas;
-		public Transform prefabs;
 	}
 
 	public static partial class Scenes
