@@ -11,6 +11,9 @@ namespace Crest.Host
 	{
 		static partial void MenuParts(Transform canvas, Transform menu)
 		{
+			// Continue is offered when there is a save of this version (the menu script that asked SaveFile is missing from src)
+			menu.Find("Continue").GetComponent<Button>().interactable = SaveFile.Get().IsAnyAvailable();
+
 			var graveyard = Build.Ui("Graveyard", canvas);
 			var open = Build.Button("Graveyard", menu, "Graveyard");
 			open.onClick.AddPersistentListener(graveyard, "SetActive", true);

@@ -14,6 +14,7 @@ namespace Crest.Host
 			Engine.RegisterScene("Game", Game);
 			Engine.RegisterScene("EndScreen", EndScreen);
 			Engine.RegisterScene("Underworld", Underworld);
+			Engine.RegisterScene("Testers", Testers);
 		}
 	}
 }

@@ -17,6 +17,7 @@ namespace Crest.Host
 			// The camera: its animator's states tagged AdvisorsCamera/ChroniclerCamera are where AncestorScreen shows a screen.
 			var cameraObject = Build.Obj("UnderworldCamera", root.transform);
 			var camera = cameraObject.AddComponent<Camera>();
+			Build.Add<QualityOverride>(cameraObject, "qualityLevelOverride", 5, "shadowDistance", 40f); // the underworld in full quality
 			var controller = new RuntimeAnimatorController { name = "UnderworldCamera" };
 			controller.AddState("Overworld");
 			controller.AddState("Advisors", "AdvisorsCamera");

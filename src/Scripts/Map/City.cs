@@ -90,7 +90,7 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
     public FeedbackControls feedbackControls;
     public CityReactions cityReactions;
 
-    [ProtoMember(12)]
+    [ProtoMember(12, AsReference = true)]
     public CityProperties cProps;
     [ProtoMember(13), NonSerialized]
     public CityNeeds needs;

@@ -2,7 +2,8 @@
 // engine): the animator keeps its parameters (by name or by hash, the same hash as Unity's) and layer weights. The
 // state machine is only what the host gives a controller (stand-in only: AddState, AddTransition): named, tagged states
 // on the base layer, entered through a trigger (consumed) or a bool; without states no state is ever entered. Each frame an animator with a controller sends OnAnimatorMove to
-// the scripts on its object, with the root motion that the controller stand-in gives (none unless the host set it).
+// the scripts on its object, with the root motion that the controller stand-in gives (none unless the host set it),
+// and the animation events the host put on the clips of its parameters (AddEvent; AnimatorOverrideController).
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -27,6 +28,8 @@ namespace UnityEngine
 		readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
 		readonly HashSet<int> triggers = new HashSet<int>();
 		int m_State = -1;
+		// How long the clip of each animation event has played (absent while its parameter is not set).
+		readonly Dictionary<RuntimeAnimatorController.ClipEvent, float> eventClocks = new Dictionary<RuntimeAnimatorController.ClipEvent, float>();
 
 		/// <summary>Unity's hash of a state or parameter name: the CRC-32 of its UTF-8 bytes.</summary>
 		public static int StringToHash(string name)
@@ -257,6 +260,7 @@ namespace UnityEngine
 			bools.Clear();
 			triggers.Clear();
 			layerWeights.Clear();
+			eventClocks.Clear();
 			m_State = -1;
 		}
 
@@ -294,6 +298,33 @@ namespace UnityEngine
 				if (mb.isActiveAndEnabled) handled |= Engine.CallMessage(mb, "OnAnimatorMove", null);
 			}
 			if (!handled && m_ApplyRootMotion) transform.position += m_DeltaPosition;
+			StepEvents(deltaTime);
+		}
+
+		// Animation events: a clip plays while its parameter is set; its events fire as the clip passes their time.
+		void StepEvents(float deltaTime)
+		{
+			foreach (var e in m_Controller.events)
+			{
+				if (e.parameter != 0 && !GetBool(e.parameter))
+				{
+					eventClocks.Remove(e);
+					continue;
+				}
+				eventClocks.TryGetValue(e, out float before);
+				float after = before + deltaTime * m_Speed;
+				eventClocks[e] = after;
+				int fired = 0;
+				if (e.loop && e.time > 0f) fired = Mathf.FloorToInt(after / e.time) - Mathf.FloorToInt(before / e.time);
+				else if (before < e.time && after >= e.time) fired = 1;
+				for (int i = 0; i < fired; i++)
+				{
+					foreach (var mb in gameObject.GetComponents<MonoBehaviour>())
+					{
+						if (mb.isActiveAndEnabled) Engine.CallMessage(mb, e.function, e.argument);
+					}
+				}
+			}
 		}
 
 		// Called by the frame loop after Update and the coroutines, before LateUpdate, as Unity animates.
@@ -416,8 +447,28 @@ namespace UnityEngine
 
 		internal readonly List<RootMotion> rootMotion = new List<RootMotion>();
 
+		internal sealed class ClipEvent
+		{
+			public int parameter;
+			public float time;
+			public string function;
+			public float argument;
+			public bool loop;
+		}
+
+		internal readonly List<ClipEvent> events = new List<ClipEvent>();
+
 		public RuntimeAnimatorController()
 		{
+		}
+
+		/// <summary>A copy of another controller's state machine, as an override controller shares it.</summary>
+		protected RuntimeAnimatorController(RuntimeAnimatorController source)
+		{
+			states.AddRange(source.states);
+			transitions.AddRange(source.transitions);
+			rootMotion.AddRange(source.rootMotion);
+			events.AddRange(source.events);
 		}
 
 		/// <summary>Stand-in only, for the host: a state of the base layer, with its tag; the first added is the default.</summary>
@@ -466,6 +517,36 @@ namespace UnityEngine
 				metresPerSecond = metresPerSecond,
 				speedParameter = string.IsNullOrEmpty(speedParameter) ? 0 : Animator.StringToHash(speedParameter)
 			});
+		}
+
+		/// <summary>
+		/// Stand-in only, for the host: an animation event on the clip played while the bool (or trigger) parameter is set
+		/// (null: the clip the animator starts with): at this time into the clip it sends function(argument) to the
+		/// scripts on the animated object; a looping clip sends it again each time that long passes.
+		/// </summary>
+		public void AddEvent(string boolParameter, float time, string function, float argument = 0f, bool loop = true)
+		{
+			events.Add(new ClipEvent
+			{
+				parameter = string.IsNullOrEmpty(boolParameter) ? 0 : Animator.StringToHash(boolParameter),
+				time = time,
+				function = function,
+				argument = argument,
+				loop = loop
+			});
+		}
+	}
+
+	/// <summary>A controller that plays other clips in the state machine of another controller (here: the same states,
+	/// transitions and root motion, with the animation events added to it).</summary>
+	public class AnimatorOverrideController : RuntimeAnimatorController
+	{
+		public AnimatorOverrideController()
+		{
+		}
+
+		public AnimatorOverrideController(RuntimeAnimatorController controller) : base(controller)
+		{
 		}
 	}
 

@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine.AudioSource (Unity engine): keeps clip, volume, pitch and loop; time and isPlaying follow
-// the unscaled clock since Play (a clip that does not loop ends after its length); plays nothing, but the `screen`
-// command lists what it would be playing, so a run shows what the player hears.
+// Stand-in for UnityEngine.AudioSource (Unity engine): keeps clip, volume, pitch and loop; plays on awake if set; time
+// and isPlaying follow the unscaled clock since Play (a clip that does not loop ends after its length); plays nothing,
+// but the `screen` command lists what it would be playing, so a run shows what the player hears.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -224,6 +224,12 @@ namespace UnityEngine
 			state = State.Playing;
 			startTime = Time.unscaledTime + Mathf.Max(0f, delay) - from / Speed;
 			position = 0f;
+		}
+
+		// As Unity: a source set to play on awake starts its clip when it comes alive or is enabled.
+		internal void PlayOnAwake()
+		{
+			if (m_PlayOnAwake && m_Clip != null && isActiveAndEnabled && Update() == State.Stopped) Play();
 		}
 
 		public void PlayOneShot(AudioClip clip)

@@ -1,5 +1,5 @@
 // Stand-in for the Unity player loop (Unity engine): not a Unity type. It keeps the live objects, sends the lifecycle
-// messages (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit), runs coroutines and
+// messages (Awake, OnEnable, Start, Update, LateUpdate, OnGUI, OnDisable, OnDestroy, OnApplicationQuit), runs coroutines and
 // Invokes, destroys at the end of the frame, loads the scenes that the host registers and stops on Application.Quit.
 using System;
 using System.Collections;
@@ -176,6 +176,7 @@ namespace UnityEngine
 
 		static void Awaken(Component c)
 		{
+			if (c is AudioSource source) source.PlayOnAwake();
 			if (!(c is MonoBehaviour mb)) return;
 			if (!mb.awoken)
 			{
@@ -239,7 +240,10 @@ namespace UnityEngine
 			{
 				SendDisable(go);
 				// As Unity: the object's own scripts get OnDestroy first, while its children are still there.
-				foreach (var c in go.components.ToArray()) DestroyComponent(c);
+				// Each still finds the others (GetComponent) in its OnDestroy; they are gone once all were told.
+				var own = go.components.ToArray();
+				foreach (var c in own) DestroyComponent(c, false);
+				foreach (var c in own) c.destroyed = true;
 				foreach (var child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
 				go.transform.parent?.children.Remove(go.transform);
 				go.destroyed = true;
@@ -277,7 +281,7 @@ namespace UnityEngine
 			foreach (var child in go.transform.children.ToArray()) SendDisable(child.gameObject);
 		}
 
-		static void DestroyComponent(Component c)
+		static void DestroyComponent(Component c, bool markDestroyed = true)
 		{
 			if (c.destroyed) return;
 			if (c is MonoBehaviour mb)
@@ -290,7 +294,7 @@ namespace UnityEngine
 				if (mb.awoken) CallMessage(mb, "OnDestroy", null);
 				behaviours.Remove(mb);
 			}
-			c.destroyed = true;
+			if (markDestroyed) c.destroyed = true;
 		}
 
 		// ---- messages ----
@@ -592,6 +596,16 @@ namespace UnityEngine
 			{
 				if (mb.started && mb.isActiveAndEnabled) CallMessage(mb, "LateUpdate", null);
 			}
+			// As Unity after rendering: the immediate-mode GUI of the frame
+			GUI.BeginFrame();
+			foreach (var mb in behaviours.ToArray())
+			{
+				if (!mb.started || !mb.isActiveAndEnabled || FindMethod(mb.GetType(), "OnGUI") == null) continue;
+				GUI.owner = Input.Path(mb.transform);
+				CallMessage(mb, "OnGUI", null);
+			}
+			if (GUI.pendingClick != null) Debug.Log("input: GUI/" + GUI.pendingClick + " is not on screen");
+			GUI.pendingClick = null;
 			RunCoroutines(true);
 			Input.EndFrame();
 			var due = destroyQueue.Where(d => d.Value <= Time.time).ToArray();

@@ -2,8 +2,9 @@
 // the host names (Input.Play), one command a line, read frame by frame:
 //   wait N | frame N | press KEY | down KEY | up KEY | mouse X Y | wheel D | click PATH | hover PATH |
 //   drag PATH PATH | screen | quit | # comment
-// KEY is a KeyCode name (C, Space, Alpha1, F2, Escape, Mouse0); PATH is a hierarchy path (Canvas/Menu/NewGame).
-// `screen` prints what the player would see: every active UI Text and TextMesh with its path.
+// KEY is a KeyCode name (C, Space, Alpha1, F2, Escape, Mouse0); PATH is a hierarchy path (Canvas/Menu/NewGame), or
+// GUI/text for a button an OnGUI draws. `screen` prints what the player would see: every active UI Text and TextMesh
+// with its path, and what OnGUI drew.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -114,7 +115,8 @@ namespace UnityEngine
 					wheel = float.Parse(arg);
 					break;
 				case "click":
-					EventSystems.EventSystem.PointerClick(FindPath(arg), arg);
+					if (arg.StartsWith("GUI/")) GUI.pendingClick = arg.Substring(4);
+					else EventSystems.EventSystem.PointerClick(FindPath(arg), arg);
 					break;
 				case "hover":
 					EventSystems.EventSystem.PointerHover(FindPath(arg), arg);
@@ -170,6 +172,7 @@ namespace UnityEngine
 					}
 				}
 			}
+			foreach (var line in GUI.lines) yield return "GUI/" + line;
 		}
 
 		internal static string Path(Transform t)

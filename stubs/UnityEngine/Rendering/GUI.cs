@@ -1,9 +1,37 @@
 // Stand-in for UnityEngine.GUI, GUILayout, GUIStyle, GUISkin, GUIContent, GL and Gizmos (Unity engine): immediate-mode
-// drawing draws nothing; controls return their value unchanged (buttons are never pressed).
+// drawing draws nothing, but the texts of labels, boxes and buttons drawn in this frame's OnGUI are kept for the
+// `screen` command (buttons as [text]); a button is pressed when the input script clicks GUI/text; other controls
+// return their value unchanged.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public static class GUI
 	{
+		// What the OnGUI calls of this frame drew, with the path of the object whose script drew it.
+		internal static readonly List<string> lines = new List<string>();
+		internal static string owner = "";
+		// The text of the button the input script clicks, until an OnGUI draws it.
+		internal static string pendingClick;
+
+		internal static void BeginFrame()
+		{
+			lines.Clear();
+		}
+
+		internal static void Draw(string text)
+		{
+			if (!string.IsNullOrEmpty(text)) lines.Add(owner + ": " + text.Replace("\n", " / "));
+		}
+
+		internal static bool Pressed(string text)
+		{
+			Draw("[" + text + "]");
+			if (pendingClick == null || pendingClick != text) return false;
+			pendingClick = null;
+			return true;
+		}
+
 		public static Color color { get; set; } = Color.white;
 
 		public static Color backgroundColor { get; set; } = Color.white;
@@ -20,15 +48,17 @@ namespace UnityEngine
 
 		public static void Label(Rect position, string text)
 		{
+			Draw(text);
 		}
 
 		public static void Box(Rect position, string text)
 		{
+			Draw(text);
 		}
 
 		public static bool Button(Rect position, string text)
 		{
-			return false;
+			return Pressed(text);
 		}
 	}
 
@@ -36,30 +66,32 @@ namespace UnityEngine
 	{
 		public static void Label(string text, params GUILayoutOption[] options)
 		{
+			GUI.Draw(text);
 		}
 
 		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options)
 		{
+			GUI.Draw(text);
 		}
 
 		public static bool Button(string text, params GUILayoutOption[] options)
 		{
-			return false;
+			return GUI.Pressed(text);
 		}
 
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
 		{
-			return false;
+			return GUI.Pressed(text);
 		}
 
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options)
 		{
-			return value;
+			return GUI.Pressed(text) ? !value : value;
 		}
 
 		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options)
 		{
-			return value;
+			return GUI.Pressed(text) ? !value : value;
 		}
 
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options)

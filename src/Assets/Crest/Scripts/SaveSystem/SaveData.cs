@@ -108,6 +108,12 @@ public static class SaveData
                 {
                     member.AsReference = true;
                 }
+
+                // A saved dictionary replaces the entries its object starts with (Awake fills some), as a loaded value does.
+                if (member.MemberType.IsGenericType && member.MemberType.GetGenericTypeDefinition() == typeof(Dictionary<,>))
+                {
+                    member.OverwriteList = true;
+                }
             }
         }
     }
