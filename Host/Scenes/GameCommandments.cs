@@ -1,6 +1,7 @@
 // The Game scene, commandments part: word discovery and the word tree, the doctrines, the commandment manager, the word
 // tablet (words, verbs, the commandment being built and Proclaim), the commandment tablet with its items (life meter,
-// bless and condemn, associations), the word tree window, the information panel, and the keys C, V and T that open them.
+// bless and condemn, associations), the word tree window, the information panel, the keys C, V and T that open them, the
+// creation helper that guides a commandment part by part, and the tutorial's window and chains.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -15,6 +16,7 @@ namespace Crest.Host
 		public WordTreeUI wordTreeUI;
 		public WorldOverviewUI worldOverview;
 		public DynamicTargetFinder targetFinder;
+		public Tutorial.TutorialManager tutorialManager;
 	}
 
 	public static partial class Scenes
@@ -111,13 +113,15 @@ namespace Crest.Host
 			var conditionSlot = WordSlot("ConditionSlot", creation.transform, global::WordSlot.Type.Condition, subtitle, g.tooltip);
 			var actionSlot = WordSlot("ActionSlot", creation.transform, global::WordSlot.Type.Action, subtitle, g.tooltip);
 			var targetSlot = WordSlot("TargetSlot", creation.transform, global::WordSlot.Type.Target, subtitle, g.tooltip);
+			// shown while Options.CreationHelper is on: its button starts the guided creation (the handholder below)
+			var creationHelper = Build.Ui("CreationHelper", creation.transform);
 
 			// ---- CommandmentManager: the commandment being built and the proclaimed ones ----
 			g.cmdManager = Build.Add<CommandmentManager>(Build.Obj("CommandmentManager", g.managers), "map", g.map,
 				"AddCommandmentButton", proclaim,
 				"enabledProclaimButtonTooltipKey", "CMDTABLET_TOOLTIP_PROCLAIM", "disabledProclaimButtonTooltipKey", "CMDTABLET_TOOLTIP_PROCLAIM_DISABLED",
 				"doctrineManager", g.doctrineManager, "wordDiscovery", g.wordDiscovery,
-				"creationHelper", Build.Ui("CreationHelper", creation.transform),
+				"creationHelper", creationHelper,
 				"currencyCostText", Build.Label("Cost", creation.transform),
 				"commandmentTabletToggle", cmdToggle, "tablet", g.tablet,
 				"conditionImage", Build.Ui("Condition", conditionSlot.transform).AddComponent<Image>(),
@@ -187,6 +191,89 @@ namespace Crest.Host
 			// ---- DynamicTargetFinder: the tutorial's targets on the tablets (the relations part sets its cityPopup) ----
 			g.targetFinder = Build.Add<DynamicTargetFinder>(Build.Obj("DynamicTargetFinder", g.managers), "wordTabletWordArray", g.cmdTabletWordArray,
 				"wordTabletVerbArray", g.verbArray, "tabletGUI", g.tablet, "wordTreeUI", g.wordTreeUI, "worldOverviewUI", g.worldOverview);
+
+			// ---- CommandmentCreationHandholder: the creation helper's "?" pauses the game and asks for the condition, the verb,
+			// the target, then Proclaim, each slot highlighted in turn; x (or "?" again) ends it ----
+			var handholderObject = Inactive(Build.Ui("Handholder", creation.transform));
+			handholderObject.AddComponent<CanvasGroup>();
+			var part = new Dictionary<string, Image>();
+			foreach (var name in new[] { "Condition", "Action", "Target" })
+			{
+				var slot = Build.Ui(name, handholderObject.transform);
+				part[name] = slot.AddComponent<Image>();
+				part[name + "BG"] = Build.Ui("Background", slot.transform).AddComponent<Image>();
+				part[name + "Image"] = Build.Ui("Word", slot.transform).AddComponent<Image>();
+			}
+			var handholder = Build.Add<CommandmentCreationHandholder>(handholderObject, "activeScale", 1.25f,
+				"commandmentDescriptionColor", new Color32(255, 200, 80, 255), "cmdManager", g.cmdManager, "tabletGUI", g.tablet,
+				"informationPanel", g.informationPanel, "gameTimeSpeeds", g.speeds, "wordArray", g.cmdTabletWordArray, "verbArray", g.verbArray,
+				"conditionSlot", part["Condition"], "conditionBG", part["ConditionBG"], "conditionImage", part["ConditionImage"],
+				"actionSlot", part["Action"], "actionBG", part["ActionBG"], "actionImage", part["ActionImage"],
+				"targetSlot", part["Target"], "targetBG", part["TargetBG"], "targetImage", part["TargetImage"],
+				"proclaimImage", Build.Ui("Proclaim", handholderObject.transform).AddComponent<Image>(),
+				"title", Build.Label("Title", handholderObject.transform), "explanation", Build.Label("Explanation", handholderObject.transform),
+				"conditionPlacementObject", conditionSlot.gameObject, "actionPlacementObject", actionSlot.gameObject,
+				"targetPlacementObject", targetSlot.gameObject, "proclaimPlacementObject", proclaim.gameObject,
+				"wordPlacementSprite", Build.Sprite("WordPlacement"), "verbPlacementSprite", Build.Sprite("VerbPlacement"),
+				"wordBGSprite", Build.Sprite("WordBackground"), "verbBGSprite", Build.Sprite("VerbBackground"),
+				"localKeyTutorialTitle", "HANDHOLDER_TITLE_TUTORIAL", "localKeyWhoTitle", "HANDHOLDER_TITLE_WHO",
+				"localKeyDoTitle", "HANDHOLDER_TITLE_DO", "localKeyWhatTitle", "HANDHOLDER_TITLE_WHAT", "localKeyWhereTitle", "HANDHOLDER_TITLE_WHERE",
+				"localKeyProclaimTitle", "HANDHOLDER_TITLE_PROCLAIM", "localKeyWhoQuestion", "HANDHOLDER_QUESTION_WHO",
+				"localKeyDoQuestionPost", "HANDHOLDER_QUESTION_DO_POST", "localKeyWhatQuestionPre", "HANDHOLDER_QUESTION_WHAT_PRE",
+				"localKeyWhereQuestionPre", "HANDHOLDER_QUESTION_WHERE_PRE", "localKeyWhereQuestionPost", "HANDHOLDER_QUESTION_WHERE_POST",
+				"localKeyProclaimRequest", "HANDHOLDER_PROCLAIM_REQUEST");
+			Build.Button("Help", creationHelper.transform, "?").onClick.AddPersistentListener(handholder, "ToggleFreeHandHolding");
+			Build.Button("Close", handholderObject.transform, "x").onClick.AddPersistentListener(handholder, "EndHandHolding");
+
+			TutorialChains(g, wordToggle, cmdToggle, proclaim);
+		}
+
+		/// <summary>The tutorial (Options.Tutorial): its window and chains, each a row of texts shown one by one, the next when
+		/// the player did what the text asks (a tutorial flag) or clicked Continue.</summary>
+		static void TutorialChains(GameScene g, Toggle wordToggle, Toggle cmdToggle, Button proclaim)
+		{
+			var windowObject = Inactive(Build.Ui("TutorialWindow", g.canvas));
+			var window = Build.Add<Tutorial.TutorialWindow>(windowObject, "text", Build.Label("Text", windowObject.transform),
+				"continueButton", Build.Button("Continue", windowObject.transform, "Continue"));
+			g.tutorialManager = Build.Add<Tutorial.TutorialManager>(Build.Obj("TutorialManager", g.managers), "window", window, "chains",
+				new List<Tutorial.TutorialChain>
+				{
+					// the first commandment, word by word (commandments keep their life meanwhile)
+					Chain("FirstCommandment", c => { c.blocksCmdState = true; c.cooldownOnComplete = 2f; },
+						Step("TUTORIAL_WELCOME"),
+						Step("TUTORIAL_OPEN_WORDTABLET", TutorialFlags.Flag.WordTabletOpen, focus: wordToggle.transform),
+						Step("TUTORIAL_CHOOSE_CONDITION", TutorialFlags.Flag.ConditionChosen, DynamicTargetFinder.DynamicTarget.PredominantBiomeWord),
+						Step("TUTORIAL_CHOOSE_ACTION", TutorialFlags.Flag.ActionChosen, DynamicTargetFinder.DynamicTarget.ProduceVerb),
+						Step("TUTORIAL_CHOOSE_TARGET", TutorialFlags.Flag.TargetChosen, DynamicTargetFinder.DynamicTarget.BerriesWord),
+						Step("TUTORIAL_PROCLAIM", TutorialFlags.Flag.HasProclaimed, focus: proclaim.transform)),
+					// then where the commandments live
+					Chain("CommandmentTablet", c => { c.onlyAfterChainNames = new[] { "FirstCommandment" }; c.cooldownOnComplete = 2f; },
+						Step("TUTORIAL_OPEN_CMDTABLET", TutorialFlags.Flag.CmdTabletOpen, focus: cmdToggle.transform),
+						Step("TUTORIAL_TABLETITEM", target: DynamicTargetFinder.DynamicTarget.LatestTabletItem)),
+					// a period later, the calendar
+					Chain("Calendar", c => { c.onlyAfterChainNames = new[] { "FirstCommandment" }; c.agesUntilPossible = CalendarProgressionSystem.agesPerPeriod; },
+						Step("TUTORIAL_OPEN_CALENDAR", TutorialFlags.Flag.CalendarShown),
+						Step("TUTORIAL_CALENDAR")),
+				});
+			Build.Set(g.map, "tutorialManager", g.tutorialManager);
+		}
+
+		static Tutorial.TutorialChain Chain(string name, System.Action<Tutorial.TutorialChain> set, params Tutorial.ChainItem[] items)
+		{
+			var chain = new Tutorial.TutorialChain { name = name, onlyAfterChainNames = new string[0], alsoCompleteChainNames = new string[0],
+				items = items.ToList() };
+			set(chain);
+			return chain;
+		}
+
+		/// <summary>A text of a chain; with a flag it waits for the flag, else for Continue. Its target is highlighted.</summary>
+		static Tutorial.ChainItem Step(string key, TutorialFlags.Flag? flag = null,
+			DynamicTargetFinder.DynamicTarget target = DynamicTargetFinder.DynamicTarget.Unassigned, Transform focus = null)
+		{
+			var item = new Tutorial.ChainItem { key = key, dynamicTarget = target, focusTarget = focus, highlight = true,
+				windowAlignment = Tutorial.TutorialWindow.Alignment.Right };
+			if (flag.HasValue) item.completeTrigger.requirements.Add(new FlagRequirements.FlagRequirement { flag = flag.Value });
+			return item;
 		}
 
 		/// <summary>A commandment on the tablet: the commandment's words, life meter, bless and condemn, and its associations when expanded.</summary>

@@ -54,7 +54,7 @@ namespace Crest.Host
 				"newMessageUIPrefab", messagePrefab, "messageCountText", Build.Label("MessageCount", board.transform),
 				"newMessageParent", (RectTransform)newMessage.transform,
 				"newMessageCanvasControl", newMessage.AddComponent<CanvasGroupController>(),
-				"messageListParent", Build.Ui("Messages", list.transform).transform, "listPanelAnimator", list.AddComponent<Animator>(),
+				"messageListParent", Build.Ui("Messages", list.transform).transform, "listPanelAnimator", ClosingPanelAnimator(list),
 				"escapeMenu", list.AddComponent<EscapeMenuItem>(), "newMessageUI", BulletinMessageUI(Build.Ui("Message", newMessage.transform)),
 				"followerSprite", Build.Sprite("Follower"), "associationSprite", Build.Sprite("Association"),
 				"cmdLikeSprite", Build.Sprite("Like"), "cmdDislikeSprite", Build.Sprite("Dislike"), "cmdNeutralSprite", Build.Sprite("Neutral"),

@@ -191,27 +191,36 @@ namespace Crest.Host
 			{
 				var balloon = Build.Obj("ConversionBalloon", go.transform);
 				var cmdGUI = Build.Obj("Commandment", balloon.transform);
-				Build.Add<PriestConversionBalloon>(balloon, "targetTransform", go.transform,
+				Build.Add<PriestConversionBalloon>(balloon, "targetTransform", balloon.transform,
 					"canvasGroup", balloon.AddComponent<CanvasGroup>(), "feedbackLayer", balloonLayer,
 					"cmdGUI", Build.Add<CommandmentGUI>(cmdGUI, "conditionBackground", Build.Ui("ConditionBackground", cmdGUI.transform).AddComponent<Image>(),
 						"condition", Build.Ui("Condition", cmdGUI.transform).AddComponent<Image>(), "action", Build.Ui("Action", cmdGUI.transform).AddComponent<Image>(),
 						"targetBackground", Build.Ui("TargetBackground", cmdGUI.transform).AddComponent<Image>(),
 						"target", Build.Ui("Target", cmdGUI.transform).AddComponent<Image>()));
 			});
-			var cow = workerWith("Cow", go =>
+			System.Action<GameObject> cargoOf = go =>
 			{
 				var cargo = Build.Obj("Cargo", go.transform);
 				Build.Add<CowDetails>(go, "foodDetail", Inactive(Build.Obj("Food", cargo.transform)),
 					"metalDetail", Inactive(Build.Obj("Metal", cargo.transform)), "gemsDetail", Inactive(Build.Obj("Gems", cargo.transform)),
 					"goldDetail", Inactive(Build.Obj("Gold", cargo.transform)), "obsidianDetail", Inactive(Build.Obj("Obsidian", cargo.transform)),
 					"wealthDetail", Inactive(Build.Obj("Wealth", cargo.transform)), "expertiseDetail", Inactive(Build.Obj("Expertise", cargo.transform)));
+			};
+			var cow = workerWith("Cow", cargoOf);
+			// the trade boat sails (TravelAtSea moves it by its BoatAnimation) with what it trades aboard
+			var tradeBoat = workerWith("TradeBoat", go =>
+			{
+				cargoOf(go);
+				var boat = Inactive(Build.Obj("Boat", go.transform));
+				boat.AddComponent<BoatAnimation>();
+				Build.Set(go.GetComponent<FollowerAnimation>(), "boat", boat);
 			});
 			map.simpleFollowerPrefab = Build.Prefab("SimpleFollower", go =>
 			{
 				go.AddComponent<BoxCollider>();
 				Build.Add<SimpleFollower>(go, "priestPrefab", priest, "diplomatPrefab", worker("Diplomat"),
 					"generalPrefab", worker("General"), "warriorPrefab", worker("SimpleWarrior"), "cowPrefab", cow,
-					"traderPrefab", worker("Trader"), "tradeBoatPrefab", worker("TradeBoat"), "socialiserPrefab", worker("SimpleSocialiser"),
+					"traderPrefab", worker("Trader"), "tradeBoatPrefab", tradeBoat, "socialiserPrefab", worker("SimpleSocialiser"),
 					"childTierPrefabs", new[] { worker("Baby"), worker("Child") },
 					"selectNotification", Inactive(Build.Obj("Selected", go.transform)), "tutorialFocus", Build.Obj("TutorialFocus", go.transform).transform);
 				go.AddComponent<Skynet.SimpleFollowerAgent>();

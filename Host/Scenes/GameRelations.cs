@@ -129,7 +129,7 @@ namespace Crest.Host
 					"standardBackgroundColor", Color.white, "activeBackgroundColor", Color.yellow, "periodSymbols", symbols,
 					"rainParent", season("Rain"), "dryParent", season("Dry"), "normalParent", season("Temperate"));
 			});
-			g.calendarGUI = Build.Add<CalendarGUI>(calendarObject, "panelAnim", calendarPanel.AddComponent<Animator>(),
+			g.calendarGUI = Build.Add<CalendarGUI>(calendarObject, "panelAnim", ClosingPanelAnimator(calendarPanel),
 				"calendarPS", g.calendar, "escapeItem", calendarEscape, "seasonManager", g.seasonManager,
 				"periodVisualParent", Build.Ui("Periods", calendarPanel.transform).transform, "periodVisualPrefab", periodVisual,
 				"scrollbar", Build.Ui("Scrollbar", calendarPanel.transform).AddComponent<Scrollbar>());
@@ -323,6 +323,22 @@ namespace Crest.Host
 			hotkeys[2].action.AddPersistentListener(g.dispositions, "ToggleShow");
 			hotkeys[3].action.AddPersistentListener(g.worldOverview, "ToggleShow");
 			Build.Add<Hotkeys>(Build.Obj("RelationsHotkeys", g.managers), "hotkeys", hotkeys);
+		}
+
+		/// <summary>The animator of a panel that closes through its "Closing" bool: its closing clip ends by deactivating the
+		/// panel (the stand-in's clip is instant); opening activates it again, where the animator starts over open. UI
+		/// animators play on unscaled time, so panels close while the game is paused.</summary>
+		static Animator ClosingPanelAnimator(GameObject panel)
+		{
+			var controller = new RuntimeAnimatorController { name = panel.name + "Panel" };
+			controller.AddState("Open");
+			controller.AddState("Closed");
+			controller.AddTransition("Open", "Closed", "Closing");
+			controller.AddActiveKey("Closed", 0f, false);
+			var animator = panel.AddComponent<Animator>();
+			animator.runtimeAnimatorController = controller;
+			animator.updateMode = AnimatorUpdateMode.UnscaledTime;
+			return animator;
 		}
 
 		/// <summary>A toggle on the screen that opens a window.</summary>

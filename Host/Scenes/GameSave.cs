@@ -38,6 +38,7 @@ namespace Crest.Host
 				"maximumDiveDistance", 100f, "transitionTime", 2f, "diveCurve", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f),
 				"FadedTexture", new Texture2D(1, 1), "scriptableSpeed", SpeedToggles(g, ui),
 				"underWorldSkyBox", new Material((Shader)null), "overWorldSkyBox", new Material((Shader)null));
+			Build.Set(g.tutorialManager, "ancestorScreen", g.ancestorScreen); // chains wait for their world (overworld, advisors, chronicler)
 			// (the advisors' button opens once there is an advisor: AdvisorScreen.UpdateAdvisorScreenButton)
 			var advisorButton = Build.Button("AdvisorScreenButton", ui, "Advisors");
 			advisorButton.interactable = false;

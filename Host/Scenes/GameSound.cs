@@ -1,7 +1,7 @@
 // The Game scene, sound and the rest: the sound libraries and the 2D player, the music playlist and its underworld
 // music, the ambience of the ground under the camera, the 3D world's pitch on the speed toggles, the sounds of workers,
 // animals, huts and boats (animation events on their clips), click sounds, the bulletin board's list, the select popup,
-// the follower popups, tooltips, the minimap, the options (UI scale, input profile), the Steam review popup and the snow.
+// the follower popups, tooltips, the minimap, the options (UI scale, input profile, tutorial), the Steam review popup and the snow.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -137,7 +137,7 @@ namespace Crest.Host
 			Build.Add<MiniMap>(miniMap, "miniMapCamera", miniMapCameraScript);
 			Build.Add<MiniMapMarker>(Build.Obj("MiniMapMarker", g.camera.transform), "height", 300f, "rotation", new Vector3(90f, 0f, 0f));
 
-			// ---- Options: the UI scale (the canvas and the windows on the right follow it) and the keyboard's input profile ----
+			// ---- Options: the UI scale (the canvas and the windows on the right follow it), the keyboard's input profile, the tutorial ----
 			ui.gameObject.AddComponent<CanvasScale>();
 			var windowScale = Build.Add<UIScalerMinMax>(rightWindows.gameObject, "minScale", new Vector3(0.8f, 0.8f, 1f), "maxScale", new Vector3(1.2f, 1.2f, 1f));
 			var options = Inactive(Build.Ui("Options", ui));
@@ -153,6 +153,14 @@ namespace Crest.Host
 				int profile = i;
 				Build.Button(profiles[i], options.transform, profiles[i]).onClick.AddListener(() => Startup.UpdateInput(profile));
 			}
+			// the tutorial (its chains and the information pages that pause the game until closed), off until the player turns it on
+			var tutorial = RelationsToggle("Tutorial", options.transform, "Tutorial");
+			tutorial.isOn = global::Options.Tutorial;
+			tutorial.onValueChanged.AddListener(on =>
+			{
+				PlayerPrefsExt.SetBool("options/tutorial", on);
+				global::Options.Load();
+			});
 			var openOptions = Build.Button("OptionsButton", ui, "Options");
 			openOptions.onClick.AddPersistentListener(options, "SetActive", true);
 			Build.Button("Close", options.transform, "x").onClick.AddPersistentListener(options, "SetActive", false);

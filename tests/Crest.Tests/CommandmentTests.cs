@@ -251,6 +251,78 @@ namespace Crest.Tests
 		}
 
 		[Fact]
+		public void TheCreationHelperAsksForEachPartOfTheCommandmentInTurn()
+		{
+			const string Creation = "Canvas/WordTablet/CommandmentCreation/";
+			using (var play = new Play("Game", input: new[] { "wait 60", "press V", "wait 1", "click " + Creation + "CreationHelper/Help" }))
+			{
+				play.Frames(64);
+				Assert.Contains(Creation + "Handholder/Title: Who?", Screen());
+				Assert.NotNull(GameObject.Find(Creation + "ConditionSlot/Highlight"));
+				Assert.Equal(0f, Time.timeScale);
+
+				Click(play, "Canvas/WordTablet/WordArray/Savannah/Savannah");
+				Assert.Contains(Creation + "Handholder/Explanation: What shall <color=#FFC850FF>followers living on the savannah</color> do? Choose a verb.", Screen());
+				Assert.Null(GameObject.Find(Creation + "ConditionSlot/Highlight"));
+				Assert.NotNull(GameObject.Find(Creation + "ActionSlot/Highlight"));
+				Click(play, "Canvas/WordTablet/VerbArray/Produce/Produce");
+				Assert.Contains(Creation + "Handholder/Title: What?", Screen());
+				Click(play, "Canvas/WordTablet/WordArray/Metals/Metals");
+				Assert.Contains(Creation + "Handholder/Title: Proclaim", Screen());
+				Assert.NotNull(GameObject.Find(Creation + "Proclaim/Highlight"));
+
+				// proclaimed, it asks for the next commandment; x ends it and time runs again
+				Click(play, Creation + "Proclaim");
+				Assert.Single(CommandmentManager.instance.commandments);
+				Assert.Contains(Creation + "Handholder/Title: Who?", Screen());
+				Click(play, Creation + "Handholder/Close");
+				Assert.Null(GameObject.Find(Creation + "Handholder"));
+				Assert.Equal(1f, Time.timeScale);
+				NoErrors(play);
+			}
+		}
+
+		[Fact]
+		public void TheTutorialTurnedOnGuidesTheFirstCommandmentAndLetsTheInformationPagesOpen()
+		{
+			using (var play = new Play("Game", input: new[] { "wait 40", "click Canvas/OptionsButton", "click Canvas/Options/Tutorial",
+				"click Canvas/Options/Close" }))
+			{
+				try
+				{
+					play.Frames(42);
+					Assert.Contains("Canvas/TutorialWindow/Text: Your followers have founded their first city. They live by the commandments you proclaim.", Screen());
+					Click(play, "Canvas/TutorialWindow/Continue");
+					Assert.Contains("Canvas/TutorialWindow/Text: Open the word tablet (V) to write a commandment.", Screen());
+
+					// each step shows when the one before is done, its word highlighted on the tablet
+					Input.Play(new[] { "press V" });
+					play.Frames(1);
+					Assert.Contains("Canvas/TutorialWindow/Text: First choose who the commandment speaks to: the followers of the land they live in.", Screen());
+					var land = Map.current.cities[0].GetProminentBiome();
+					Assert.NotNull(GameObject.Find("Canvas/WordTablet/WordArray/" + land + "/" + land + "/Highlight"));
+					Input.Play(new[] { "click Canvas/WordTablet/WordArray/" + land + "/" + land });
+					play.Frames(1);
+					Assert.Contains("Canvas/TutorialWindow/Text: Then choose what they shall do: produce.", Screen());
+
+					// the information pages open as their events happen, and the game waits until they are closed
+					play.Frames(10);
+					Assert.Contains("Canvas/InformationPanel/Panel/Pages/SpeechBalloonOwnWill/Page 1/Title: Own will", Screen());
+					Assert.Equal(0f, Time.timeScale);
+					Click(play, "Canvas/InformationPanel/Panel/Close");
+					Assert.Equal(1f, Time.timeScale);
+					NoErrors(play);
+				}
+				finally
+				{
+					// the options outlive the game: the tutorial off again for the tests after this one
+					PlayerPrefsExt.SetBool("options/tutorial", false);
+					Options.Load();
+				}
+			}
+		}
+
+		[Fact]
 		public void ACommandmentTakesAtMostThreeNewAssociationsEachCostingALife()
 		{
 			using (var play = new Play("Game", input: Proclaim(Word.Savannah, Verb.Produce, Word.Metals)))

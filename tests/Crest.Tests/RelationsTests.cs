@@ -76,6 +76,7 @@ namespace Crest.Tests
 				play.Frames(2);
 				screen = Screen();
 				Assert.False(Build<CalendarGUI>().IsOpen);
+				Assert.DoesNotContain(screen, l => l.StartsWith("Canvas/Calendar/Panel/"));
 				Assert.Contains("Canvas/RightWindows/Dispositions/Cities/CityGroup(Clone)/Name: " + first.CityName, screen);
 				Assert.Contains("Canvas/RightWindows/Dispositions/Cities/CityGroup(Clone)/Opinions/CityOpinion(Clone)/Feeling: INDIFFERENT", screen);
 				Input.Play(new[] { "press Escape" });
@@ -104,6 +105,9 @@ namespace Crest.Tests
 				screen = Screen();
 				Assert.Contains("Canvas/RightWindows/CityPopup/WarPage/Warriors: 4/" + Values.map.followerCap, screen);
 				Assert.DoesNotContain(screen, l => l.Contains("NeedsPage"));
+				Input.Play(new[] { "click Canvas/RightWindows/CityPopup/NeedsTab" });
+				play.Frames(2);
+				Assert.Contains("Canvas/RightWindows/CityPopup/NeedsPage/Needs/Sustenance/Name: Sustenance", Screen());
 				Input.Play(new[] { "click Canvas/RightWindows/CityPopup/Close" });
 				play.Frames(2);
 				Assert.DoesNotContain(Screen(), l => l.Contains("CityPopup"));

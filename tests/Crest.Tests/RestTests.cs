@@ -82,6 +82,10 @@ namespace Crest.Tests
 				Assert.Equal("0", Find<Text>("Canvas/BulletinBoard/MessageCount").text);
 				play.Frames(2);
 				Assert.Equal(1, list.childCount);
+				// the list closes again (its animator's closing clip hides it)
+				UnityEngine.Input.Play(new[] { "click Canvas/BulletinBoard/Open" });
+				play.Frames(2);
+				Assert.Null(GameObject.Find("Canvas/BulletinBoard/MessageList"));
 
 				// diving to the chronicler: the underworld's music takes over and the ground under the camera falls silent;
 				// the underworld is seen in the quality it overrides

@@ -10,7 +10,7 @@ public static class Options
 	// The quality level the game starts with, used while the player has not chosen one
 	private static readonly int defaultQualityLevel = QualitySettings.GetQualityLevel();
 
-	public static bool Tutorial { get; private set; } = true;
+	public static bool Tutorial { get; private set; } = false;
 	public static bool CreationHelper { get; private set; } = true;
 	public static bool CmdTabletTooltip { get; private set; } = true;
 	public static bool TerrainTooltip { get; private set; } = true;

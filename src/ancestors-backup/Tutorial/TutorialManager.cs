@@ -60,6 +60,8 @@ namespace Tutorial {
             if (cooldown > 0f) {
                 cooldown -= Time.deltaTime;
             }
+            // the information pages open by themselves while the tutorial is on
+            InformationPanel.instance.popupsEnabled = Options.Tutorial;
             if (!Options.Tutorial) {
                 return;
             }

@@ -1,9 +1,12 @@
 // Stand-in for UnityEngine.Animator, AnimatorStateInfo, RuntimeAnimatorController and StateMachineBehaviour (Unity
 // engine): the animator keeps its parameters (by name or by hash, the same hash as Unity's) and layer weights. The
 // state machine is only what the host gives a controller (stand-in only: AddState, AddTransition): named, tagged states
-// on the base layer, entered through a trigger (consumed) or a bool; without states no state is ever entered. Each frame an animator with a controller sends OnAnimatorMove to
-// the scripts on its object, with the root motion that the controller stand-in gives (none unless the host set it),
-// and the animation events the host put on the clips of its parameters (AddEvent; AnimatorOverrideController).
+// on the base layer, entered through a trigger (consumed) or a bool; without states no state is ever entered. A state's
+// StateMachineBehaviours (AddBehaviour; each animator plays its own copies, as Unity makes them) get OnStateEnter and
+// OnStateExit, and its clip may key the object's active flag (AddActiveKey). An animator whose object becomes active
+// again starts over at the default state, as Unity resets it. Each frame an animator with a controller sends
+// OnAnimatorMove to the scripts on its object, with the root motion that the controller stand-in gives (none unless the
+// host set it), and the animation events the host put on the clips of its parameters (AddEvent; AnimatorOverrideController).
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -28,6 +31,12 @@ namespace UnityEngine
 		readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
 		readonly HashSet<int> triggers = new HashSet<int>();
 		int m_State = -1;
+		// How long the current state has played, and how many of its active keys were applied.
+		float m_StateTime;
+		int m_KeysApplied;
+		// This animator's instances of the behaviours of each state of its controller.
+		RuntimeAnimatorController m_BehavioursOf;
+		StateMachineBehaviour[][] m_Behaviours;
 		// How long the clip of each animation event has played (absent while its parameter is not set).
 		readonly Dictionary<RuntimeAnimatorController.ClipEvent, float> eventClocks = new Dictionary<RuntimeAnimatorController.ClipEvent, float>();
 
@@ -237,7 +246,7 @@ namespace UnityEngine
 		{
 			if (m_Controller == null) return;
 			int index = m_Controller.states.FindIndex(st => st.nameHash == stateNameHash || st.fullPathHash == stateNameHash);
-			if (index >= 0) m_State = index;
+			if (index >= 0) EnterState(index);
 		}
 
 		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1)
@@ -269,15 +278,58 @@ namespace UnityEngine
 		void StepStates()
 		{
 			if (m_Controller.states.Count == 0) return;
-			if (m_State < 0) m_State = 0;
+			if (m_State < 0) EnterState(0);
 			foreach (var t in m_Controller.transitions)
 			{
 				if ((t.from >= 0 && t.from != m_State) || !GetBool(t.parameter)) continue;
 				if (triggers.Remove(t.parameter)) bools[t.parameter] = false;
 				else if (t.to == m_State) continue;
-				m_State = t.to;
+				EnterState(t.to);
 				return;
 			}
+		}
+
+		// Leaves the current state (its behaviours get OnStateExit) and enters the other (OnStateEnter), as Unity does.
+		void EnterState(int index)
+		{
+			if (m_BehavioursOf != m_Controller)
+			{
+				m_BehavioursOf = m_Controller;
+				m_Behaviours = m_Controller.states.Select(st => st.behaviours.Select(b =>
+				{
+					var copy = (StateMachineBehaviour)Instantiate(b);
+					Engine.CallMessage(copy, "OnEnable", null);
+					return copy;
+				}).ToArray()).ToArray();
+			}
+			if (m_State >= 0 && m_State < m_Behaviours.Length)
+			{
+				var exited = GetCurrentAnimatorStateInfo(0);
+				foreach (var b in m_Behaviours[m_State]) b.OnStateExit(this, exited, 0);
+			}
+			m_State = index;
+			m_StateTime = 0f;
+			m_KeysApplied = 0;
+			var entered = GetCurrentAnimatorStateInfo(0);
+			foreach (var b in m_Behaviours[m_State]) b.OnStateEnter(this, entered, 0);
+		}
+
+		// The keys of the current state's clip on the object's active flag, as the state plays.
+		void StepActiveKeys(float deltaTime)
+		{
+			if (m_State < 0) return;
+			var keys = m_Controller.states[m_State].activeKeys;
+			m_StateTime += deltaTime * m_Speed;
+			while (m_KeysApplied < keys.Count && keys[m_KeysApplied].time <= m_StateTime)
+			{
+				gameObject.SetActive(keys[m_KeysApplied++].active);
+			}
+		}
+
+		// Called by the engine when the animator's object becomes active: it starts over at the default state.
+		internal void Restart()
+		{
+			m_State = -1;
 		}
 
 		/// <summary>Advances by deltaTime: computes the root motion and sends OnAnimatorMove (or applies the motion).</summary>
@@ -286,6 +338,8 @@ namespace UnityEngine
 			m_DeltaPosition = Vector3.zero;
 			if (m_Controller == null) return;
 			StepStates();
+			StepActiveKeys(deltaTime);
+			if (!isActiveAndEnabled) return;
 			var rule = m_Controller.rootMotion.LastOrDefault(r => GetBool(r.parameter));
 			if (rule != null)
 			{
@@ -426,6 +480,14 @@ namespace UnityEngine
 			public int nameHash;
 			public int fullPathHash;
 			public int tagHash;
+			public readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+			public readonly List<ActiveKey> activeKeys = new List<ActiveKey>();
+		}
+
+		internal sealed class ActiveKey
+		{
+			public float time;
+			public bool active;
 		}
 
 		internal sealed class Transition
@@ -496,6 +558,21 @@ namespace UnityEngine
 			});
 		}
 
+		/// <summary>Stand-in only, for the host: a StateMachineBehaviour on the state (each animator plays its own copy).</summary>
+		public void AddBehaviour(string state, StateMachineBehaviour behaviour)
+		{
+			states[StateIndex(state)].behaviours.Add(behaviour);
+		}
+
+		/// <summary>
+		/// Stand-in only, for the host: the state's clip keys the animated object's active flag (Unity's GameObject
+		/// IsActive curve): this long into the state the object is activated or deactivated. Add keys in time order.
+		/// </summary>
+		public void AddActiveKey(string state, float time, bool active)
+		{
+			states[StateIndex(state)].activeKeys.Add(new ActiveKey { time = time, active = active });
+		}
+
 		int StateIndex(string name)
 		{
 			int hash = Animator.StringToHash(name);
@@ -550,8 +627,8 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Called by Unity's state machine when a state has these behaviours; the stand-in's states have none: the
-	/// callbacks never run.</summary>
+	/// <summary>Called by the state machine when the animator enters or leaves a state that has these behaviours (the
+	/// stand-in does not call OnStateUpdate).</summary>
 	public abstract class StateMachineBehaviour : ScriptableObject
 	{
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)

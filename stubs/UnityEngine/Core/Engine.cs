@@ -177,6 +177,7 @@ namespace UnityEngine
 		static void Awaken(Component c)
 		{
 			if (c is AudioSource source) source.PlayOnAwake();
+			if (c is Animator animator) animator.Restart();
 			if (!(c is MonoBehaviour mb)) return;
 			if (!mb.awoken)
 			{
@@ -607,13 +608,14 @@ namespace UnityEngine
 			if (GUI.pendingClick != null) Debug.Log("input: GUI/" + GUI.pendingClick + " is not on screen");
 			GUI.pendingClick = null;
 			RunCoroutines(true);
-			Input.EndFrame();
+			// As Unity: what was destroyed this frame is gone before the frame is seen (the screen is printed after)
 			var due = destroyQueue.Where(d => d.Value <= Time.time).ToArray();
 			foreach (var d in due)
 			{
 				destroyQueue.Remove(d);
 				DestroyNow(d.Key);
 			}
+			Input.EndFrame();
 			PlayerPrefs.Flush();
 			if (quitRequested)
 			{

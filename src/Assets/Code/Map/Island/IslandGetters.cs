@@ -256,6 +256,12 @@ public static class IslandGetters
 				return map.TileInRangeOfAnimalTypeByWord(center, word);
 			case Word.Fish:
 				return map.TileInRangeOfFish(center);
+			case Word.Coast:
+				{
+					var influence = new List<Tile>();
+					GetFilledCircle(island, influence, center.x, center.y, Values.map.cityInfluenceRange);
+					return Harbour.CanPlaceHarbour(center, influence);
+				}
 			case Word.Berries:
 				return map.berryBushes.Any(bush => bush.centerTile.island == island && TileHelpers.Distance(bush.centerTile, center) < Values.berries.maxRangeFromBush);
 			default:
