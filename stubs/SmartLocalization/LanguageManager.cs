@@ -75,12 +75,6 @@ namespace SmartLocalization
 			if (CurrentlyLoadedLanguage == null) ChangeLanguage(DefaultLanguage);
 		}
 
-		public bool HasKey(string key)
-		{
-			EnsureLoaded();
-			return key != null && texts.ContainsKey(key);
-		}
-
 		/// <summary>The text of the key, or null when the language file does not have it.</summary>
 		public string GetTextValue(string key)
 		{

@@ -16,11 +16,6 @@ namespace Smooth.Algebraics
 			this.value = value;
 		}
 
-		public bool isNone
-		{
-			get { return !isSome; }
-		}
-
 		public T ValueOr(T noneValue)
 		{
 			return isSome ? value : noneValue;

@@ -2,8 +2,7 @@
 // engine): the animator keeps its parameters (by name or by hash, the same hash as Unity's) and layer weights. The
 // state machine is only what the host gives a controller (stand-in only: AddState, AddTransition): named, tagged states
 // on the base layer, entered through a trigger (consumed) or a bool; without states no state is ever entered. A state's
-// StateMachineBehaviours (AddBehaviour; each animator plays its own copies, as Unity makes them) get OnStateEnter and
-// OnStateExit, and its clip may key the object's active flag (AddActiveKey). An animator whose object becomes active
+// clip may key the object's active flag (AddActiveKey). An animator whose object becomes active
 // again starts over at the default state, as Unity resets it. Each frame an animator with a controller sends
 // OnAnimatorMove to the scripts on its object, with the root motion that the controller stand-in gives (none unless the
 // host set it), and the animation events the host put on the clips of its parameters (AddEvent; AnimatorOverrideController).
@@ -21,8 +20,6 @@ namespace UnityEngine
 		bool m_ApplyRootMotion;
 		[SerializeField]
 		AnimatorUpdateMode m_UpdateMode;
-		[SerializeField]
-		AnimatorCullingMode m_CullingMode;
 		float m_Speed = 1f;
 		readonly Dictionary<int, float> floats = new Dictionary<int, float>();
 		readonly Dictionary<int, int> ints = new Dictionary<int, int>();
@@ -34,9 +31,6 @@ namespace UnityEngine
 		// How long the current state has played, and how many of its active keys were applied.
 		float m_StateTime;
 		int m_KeysApplied;
-		// This animator's instances of the behaviours of each state of its controller.
-		RuntimeAnimatorController m_BehavioursOf;
-		StateMachineBehaviour[][] m_Behaviours;
 		// How long the clip of each animation event has played (absent while its parameter is not set).
 		readonly Dictionary<RuntimeAnimatorController.ClipEvent, float> eventClocks = new Dictionary<RuntimeAnimatorController.ClipEvent, float>();
 
@@ -58,33 +52,10 @@ namespace UnityEngine
 			set { m_Controller = value; }
 		}
 
-		public bool applyRootMotion
-		{
-			get { return m_ApplyRootMotion; }
-			set { m_ApplyRootMotion = value; }
-		}
-
 		public AnimatorUpdateMode updateMode
 		{
 			get { return m_UpdateMode; }
 			set { m_UpdateMode = value; }
-		}
-
-		public AnimatorCullingMode cullingMode
-		{
-			get { return m_CullingMode; }
-			set { m_CullingMode = value; }
-		}
-
-		public float speed
-		{
-			get { return m_Speed; }
-			set { m_Speed = value; }
-		}
-
-		public bool isInitialized
-		{
-			get { return isActiveAndEnabled; }
 		}
 
 		Vector3 m_DeltaPosition;
@@ -95,54 +66,14 @@ namespace UnityEngine
 			get { return m_DeltaPosition; }
 		}
 
-		public Quaternion deltaRotation
-		{
-			get { return Quaternion.identity; }
-		}
-
-		public int layerCount
-		{
-			get { return layerNames.Count; }
-		}
-
-		public void SetFloat(string name, float value)
-		{
-			SetFloat(StringToHash(name), value);
-		}
-
 		public void SetFloat(int id, float value)
 		{
 			floats[id] = value;
 		}
 
-		public float GetFloat(string name)
-		{
-			return GetFloat(StringToHash(name));
-		}
-
-		public float GetFloat(int id)
-		{
-			return floats.TryGetValue(id, out var v) ? v : 0f;
-		}
-
-		public void SetInteger(string name, int value)
-		{
-			SetInteger(StringToHash(name), value);
-		}
-
 		public void SetInteger(int id, int value)
 		{
 			ints[id] = value;
-		}
-
-		public int GetInteger(string name)
-		{
-			return GetInteger(StringToHash(name));
-		}
-
-		public int GetInteger(int id)
-		{
-			return ints.TryGetValue(id, out var v) ? v : 0;
 		}
 
 		public void SetBool(string name, bool value)
@@ -153,11 +84,6 @@ namespace UnityEngine
 		public void SetBool(int id, bool value)
 		{
 			bools[id] = value;
-		}
-
-		public bool GetBool(string name)
-		{
-			return GetBool(StringToHash(name));
 		}
 
 		public bool GetBool(int id)
@@ -177,17 +103,6 @@ namespace UnityEngine
 			triggers.Add(id);
 		}
 
-		public void ResetTrigger(string name)
-		{
-			ResetTrigger(StringToHash(name));
-		}
-
-		public void ResetTrigger(int id)
-		{
-			bools[id] = false;
-			triggers.Remove(id);
-		}
-
 		/// <summary>Layer 0 is "Base Layer"; other names get the next index on first request, as if the controller had them.</summary>
 		public int GetLayerIndex(string layerName)
 		{
@@ -201,20 +116,9 @@ namespace UnityEngine
 			return index;
 		}
 
-		public string GetLayerName(int layerIndex)
-		{
-			return layerIndex >= 0 && layerIndex < layerNames.Count ? layerNames[layerIndex] : null;
-		}
-
 		public void SetLayerWeight(int layerIndex, float weight)
 		{
 			layerWeights[layerIndex] = weight;
-		}
-
-		/// <summary>The base layer weighs 1, the others 0 until set.</summary>
-		public float GetLayerWeight(int layerIndex)
-		{
-			return layerWeights.TryGetValue(layerIndex, out var w) ? w : layerIndex == 0 ? 1f : 0f;
 		}
 
 		/// <summary>The state of the base layer when the controller has states (the first is the default one); else the
@@ -226,21 +130,6 @@ namespace UnityEngine
 			return new AnimatorStateInfo(state.nameHash, state.fullPathHash, state.tagHash);
 		}
 
-		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
-		{
-			return new AnimatorStateInfo();
-		}
-
-		public bool IsInTransition(int layerIndex)
-		{
-			return false;
-		}
-
-		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
-		{
-			Play(StringToHash(stateName), layer, normalizedTime);
-		}
-
 		/// <summary>Enters the controller's state of that name (or full path) at once, if it has one.</summary>
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
 		{
@@ -249,28 +138,8 @@ namespace UnityEngine
 			if (index >= 0) EnterState(index);
 		}
 
-		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1)
-		{
-		}
-
 		public void StopPlayback()
 		{
-		}
-
-		public void StartPlayback()
-		{
-		}
-
-		/// <summary>Back to the defaults: every parameter and layer weight is cleared.</summary>
-		public void Rebind()
-		{
-			floats.Clear();
-			ints.Clear();
-			bools.Clear();
-			triggers.Clear();
-			layerWeights.Clear();
-			eventClocks.Clear();
-			m_State = -1;
 		}
 
 		// Takes the first transition (from the current state or from any state) whose trigger or bool is set; a trigger
@@ -289,29 +158,11 @@ namespace UnityEngine
 			}
 		}
 
-		// Leaves the current state (its behaviours get OnStateExit) and enters the other (OnStateEnter), as Unity does.
 		void EnterState(int index)
 		{
-			if (m_BehavioursOf != m_Controller)
-			{
-				m_BehavioursOf = m_Controller;
-				m_Behaviours = m_Controller.states.Select(st => st.behaviours.Select(b =>
-				{
-					var copy = (StateMachineBehaviour)Instantiate(b);
-					Engine.CallMessage(copy, "OnEnable", null);
-					return copy;
-				}).ToArray()).ToArray();
-			}
-			if (m_State >= 0 && m_State < m_Behaviours.Length)
-			{
-				var exited = GetCurrentAnimatorStateInfo(0);
-				foreach (var b in m_Behaviours[m_State]) b.OnStateExit(this, exited, 0);
-			}
 			m_State = index;
 			m_StateTime = 0f;
 			m_KeysApplied = 0;
-			var entered = GetCurrentAnimatorStateInfo(0);
-			foreach (var b in m_Behaviours[m_State]) b.OnStateEnter(this, entered, 0);
 		}
 
 		// The keys of the current state's clip on the object's active flag, as the state plays.
@@ -410,50 +261,9 @@ namespace UnityEngine
 			m_Tag = tagHash;
 		}
 
-		public bool IsName(string name)
-		{
-			int hash = Animator.StringToHash(name);
-			return m_Name != 0 && (hash == m_Name || hash == m_FullPath);
-		}
-
 		public bool IsTag(string tag)
 		{
 			return m_Tag != 0 && Animator.StringToHash(tag) == m_Tag;
-		}
-
-		public int fullPathHash
-		{
-			get { return m_FullPath; }
-		}
-
-		public int shortNameHash
-		{
-			get { return m_Name; }
-		}
-
-		public int tagHash
-		{
-			get { return m_Tag; }
-		}
-
-		public float normalizedTime
-		{
-			get { return 0f; }
-		}
-
-		public float length
-		{
-			get { return 0f; }
-		}
-
-		public float speed
-		{
-			get { return 1f; }
-		}
-
-		public bool loop
-		{
-			get { return false; }
 		}
 	}
 
@@ -462,13 +272,6 @@ namespace UnityEngine
 		Normal = 0,
 		AnimatePhysics = 1,
 		UnscaledTime = 2
-	}
-
-	public enum AnimatorCullingMode
-	{
-		AlwaysAnimate = 0,
-		CullUpdateTransforms = 1,
-		CullCompletely = 2
 	}
 
 	/// <summary>The controller asset: here only a name and, stand-in only, the states and transitions of its base layer
@@ -480,7 +283,6 @@ namespace UnityEngine
 			public int nameHash;
 			public int fullPathHash;
 			public int tagHash;
-			public readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
 			public readonly List<ActiveKey> activeKeys = new List<ActiveKey>();
 		}
 
@@ -558,12 +360,6 @@ namespace UnityEngine
 			});
 		}
 
-		/// <summary>Stand-in only, for the host: a StateMachineBehaviour on the state (each animator plays its own copy).</summary>
-		public void AddBehaviour(string state, StateMachineBehaviour behaviour)
-		{
-			states[StateIndex(state)].behaviours.Add(behaviour);
-		}
-
 		/// <summary>
 		/// Stand-in only, for the host: the state's clip keys the animated object's active flag (Unity's GameObject
 		/// IsActive curve): this long into the state the object is activated or deactivated. Add keys in time order.
@@ -627,15 +423,11 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Called by the state machine when the animator enters or leaves a state that has these behaviours (the
-	/// stand-in does not call OnStateUpdate).</summary>
+	/// <summary>Called by Unity's state machine when a state has these behaviours; the stand-in's states have none: the
+	/// callbacks never run.</summary>
 	public abstract class StateMachineBehaviour : ScriptableObject
 	{
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-		{
-		}
-
-		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 		{
 		}
 

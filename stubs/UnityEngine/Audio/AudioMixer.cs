@@ -12,8 +12,6 @@ namespace UnityEngine.Audio
 		{
 		}
 
-		public AudioMixerGroup outputAudioMixerGroup { get; set; }
-
 		/// <summary>Stores the value of an exposed parameter.</summary>
 		public bool SetFloat(string name, float value)
 		{
@@ -26,11 +24,6 @@ namespace UnityEngine.Audio
 		{
 			return exposed.TryGetValue(name, out value);
 		}
-
-		public bool ClearFloat(string name)
-		{
-			return exposed.Remove(name);
-		}
 	}
 
 	public class AudioMixerGroup : Object
@@ -38,13 +31,5 @@ namespace UnityEngine.Audio
 		public AudioMixerGroup()
 		{
 		}
-
-		public AudioMixerGroup(AudioMixer mixer, string name)
-		{
-			audioMixer = mixer;
-			this.name = name;
-		}
-
-		public AudioMixer audioMixer { get; private set; }
 	}
 }

@@ -25,11 +25,7 @@ namespace UnityEngine
 		[SerializeField]
 		float m_SpatialBlend;
 		[SerializeField]
-		float m_MinDistance = 1f;
-		[SerializeField]
 		float m_MaxDistance = 500f;
-		[SerializeField]
-		int m_Priority = 128;
 		[SerializeField]
 		bool m_BypassReverbZones;
 		[SerializeField]
@@ -98,12 +94,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool mute
-		{
-			get { return m_Mute; }
-			set { m_Mute = value; }
-		}
-
 		public bool playOnAwake
 		{
 			get { return m_PlayOnAwake; }
@@ -116,22 +106,10 @@ namespace UnityEngine
 			set { m_SpatialBlend = Mathf.Clamp01(value); }
 		}
 
-		public float minDistance
-		{
-			get { return m_MinDistance; }
-			set { m_MinDistance = value; }
-		}
-
 		public float maxDistance
 		{
 			get { return m_MaxDistance; }
 			set { m_MaxDistance = value; }
-		}
-
-		public int priority
-		{
-			get { return m_Priority; }
-			set { m_Priority = value; }
 		}
 
 		public bool bypassReverbZones
@@ -197,12 +175,6 @@ namespace UnityEngine
 				if (Update() == State.Playing) startTime = Time.unscaledTime - t / Speed;
 				else position = t;
 			}
-		}
-
-		public int timeSamples
-		{
-			get { return m_Clip != null ? Mathf.FloorToInt(time * m_Clip.frequency) : 0; }
-			set { time = m_Clip != null && m_Clip.frequency > 0 ? (float)value / m_Clip.frequency : 0f; }
 		}
 
 		public void Play()
@@ -326,27 +298,9 @@ namespace UnityEngine
 		{
 			get { return m_Frequency > 0 ? (float)m_Samples / m_Frequency : 0f; }
 		}
-
-		public int samples
-		{
-			get { return m_Samples; }
-		}
-
-		public int channels
-		{
-			get { return m_Channels; }
-		}
-
-		public int frequency
-		{
-			get { return m_Frequency; }
-		}
 	}
 
 	public sealed class AudioListener : Behaviour
 	{
-		public static float volume { get; set; } = 1f;
-
-		public static bool pause { get; set; }
 	}
 }

@@ -21,25 +21,6 @@ namespace UnityEngine
 			get { return Engine.PersistentDataPath; }
 		}
 
-		public static string dataPath
-		{
-			get { return AppContext.BaseDirectory; }
-		}
-
-		public static string version
-		{
-			get { return "1.2"; }
-		}
-
-		public static RuntimePlatform platform
-		{
-			get { return RuntimePlatform.LinuxPlayer; }
-		}
-
-		public static int targetFrameRate { get; set; } = -1;
-
-		public static bool runInBackground { get; set; }
-
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
 
 		public static void Quit()
@@ -51,13 +32,6 @@ namespace UnityEngine
 		{
 			Debug.Log("OpenURL: " + url);
 		}
-	}
-
-	public enum RuntimePlatform
-	{
-		WindowsPlayer = 2,
-		OSXPlayer = 1,
-		LinuxPlayer = 13
 	}
 
 	public enum ThreadPriority

@@ -75,10 +75,6 @@ namespace UnityEngine
 		public AddComponentMenu(string menuName)
 		{
 		}
-
-		public AddComponentMenu(string menuName, int order)
-		{
-		}
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]

@@ -15,29 +15,14 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild
-		{
-			get { return false; }
-		}
-
 		public static void Log(object message)
 		{
 			Engine.Log(LogType.Log, Text(message));
 		}
 
-		public static void Log(object message, Object context)
-		{
-			Log(message);
-		}
-
 		public static void LogFormat(string format, params object[] args)
 		{
 			Engine.Log(LogType.Log, string.Format(format, args));
-		}
-
-		public static void LogFormat(Object context, string format, params object[] args)
-		{
-			LogFormat(format, args);
 		}
 
 		public static void LogWarning(object message)
@@ -90,33 +75,7 @@ namespace UnityEngine
 			LogException(exception);
 		}
 
-		public static void Assert(bool condition)
-		{
-			if (!condition) Engine.Log(LogType.Assert, "Assertion failed");
-		}
-
-		public static void Assert(bool condition, object message)
-		{
-			if (!condition) Engine.Log(LogType.Assert, Text(message));
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir)
-		{
-		}
-
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f)
-		{
-		}
-
-		public static void Break()
 		{
 		}
 

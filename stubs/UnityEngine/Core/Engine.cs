@@ -70,11 +70,6 @@ namespace UnityEngine
 			sceneBuilders[sceneName] = builder;
 		}
 
-		public static bool HasScene(string sceneName)
-		{
-			return sceneBuilders.ContainsKey(sceneName);
-		}
-
 		/// <summary>Objects created inside this scope are prefab assets: not in the scene and sent no messages.</summary>
 		public static IDisposable BuildingPrefabs()
 		{
@@ -410,9 +405,6 @@ namespace UnityEngine
 					case AsyncOperation op:
 						if (op.isDone) continue;
 						return;
-					case CustomYieldInstruction cy:
-						if (!cy.keepWaiting) continue;
-						return;
 					case IEnumerator nested:
 						c.stack.Push(nested);
 						c.fresh = nested;
@@ -438,8 +430,6 @@ namespace UnityEngine
 					return other.done;
 				case AsyncOperation op:
 					return op.isDone;
-				case CustomYieldInstruction cy:
-					return !cy.keepWaiting;
 				default:
 					return !endOfFrame && waitFrame(c) < Time.frameCount;
 			}
@@ -472,16 +462,6 @@ namespace UnityEngine
 		internal static void AddInvoke(MonoBehaviour owner, string methodName, float delay, float repeat)
 		{
 			invokes.Add(new InvokeCall { owner = owner, methodName = methodName, time = Time.time + delay, repeat = repeat });
-		}
-
-		internal static void CancelInvokes(MonoBehaviour owner, string methodName)
-		{
-			foreach (var i in invokes.Where(i => i.owner == (object)owner && (methodName == null || i.methodName == methodName))) i.cancelled = true;
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-		{
-			return invokes.Any(i => !i.cancelled && i.owner == (object)owner && i.methodName == methodName);
 		}
 
 		static void RunInvokes()
@@ -539,7 +519,6 @@ namespace UnityEngine
 			{
 				foreach (var root in SceneRoots().Where(g => !g.dontDestroyOnLoad).ToArray()) DestroyNow(root);
 				activeSceneName = load.name;
-				Time.OnSceneLoaded();
 			}
 			BeginDefer();
 			buildingScene = load.name;

@@ -73,8 +73,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isStatic { get; set; }
-
 		public Scene scene
 		{
 			get { return new Scene(transform.root.gameObject.dontDestroyOnLoad ? "DontDestroyOnLoad" : transform.root.gameObject.sceneName); }
@@ -92,11 +90,6 @@ namespace UnityEngine
 			active = value;
 			bool nowActive = activeInHierarchy;
 			if (wasActive != nowActive) Engine.HierarchyActiveChanged(this, nowActive);
-		}
-
-		public bool CompareTag(string tag)
-		{
-			return this.tag == tag;
 		}
 
 		internal void ReplaceTransform(Transform replacement)
@@ -154,25 +147,9 @@ namespace UnityEngine
 			return LiveComponents().FirstOrDefault(type.IsInstanceOfType);
 		}
 
-		public Component GetComponent(string type)
-		{
-			return LiveComponents().FirstOrDefault(c => c.GetType().Name == type);
-		}
-
 		public T[] GetComponents<T>()
 		{
 			return LiveComponents().OfType<T>().ToArray();
-		}
-
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
-			results.AddRange(LiveComponents().OfType<T>());
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			return LiveComponents().Where(type.IsInstanceOfType).ToArray();
 		}
 
 		public T GetComponentInChildren<T>()
@@ -185,11 +162,6 @@ namespace UnityEngine
 			return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 		}
 
-		public Component GetComponentInChildren(Type type)
-		{
-			return SelfAndDescendants(false).SelectMany(g => g.LiveComponents()).FirstOrDefault(type.IsInstanceOfType);
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return GetComponentsInChildren<T>(false);
@@ -200,20 +172,9 @@ namespace UnityEngine
 			return SelfAndDescendants(includeInactive).SelectMany(g => g.LiveComponents()).OfType<T>().ToArray();
 		}
 
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			results.Clear();
-			results.AddRange(GetComponentsInChildren<T>(includeInactive));
-		}
-
 		public T GetComponentInParent<T>()
 		{
 			return GetComponentsInParent<T>(false).FirstOrDefault();
-		}
-
-		public T[] GetComponentsInParent<T>()
-		{
-			return GetComponentsInParent<T>(false);
 		}
 
 		public T[] GetComponentsInParent<T>(bool includeInactive)
@@ -234,39 +195,6 @@ namespace UnityEngine
 			{
 				foreach (var g in child.gameObject.SelfAndDescendants(includeInactive)) yield return g;
 			}
-		}
-
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			foreach (var mb in LiveComponents().OfType<MonoBehaviour>().ToArray())
-			{
-				received |= Engine.CallMessage(mb, methodName, value);
-			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-			}
-		}
-
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (var g in SelfAndDescendants(false).ToArray()) g.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
 		}
 
 		public static GameObject Find(string name)
@@ -307,11 +235,5 @@ namespace UnityEngine
 		{
 			return Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 		}
-	}
-
-	public enum SendMessageOptions
-	{
-		RequireReceiver = 0,
-		DontRequireReceiver = 1
 	}
 }

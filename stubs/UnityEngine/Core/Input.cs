@@ -49,11 +49,6 @@ namespace UnityEngine
 			Play(File.ReadAllLines(path));
 		}
 
-		public static bool ScriptFinished
-		{
-			get { return script.Count == 0; }
-		}
-
 		internal static void BeginFrame()
 		{
 			down.Clear();
@@ -195,21 +190,6 @@ namespace UnityEngine
 			return up.Contains(key);
 		}
 
-		public static bool GetKey(string name)
-		{
-			return GetKey(Key(name));
-		}
-
-		public static bool GetKeyDown(string name)
-		{
-			return GetKeyDown(Key(name));
-		}
-
-		public static bool GetKeyUp(string name)
-		{
-			return GetKeyUp(Key(name));
-		}
-
 		public static bool GetMouseButton(int button)
 		{
 			return GetKey(KeyCode.Mouse0 + button);
@@ -225,11 +205,6 @@ namespace UnityEngine
 			return GetKeyUp(KeyCode.Mouse0 + button);
 		}
 
-		public static bool anyKey
-		{
-			get { return held.Count > 0; }
-		}
-
 		public static bool anyKeyDown
 		{
 			get { return down.Count > 0; }
@@ -238,11 +213,6 @@ namespace UnityEngine
 		public static Vector3 mousePosition
 		{
 			get { return mouse; }
-		}
-
-		public static Vector2 mouseScrollDelta
-		{
-			get { return new Vector2(0f, wheel); }
 		}
 
 		public static float GetAxis(string axisName)
@@ -256,11 +226,6 @@ namespace UnityEngine
 				case "Vertical": return (GetKey(KeyCode.W) || GetKey(KeyCode.UpArrow) ? 1f : 0f) - (GetKey(KeyCode.S) || GetKey(KeyCode.DownArrow) ? 1f : 0f);
 				default: throw new ArgumentException("Input Axis " + axisName + " is not setup.");
 			}
-		}
-
-		public static float GetAxisRaw(string axisName)
-		{
-			return GetAxis(axisName);
 		}
 	}
 

@@ -12,19 +12,6 @@ namespace UnityEngine
 {
 	public static class JsonUtility
 	{
-		public static T FromJson<T>(string json)
-		{
-			return (T)FromJson(json, typeof(T));
-		}
-
-		public static object FromJson(string json, Type type)
-		{
-			using (var doc = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }))
-			{
-				return Read(doc.RootElement, type, null);
-			}
-		}
-
 		public static void FromJsonOverwrite(string json, object objectToOverwrite)
 		{
 			using (var doc = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }))

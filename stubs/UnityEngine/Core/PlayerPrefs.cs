@@ -67,11 +67,6 @@ namespace UnityEngine
 			return Get(key, defaultValue);
 		}
 
-		public static string GetString(string key, string defaultValue = "")
-		{
-			return Get(key, defaultValue);
-		}
-
 		public static void SetInt(string key, int value)
 		{
 			Set(key, value);
@@ -80,36 +75,6 @@ namespace UnityEngine
 		public static void SetFloat(string key, float value)
 		{
 			Set(key, value);
-		}
-
-		public static void SetString(string key, string value)
-		{
-			Set(key, value);
-		}
-
-		public static bool HasKey(string key)
-		{
-			EnsureLoaded();
-			return values.ContainsKey(key);
-		}
-
-		public static void DeleteKey(string key)
-		{
-			EnsureLoaded();
-			dirty |= values.Remove(key);
-		}
-
-		public static void DeleteAll()
-		{
-			EnsureLoaded();
-			values.Clear();
-			dirty = true;
-		}
-
-		public static void Save()
-		{
-			dirty = true;
-			Flush();
 		}
 
 		internal static void Flush()

@@ -45,11 +45,6 @@ namespace UnityEngine
 			return Load(path, typeof(T)) as T;
 		}
 
-		public static Object Load(string path)
-		{
-			return Load(path, typeof(Object));
-		}
-
 		public static Object Load(string path, Type type)
 		{
 			if (registered.TryGetValue(path, out var asset) && type.IsInstanceOfType(asset)) return asset;
@@ -76,20 +71,9 @@ namespace UnityEngine
 			return asset;
 		}
 
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			var dir = Path.Combine(Engine.ResourcesPath, path);
-			if (!Directory.Exists(dir)) return new T[0];
-			return Directory.GetFiles(dir).Select(f => Load<T>(Path.Combine(path, Path.GetFileNameWithoutExtension(f)))).Where(o => o != null).ToArray();
-		}
-
 		public static T[] FindObjectsOfTypeAll<T>() where T : Object
 		{
 			return Engine.FindObjects(typeof(T), true).Cast<T>().ToArray();
-		}
-
-		public static void UnloadUnusedAssets()
-		{
 		}
 	}
 
@@ -102,10 +86,6 @@ namespace UnityEngine
 		{
 		}
 
-		public TextAsset(string text) : this(text, System.Text.Encoding.UTF8.GetBytes(text))
-		{
-		}
-
 		internal TextAsset(string text, byte[] bytes)
 		{
 			content = text;
@@ -115,11 +95,6 @@ namespace UnityEngine
 		public string text
 		{
 			get { return content; }
-		}
-
-		public byte[] bytes
-		{
-			get { return data; }
 		}
 
 		public override string ToString()

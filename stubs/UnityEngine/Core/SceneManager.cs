@@ -34,11 +34,6 @@ namespace UnityEngine.SceneManagement
 			var n = this.sceneName;
 			return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(Engine.SceneRoots(), g => g.scene.name == n));
 		}
-
-		public bool IsValid()
-		{
-			return sceneName != null;
-		}
 	}
 
 	public static class SceneManager
@@ -85,11 +80,6 @@ namespace UnityEngine.SceneManagement
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
 		{
 			Engine.QueueLoad(sceneName, mode);
-		}
-
-		public static AsyncOperation LoadSceneAsync(string sceneName)
-		{
-			return LoadSceneAsync(sceneName, LoadSceneMode.Single);
 		}
 
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)

@@ -10,11 +10,6 @@ namespace UnityEngine
 
 		public static float unscaledDeltaTime { get; private set; }
 
-		public static float smoothDeltaTime
-		{
-			get { return deltaTime; }
-		}
-
 		public static float time { get; private set; }
 
 		public static float unscaledTime { get; private set; }
@@ -24,21 +19,7 @@ namespace UnityEngine
 			get { return unscaledTime; }
 		}
 
-		public static float timeSinceLevelLoad
-		{
-			get { return time - levelLoadTime; }
-		}
-
-		static float levelLoadTime;
-
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-
-		public static float fixedTime
-		{
-			get { return time; }
-		}
-
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
 		public static int frameCount { get; private set; }
 
@@ -51,7 +32,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			scale = 1f;
-			deltaTime = unscaledDeltaTime = time = unscaledTime = levelLoadTime = 0f;
+			deltaTime = unscaledDeltaTime = time = unscaledTime = 0f;
 			frameCount = 0;
 		}
 
@@ -62,11 +43,6 @@ namespace UnityEngine
 			deltaTime = Engine.FrameStep * scale;
 			unscaledTime += unscaledDeltaTime;
 			time += deltaTime;
-		}
-
-		internal static void OnSceneLoaded()
-		{
-			levelLoadTime = time;
 		}
 	}
 }

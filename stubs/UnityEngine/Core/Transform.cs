@@ -118,11 +118,6 @@ namespace UnityEngine
 			SetSiblingIndex(int.MaxValue);
 		}
 
-		public void DetachChildren()
-		{
-			foreach (var c in children.ToArray()) c.SetParent(null, true);
-		}
-
 		public bool IsChildOf(Transform p)
 		{
 			for (var t = this; t != null; t = t.parentTransform)
@@ -142,11 +137,6 @@ namespace UnityEngine
 				if (t == null) return null;
 			}
 			return t;
-		}
-
-		public Transform FindChild(string n)
-		{
-			return Find(n);
 		}
 
 		public IEnumerator GetEnumerator()
@@ -268,26 +258,9 @@ namespace UnityEngine
 			return rotation * d;
 		}
 
-		public Vector3 InverseTransformDirection(Vector3 d)
-		{
-			return Quaternion.Inverse(rotation) * d;
-		}
-
-		public void Translate(Vector3 translation)
-		{
-			Translate(translation, Space.Self);
-		}
-
 		public void Translate(Vector3 translation, Space relativeTo)
 		{
 			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-		}
-
-		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-		{
-			var q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) localRotation = _localRotation * q;
-			else rotation = q * rotation;
 		}
 
 		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
@@ -295,11 +268,6 @@ namespace UnityEngine
 			var q = Quaternion.AngleAxis(angle, axis);
 			if (relativeTo == Space.Self) localRotation = _localRotation * q;
 			else rotation = q * rotation;
-		}
-
-		public void Rotate(float x, float y, float z)
-		{
-			Rotate(new Vector3(x, y, z));
 		}
 
 		public void LookAt(Transform target)
@@ -333,16 +301,6 @@ namespace UnityEngine
 			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
 		}
 
-		public Vector2 offsetMin
-		{
-			get { return anchoredPosition - new Vector2(sizeDelta.x * pivot.x, sizeDelta.y * pivot.y); }
-		}
-
-		public Vector2 offsetMax
-		{
-			get { return anchoredPosition + new Vector2(sizeDelta.x * (1f - pivot.x), sizeDelta.y * (1f - pivot.y)); }
-		}
-
 		public Rect rect
 		{
 			get
@@ -360,27 +318,6 @@ namespace UnityEngine
 		internal override void CopyFrom(Transform other)
 		{
 			base.CopyFrom(other);
-		}
-
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			if (axis == Axis.Horizontal) sizeDelta = new Vector2(size, sizeDelta.y);
-			else sizeDelta = new Vector2(sizeDelta.x, size);
-		}
-
-		public void GetWorldCorners(Vector3[] corners)
-		{
-			var r = rect;
-			corners[0] = TransformPoint(new Vector3(r.x, r.y, 0f));
-			corners[1] = TransformPoint(new Vector3(r.x, r.y + r.height, 0f));
-			corners[2] = TransformPoint(new Vector3(r.x + r.width, r.y + r.height, 0f));
-			corners[3] = TransformPoint(new Vector3(r.x + r.width, r.y, 0f));
-		}
-
-		public enum Axis
-		{
-			Horizontal = 0,
-			Vertical = 1
 		}
 	}
 }

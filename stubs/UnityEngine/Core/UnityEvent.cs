@@ -80,11 +80,6 @@ namespace UnityEngine.Events
 			m_PersistentCalls.Add(call);
 		}
 
-		public int GetPersistentEventCount()
-		{
-			return m_PersistentCalls.Count;
-		}
-
 		public void RemoveAllListeners()
 		{
 			listeners.Clear();
@@ -142,25 +137,6 @@ namespace UnityEngine.Events
 		public void Invoke(T0 arg0)
 		{
 			InvokeAll(arg0);
-		}
-	}
-
-	[Serializable]
-	public abstract class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call)
-		{
-			listeners.Add(call);
-		}
-
-		public void RemoveListener(UnityAction<T0, T1> call)
-		{
-			listeners.Remove(call);
-		}
-
-		public void Invoke(T0 arg0, T1 arg1)
-		{
-			InvokeAll(arg0, arg1);
 		}
 	}
 }

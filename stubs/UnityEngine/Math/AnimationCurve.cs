@@ -43,8 +43,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length { get { return m_Keys.Length; } }
-
 		public float Evaluate(float time)
 		{
 			int count = m_Keys.Length;

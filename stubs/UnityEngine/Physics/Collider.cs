@@ -30,15 +30,6 @@ namespace UnityEngine
 			get { return new Bounds(transform.position, Vector3.zero); }
 		}
 
-		/// <summary>Casts the ray against this collider only.</summary>
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-		{
-			hitInfo = new RaycastHit();
-			var direction = ray.direction;
-			if (direction.sqrMagnitude == 0f || !(maxDistance > 0f)) return false;
-			return RaycastShape(ray.origin, direction.normalized, maxDistance, ref hitInfo);
-		}
-
 		// The nearest hit within maxDistance along a unit direction; the origin inside a solid is no hit.
 		internal virtual bool RaycastShape(Vector3 origin, Vector3 direction, float maxDistance, ref RaycastHit hit)
 		{
@@ -58,13 +49,6 @@ namespace UnityEngine
 		Vector3 m_Center = Vector3.zero;
 		[SerializeField]
 		Vector3 m_Size = Vector3.one;
-
-		/// <summary>The centre of the box in the transform's local space.</summary>
-		public Vector3 center
-		{
-			get { return m_Center; }
-			set { m_Center = value; }
-		}
 
 		/// <summary>The size of the box in the transform's local space.</summary>
 		public Vector3 size
@@ -106,8 +90,6 @@ namespace UnityEngine
 	{
 		[SerializeField]
 		Mesh m_Mesh;
-		[SerializeField]
-		bool m_Convex;
 		MeshTree tree;
 
 		public Mesh sharedMesh
@@ -118,13 +100,6 @@ namespace UnityEngine
 				m_Mesh = value;
 				tree = null;
 			}
-		}
-
-		/// <summary>Kept only: a convex mesh is still tested by its triangles.</summary>
-		public bool convex
-		{
-			get { return m_Convex; }
-			set { m_Convex = value; }
 		}
 
 		// The mesh's triangles in world space, rebuilt when the mesh or the transform changed.
@@ -165,23 +140,6 @@ namespace UnityEngine
 	/// <summary>A 2D collider with no shape of its own (Crest adds no box or circle): it contains no point.</summary>
 	public class Collider2D : Component
 	{
-		[SerializeField]
-		bool m_Enabled = true;
-		[SerializeField]
-		bool m_IsTrigger;
-
-		public bool enabled
-		{
-			get { return m_Enabled; }
-			set { m_Enabled = value; }
-		}
-
-		public bool isTrigger
-		{
-			get { return m_IsTrigger; }
-			set { m_IsTrigger = value; }
-		}
-
 		public virtual bool OverlapPoint(Vector2 point)
 		{
 			return false;

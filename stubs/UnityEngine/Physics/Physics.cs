@@ -39,21 +39,10 @@ namespace UnityEngine
 			set { m_Point = value; }
 		}
 
-		public Vector3 normal
-		{
-			get { return m_Normal; }
-			set { m_Normal = value; }
-		}
-
 		public float distance
 		{
 			get { return m_Distance; }
 			set { m_Distance = value; }
-		}
-
-		public Collider collider
-		{
-			get { return m_Collider; }
 		}
 
 		public Transform transform
@@ -66,20 +55,12 @@ namespace UnityEngine
 		{
 			get { return m_FaceID; }
 		}
-
-		/// <summary>The weights of the hit triangle's three corners at the hit point.</summary>
-		public Vector3 barycentricCoordinate
-		{
-			get { return m_Barycentric; }
-			set { m_Barycentric = value; }
-		}
 	}
 
 	public static class Physics
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = ~0;
 
 		public static bool queriesHitTriggers { get; set; } = true;
 
@@ -119,11 +100,6 @@ namespace UnityEngine
 				found = true;
 			}
 			return found;
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			return Nearest(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
 		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)

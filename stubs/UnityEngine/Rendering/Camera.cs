@@ -18,8 +18,6 @@ namespace UnityEngine
 		[SerializeField]
 		float m_FarClipPlane = 1000f;
 		[SerializeField]
-		float m_Depth;
-		[SerializeField]
 		int m_CullingMask = -1;
 		[SerializeField]
 		CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
@@ -61,40 +59,16 @@ namespace UnityEngine
 			set { m_OrthographicSize = value; }
 		}
 
-		public float nearClipPlane
-		{
-			get { return m_NearClipPlane; }
-			set { m_NearClipPlane = value; }
-		}
-
 		public float farClipPlane
 		{
 			get { return m_FarClipPlane; }
 			set { m_FarClipPlane = value; }
 		}
 
-		public float depth
-		{
-			get { return m_Depth; }
-			set { m_Depth = value; }
-		}
-
 		public int cullingMask
 		{
 			get { return m_CullingMask; }
 			set { m_CullingMask = value; }
-		}
-
-		public CameraClearFlags clearFlags
-		{
-			get { return m_ClearFlags; }
-			set { m_ClearFlags = value; }
-		}
-
-		public Color backgroundColor
-		{
-			get { return m_BackgroundColor; }
-			set { m_BackgroundColor = value; }
 		}
 
 		public RenderTexture targetTexture
@@ -162,11 +136,6 @@ namespace UnityEngine
 		{
 			get { return m_Aspect > 0f ? m_Aspect : pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; }
 			set { m_Aspect = value; }
-		}
-
-		public void ResetAspect()
-		{
-			m_Aspect = -1f;
 		}
 
 		/// <summary>Nothing is drawn: the target texture is only cleared to the background colour.</summary>
@@ -269,27 +238,11 @@ namespace UnityEngine
 		{
 			get { return screenHeight; }
 		}
-
-		public static float dpi
-		{
-			get { return 96f; }
-		}
-
-		public static bool fullScreen { get; set; } = true;
-
-		public static void SetResolution(int width, int height, bool fullscreen)
-		{
-			screenWidth = width;
-			screenHeight = height;
-			fullScreen = fullscreen;
-		}
 	}
 
 	public static class Cursor
 	{
 		public static CursorLockMode lockState { get; set; }
-
-		public static bool visible { get; set; } = true;
 	}
 
 	public enum CursorLockMode

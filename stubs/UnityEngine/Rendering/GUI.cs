@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.GUI, GUILayout, GUIStyle, GUISkin, GUIContent, GL and Gizmos (Unity engine): immediate-mode
-// drawing draws nothing, but the texts of labels, boxes and buttons drawn in this frame's OnGUI are kept for the
+// Stand-in for UnityEngine.GUI, GUILayout, GUIStyle, GUISkin, GL and Gizmos (Unity engine): immediate-mode
+// drawing draws nothing, but the texts of labels and buttons drawn in this frame's OnGUI are kept for the
 // `screen` command (buttons as [text]); a button is pressed when the input script clicks GUI/text; other controls
 // return their value unchanged.
 using System.Collections.Generic;
@@ -34,31 +34,10 @@ namespace UnityEngine
 
 		public static Color color { get; set; } = Color.white;
 
-		public static Color backgroundColor { get; set; } = Color.white;
-
-		public static bool enabled { get; set; } = true;
-
-		public static int depth { get; set; }
-
 		public static GUISkin skin { get; set; } = new GUISkin();
 
 		public static void DrawTexture(Rect position, Texture image)
 		{
-		}
-
-		public static void Label(Rect position, string text)
-		{
-			Draw(text);
-		}
-
-		public static void Box(Rect position, string text)
-		{
-			Draw(text);
-		}
-
-		public static bool Button(Rect position, string text)
-		{
-			return Pressed(text);
 		}
 	}
 
@@ -69,24 +48,9 @@ namespace UnityEngine
 			GUI.Draw(text);
 		}
 
-		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options)
-		{
-			GUI.Draw(text);
-		}
-
 		public static bool Button(string text, params GUILayoutOption[] options)
 		{
 			return GUI.Pressed(text);
-		}
-
-		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
-		{
-			return GUI.Pressed(text);
-		}
-
-		public static bool Toggle(bool value, string text, params GUILayoutOption[] options)
-		{
-			return GUI.Pressed(text) ? !value : value;
 		}
 
 		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options)
@@ -100,14 +64,6 @@ namespace UnityEngine
 		}
 
 		public static void Space(float pixels)
-		{
-		}
-
-		public static void FlexibleSpace()
-		{
-		}
-
-		public static void BeginArea(Rect screenRect)
 		{
 		}
 
@@ -148,11 +104,6 @@ namespace UnityEngine
 		{
 			return new GUILayoutOption();
 		}
-
-		public static GUILayoutOption Height(float height)
-		{
-			return new GUILayoutOption();
-		}
 	}
 
 	public sealed class GUILayoutOption
@@ -168,15 +119,7 @@ namespace UnityEngine
 		{
 		}
 
-		public GUIStyle(GUIStyle other)
-		{
-			name = other.name;
-			fontSize = other.fontSize;
-		}
-
 		public string name { get; set; } = "";
-
-		public int fontSize { get; set; }
 
 		public static implicit operator GUIStyle(string name)
 		{
@@ -189,35 +132,11 @@ namespace UnityEngine
 		public GUIStyle box { get; set; } = new GUIStyle { name = "box" };
 
 		public GUIStyle button { get; set; } = new GUIStyle { name = "button" };
-
-		public GUIStyle label { get; set; } = new GUIStyle { name = "label" };
-	}
-
-	public class GUIContent
-	{
-		public string text { get; set; } = "";
-
-		public Texture image { get; set; }
-
-		public string tooltip { get; set; } = "";
-
-		public GUIContent()
-		{
-		}
-
-		public GUIContent(string text)
-		{
-			this.text = text;
-		}
 	}
 
 	public static class GL
 	{
 		public const int LINES = 1;
-		public const int LINE_STRIP = 2;
-		public const int TRIANGLES = 4;
-		public const int TRIANGLE_STRIP = 5;
-		public const int QUADS = 7;
 
 		public static void Begin(int mode)
 		{
@@ -231,23 +150,11 @@ namespace UnityEngine
 		{
 		}
 
-		public static void Vertex3(float x, float y, float z)
-		{
-		}
-
-		public static void Color(Color c)
-		{
-		}
-
 		public static void PushMatrix()
 		{
 		}
 
 		public static void PopMatrix()
-		{
-		}
-
-		public static void LoadOrtho()
 		{
 		}
 	}
@@ -260,23 +167,7 @@ namespace UnityEngine
 		{
 		}
 
-		public static void DrawRay(Vector3 from, Vector3 direction)
-		{
-		}
-
 		public static void DrawWireCube(Vector3 center, Vector3 size)
-		{
-		}
-
-		public static void DrawCube(Vector3 center, Vector3 size)
-		{
-		}
-
-		public static void DrawWireSphere(Vector3 center, float radius)
-		{
-		}
-
-		public static void DrawSphere(Vector3 center, float radius)
 		{
 		}
 	}

@@ -8,23 +8,6 @@ namespace UnityEngine
 	public sealed class Shader : Object
 	{
 		static readonly Dictionary<string, int> propertyIds = new Dictionary<string, int>();
-		static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
-
-		Shader(string shaderName)
-		{
-			name = shaderName;
-		}
-
-		/// <summary>The shader of that name (one object per name).</summary>
-		public static Shader Find(string name)
-		{
-			if (!shaders.TryGetValue(name, out var shader) || shader == null)
-			{
-				shader = new Shader(name);
-				shaders[name] = shader;
-			}
-			return shader;
-		}
 
 		/// <summary>The same id for the same name, as long as the program runs.</summary>
 		public static int PropertyToID(string name)
@@ -60,27 +43,11 @@ namespace UnityEngine
 			foreach (var p in other.textureScales) textureScales[p.Key] = p.Value;
 			foreach (var p in other.textureOffsets) textureOffsets[p.Key] = p.Value;
 		}
-
-		internal void Clear()
-		{
-			floats.Clear();
-			vectors.Clear();
-			colors.Clear();
-			textures.Clear();
-			textureScales.Clear();
-			textureOffsets.Clear();
-		}
-
-		internal bool Has(int id)
-		{
-			return floats.ContainsKey(id) || vectors.ContainsKey(id) || colors.ContainsKey(id) || textures.ContainsKey(id);
-		}
 	}
 
 	public class Material : Object
 	{
 		static readonly int ColorId = Shader.PropertyToID("_Color");
-		static readonly int MainTexId = Shader.PropertyToID("_MainTex");
 
 		[SerializeField]
 		Shader m_Shader;
@@ -109,50 +76,10 @@ namespace UnityEngine
 			keywords.UnionWith(source.keywords);
 		}
 
-		public Shader shader
-		{
-			get { return m_Shader; }
-			set { m_Shader = value; }
-		}
-
-		public int renderQueue
-		{
-			get { return m_RenderQueue; }
-			set { m_RenderQueue = value; }
-		}
-
 		public Color color
 		{
 			get { return GetColor(ColorId); }
 			set { SetColor(ColorId, value); }
-		}
-
-		public Texture mainTexture
-		{
-			get { return GetTexture(MainTexId); }
-			set { SetTexture(MainTexId, value); }
-		}
-
-		public Vector2 mainTextureScale
-		{
-			get { return GetTextureScale(MainTexId); }
-			set { SetTextureScale(MainTexId, value); }
-		}
-
-		public Vector2 mainTextureOffset
-		{
-			get { return GetTextureOffset(MainTexId); }
-			set { SetTextureOffset(MainTexId, value); }
-		}
-
-		public bool HasProperty(string name)
-		{
-			return HasProperty(Shader.PropertyToID(name));
-		}
-
-		public bool HasProperty(int nameID)
-		{
-			return sheet.Has(nameID);
 		}
 
 		public void SetFloat(string name, float value)
@@ -175,40 +102,9 @@ namespace UnityEngine
 			return sheet.floats.TryGetValue(nameID, out var v) ? v : 0f;
 		}
 
-		public void SetInt(string name, int value)
-		{
-			SetFloat(name, value);
-		}
-
-		public void SetInt(int nameID, int value)
-		{
-			SetFloat(nameID, value);
-		}
-
-		public int GetInt(string name)
-		{
-			return (int)GetFloat(name);
-		}
-
-		public int GetInt(int nameID)
-		{
-			return (int)GetFloat(nameID);
-		}
-
-		public void SetColor(string name, Color value)
-		{
-			SetColor(Shader.PropertyToID(name), value);
-		}
-
 		public void SetColor(int nameID, Color value)
 		{
 			sheet.colors[nameID] = value;
-		}
-
-		/// <summary>A colour never set is white, like the default of a shader's _Color.</summary>
-		public Color GetColor(string name)
-		{
-			return GetColor(Shader.PropertyToID(name));
 		}
 
 		public Color GetColor(int nameID)
@@ -236,26 +132,6 @@ namespace UnityEngine
 			return sheet.vectors.TryGetValue(nameID, out var v) ? v : default(Vector4);
 		}
 
-		public void SetTexture(string name, Texture value)
-		{
-			SetTexture(Shader.PropertyToID(name), value);
-		}
-
-		public void SetTexture(int nameID, Texture value)
-		{
-			sheet.textures[nameID] = value;
-		}
-
-		public Texture GetTexture(string name)
-		{
-			return GetTexture(Shader.PropertyToID(name));
-		}
-
-		public Texture GetTexture(int nameID)
-		{
-			return sheet.textures.TryGetValue(nameID, out var v) ? v : null;
-		}
-
 		public void SetTextureScale(string name, Vector2 value)
 		{
 			SetTextureScale(Shader.PropertyToID(name), value);
@@ -264,51 +140,6 @@ namespace UnityEngine
 		public void SetTextureScale(int nameID, Vector2 value)
 		{
 			sheet.textureScales[nameID] = value;
-		}
-
-		public Vector2 GetTextureScale(string name)
-		{
-			return GetTextureScale(Shader.PropertyToID(name));
-		}
-
-		public Vector2 GetTextureScale(int nameID)
-		{
-			return sheet.textureScales.TryGetValue(nameID, out var v) ? v : Vector2.one;
-		}
-
-		public void SetTextureOffset(string name, Vector2 value)
-		{
-			SetTextureOffset(Shader.PropertyToID(name), value);
-		}
-
-		public void SetTextureOffset(int nameID, Vector2 value)
-		{
-			sheet.textureOffsets[nameID] = value;
-		}
-
-		public Vector2 GetTextureOffset(string name)
-		{
-			return GetTextureOffset(Shader.PropertyToID(name));
-		}
-
-		public Vector2 GetTextureOffset(int nameID)
-		{
-			return sheet.textureOffsets.TryGetValue(nameID, out var v) ? v : Vector2.zero;
-		}
-
-		public void EnableKeyword(string keyword)
-		{
-			keywords.Add(keyword);
-		}
-
-		public void DisableKeyword(string keyword)
-		{
-			keywords.Remove(keyword);
-		}
-
-		public bool IsKeywordEnabled(string keyword)
-		{
-			return keywords.Contains(keyword);
 		}
 
 		/// <summary>Nothing is drawn; reports success as Unity does for a valid pass.</summary>
@@ -322,76 +153,11 @@ namespace UnityEngine
 	{
 		readonly PropertySheet sheet = new PropertySheet();
 
-		public bool isEmpty
-		{
-			get { return !(sheet.floats.Count > 0 || sheet.vectors.Count > 0 || sheet.colors.Count > 0 || sheet.textures.Count > 0); }
-		}
-
-		public void Clear()
-		{
-			sheet.Clear();
-		}
-
 		internal MaterialPropertyBlock Copy()
 		{
 			var copy = new MaterialPropertyBlock();
 			copy.sheet.CopyFrom(sheet);
 			return copy;
-		}
-
-		internal void CopyFrom(MaterialPropertyBlock other)
-		{
-			sheet.CopyFrom(other.sheet);
-		}
-
-		public void SetFloat(string name, float value)
-		{
-			SetFloat(Shader.PropertyToID(name), value);
-		}
-
-		public void SetFloat(int nameID, float value)
-		{
-			sheet.floats[nameID] = value;
-		}
-
-		public float GetFloat(string name)
-		{
-			return GetFloat(Shader.PropertyToID(name));
-		}
-
-		public float GetFloat(int nameID)
-		{
-			return sheet.floats.TryGetValue(nameID, out var v) ? v : 0f;
-		}
-
-		public void SetColor(string name, Color value)
-		{
-			SetColor(Shader.PropertyToID(name), value);
-		}
-
-		public void SetColor(int nameID, Color value)
-		{
-			sheet.colors[nameID] = value;
-		}
-
-		public Color GetColor(string name)
-		{
-			return sheet.colors.TryGetValue(Shader.PropertyToID(name), out var v) ? v : default(Color);
-		}
-
-		public void SetVector(string name, Vector4 value)
-		{
-			SetVector(Shader.PropertyToID(name), value);
-		}
-
-		public void SetVector(int nameID, Vector4 value)
-		{
-			sheet.vectors[nameID] = value;
-		}
-
-		public Vector4 GetVector(string name)
-		{
-			return sheet.vectors.TryGetValue(Shader.PropertyToID(name), out var v) ? v : default(Vector4);
 		}
 
 		public void SetTexture(string name, Texture value)
@@ -402,16 +168,6 @@ namespace UnityEngine
 		public void SetTexture(int nameID, Texture value)
 		{
 			sheet.textures[nameID] = value;
-		}
-
-		public Texture GetTexture(string name)
-		{
-			return GetTexture(Shader.PropertyToID(name));
-		}
-
-		public Texture GetTexture(int nameID)
-		{
-			return sheet.textures.TryGetValue(nameID, out var v) ? v : null;
 		}
 	}
 }

@@ -18,16 +18,6 @@ namespace UnityEngine
 		{
 		}
 
-		public int vertexCount
-		{
-			get { return m_Vertices.Length; }
-		}
-
-		public int subMeshCount
-		{
-			get { return 1; }
-		}
-
 		/// <summary>There are no blend shapes in a mesh made here.</summary>
 		public int blendShapeCount
 		{
@@ -89,12 +79,6 @@ namespace UnityEngine
 			set { m_Normals = Channel(value, "normals"); }
 		}
 
-		public Vector4[] tangents
-		{
-			get { return (Vector4[])m_Tangents.Clone(); }
-			set { m_Tangents = Channel(value, "tangents"); }
-		}
-
 		public Vector2[] uv
 		{
 			get { return (Vector2[])m_UV.Clone(); }
@@ -140,37 +124,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetTriangles(int[] triangles, int submesh)
-		{
-			if (submesh != 0)
-			{
-				Debug.LogError("Failed setting triangles. Submesh index is out of bounds.");
-				return;
-			}
-			this.triangles = triangles;
-		}
-
-		public int[] GetTriangles(int submesh)
-		{
-			return submesh == 0 ? triangles : new int[0];
-		}
-
-		public void Clear()
-		{
-			Clear(true);
-		}
-
-		public void Clear(bool keepVertexLayout)
-		{
-			m_Vertices = new Vector3[0];
-			m_Triangles = new int[0];
-			m_Normals = new Vector3[0];
-			m_Tangents = new Vector4[0];
-			m_UV = new Vector2[0];
-			m_Colors = new Color[0];
-			m_Bounds = new Bounds();
-		}
-
 		/// <summary>The box around the vertices that the triangles use (all vertices when there are none).</summary>
 		public void RecalculateBounds()
 		{
@@ -212,30 +165,6 @@ namespace UnityEngine
 			for (int i = 0; i < m_Tangents.Length; i++) m_Tangents[i] = new Vector4(1f, 0f, 0f, 1f);
 		}
 
-		public void MarkDynamic()
-		{
-		}
-
-		public void UploadMeshData(bool markNoLongerReadable)
-		{
-		}
-
-		internal Mesh Copy(string copyName)
-		{
-			// The arrays are never changed in place, so the copy may share them.
-			return new Mesh
-			{
-				name = copyName,
-				m_Vertices = m_Vertices,
-				m_Triangles = m_Triangles,
-				m_Normals = m_Normals,
-				m_Tangents = m_Tangents,
-				m_UV = m_UV,
-				m_Colors = m_Colors,
-				m_Bounds = m_Bounds
-			};
-		}
-
 		// For the physics stand-in: the arrays without copying.
 		internal Vector3[] VerticesNoCopy
 		{
@@ -258,27 +187,5 @@ namespace UnityEngine
 			get { return m_Mesh; }
 			set { m_Mesh = value; }
 		}
-
-		/// <summary>As in Unity, the first use gives this filter its own copy of the shared mesh.</summary>
-		public Mesh mesh
-		{
-			get
-			{
-				if (m_Mesh == null) m_Mesh = new Mesh();
-				else if (!ownsMesh)
-				{
-					m_Mesh = m_Mesh.Copy(m_Mesh.name + " Instance");
-				}
-				ownsMesh = true;
-				return m_Mesh;
-			}
-			set
-			{
-				m_Mesh = value;
-				ownsMesh = true;
-			}
-		}
-
-		bool ownsMesh;
 	}
 }

@@ -8,8 +8,6 @@ namespace UnityEngine
 		bool m_PlayOnAwake = true;
 		[SerializeField]
 		bool m_EmissionEnabled = true;
-		[SerializeField]
-		float m_RateOverTime = 10f;
 		bool? started;
 		bool paused;
 
@@ -23,22 +21,6 @@ namespace UnityEngine
 		public bool isPlaying
 		{
 			get { return playing && !paused; }
-		}
-
-		public bool isPaused
-		{
-			get { return paused; }
-		}
-
-		public bool isStopped
-		{
-			get { return !playing; }
-		}
-
-		public bool playOnAwake
-		{
-			get { return m_PlayOnAwake; }
-			set { m_PlayOnAwake = value; }
 		}
 
 		public EmissionModule emission
@@ -74,23 +56,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void Pause()
-		{
-			Pause(true);
-		}
-
-		public void Pause(bool withChildren)
-		{
-			foreach (var system in Systems(withChildren))
-			{
-				if (system.playing) system.paused = true;
-			}
-		}
-
-		public void Clear()
-		{
-		}
-
 		ParticleSystem[] Systems(bool withChildren)
 		{
 			return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
@@ -110,12 +75,6 @@ namespace UnityEngine
 			{
 				get { return system.m_EmissionEnabled; }
 				set { system.m_EmissionEnabled = value; }
-			}
-
-			public MinMaxCurve rateOverTime
-			{
-				get { return new MinMaxCurve(system.m_RateOverTime); }
-				set { system.m_RateOverTime = value.constant; }
 			}
 		}
 

@@ -6,13 +6,7 @@ namespace UnityEngine
 	{
 		public static bool fog { get; set; }
 
-		public static Color fogColor { get; set; } = Color.gray;
-
-		public static float fogDensity { get; set; } = 0.01f;
-
 		public static Material skybox { get; set; }
-
-		public static Color ambientLight { get; set; } = Color.gray;
 	}
 
 	public static class QualitySettings
@@ -20,16 +14,7 @@ namespace UnityEngine
 		static int level = 3;
 		static readonly string[] levelNames = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
 
-		public static string[] names
-		{
-			get { return (string[])levelNames.Clone(); }
-		}
-
 		public static float shadowDistance { get; set; } = 150f;
-
-		public static int vSyncCount { get; set; } = 1;
-
-		public static int antiAliasing { get; set; }
 
 		public static int GetQualityLevel()
 		{

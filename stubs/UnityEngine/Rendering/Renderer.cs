@@ -15,10 +15,6 @@ namespace UnityEngine
 		int m_SortingLayerID;
 		[SerializeField]
 		int m_SortingOrder;
-		[SerializeField]
-		Rendering.ShadowCastingMode m_CastShadows = Rendering.ShadowCastingMode.On;
-		[SerializeField]
-		bool m_ReceiveShadows = true;
 		bool materialsInstanced;
 		MaterialPropertyBlock propertyBlock;
 
@@ -26,12 +22,6 @@ namespace UnityEngine
 		{
 			get { return m_Enabled; }
 			set { m_Enabled = value; }
-		}
-
-		/// <summary>Enabled, on an active object (there is no camera culling).</summary>
-		public bool isVisible
-		{
-			get { return m_Enabled && gameObject.activeInHierarchy; }
 		}
 
 		public Material sharedMaterial
@@ -61,20 +51,6 @@ namespace UnityEngine
 			set
 			{
 				sharedMaterial = value;
-				materialsInstanced = true;
-			}
-		}
-
-		public Material[] materials
-		{
-			get
-			{
-				InstanceMaterials();
-				return sharedMaterials;
-			}
-			set
-			{
-				sharedMaterials = value;
 				materialsInstanced = true;
 			}
 		}
@@ -110,18 +86,6 @@ namespace UnityEngine
 			set { m_SortingOrder = value; }
 		}
 
-		public Rendering.ShadowCastingMode shadowCastingMode
-		{
-			get { return m_CastShadows; }
-			set { m_CastShadows = value; }
-		}
-
-		public bool receiveShadows
-		{
-			get { return m_ReceiveShadows; }
-			set { m_ReceiveShadows = value; }
-		}
-
 		/// <summary>The world-space box of what is drawn; an empty box at the position when nothing is.</summary>
 		public virtual Bounds bounds
 		{
@@ -131,17 +95,6 @@ namespace UnityEngine
 		public void SetPropertyBlock(MaterialPropertyBlock properties)
 		{
 			propertyBlock = properties != null ? properties.Copy() : null;
-		}
-
-		public void GetPropertyBlock(MaterialPropertyBlock dest)
-		{
-			dest.Clear();
-			if (propertyBlock != null) dest.CopyFrom(propertyBlock);
-		}
-
-		public bool HasPropertyBlock()
-		{
-			return propertyBlock != null;
 		}
 
 		// The world box of a local box under this transform.
@@ -190,11 +143,6 @@ namespace UnityEngine
 			blendShapeWeights[index] = value;
 		}
 
-		public float GetBlendShapeWeight(int index)
-		{
-			return blendShapeWeights.TryGetValue(index, out var w) ? w : 0f;
-		}
-
 		public override Bounds bounds
 		{
 			get { return m_Mesh != null ? WorldBounds(m_Mesh.bounds) : base.bounds; }
@@ -207,10 +155,6 @@ namespace UnityEngine
 		Sprite m_Sprite;
 		[SerializeField]
 		Color m_Color = Color.white;
-		[SerializeField]
-		bool m_FlipX;
-		[SerializeField]
-		bool m_FlipY;
 
 		public Sprite sprite
 		{
@@ -222,18 +166,6 @@ namespace UnityEngine
 		{
 			get { return m_Color; }
 			set { m_Color = value; }
-		}
-
-		public bool flipX
-		{
-			get { return m_FlipX; }
-			set { m_FlipX = value; }
-		}
-
-		public bool flipY
-		{
-			get { return m_FlipY; }
-			set { m_FlipY = value; }
 		}
 
 		public override Bounds bounds
@@ -252,14 +184,6 @@ namespace UnityEngine
 		Color m_EndColor = Color.white;
 		[SerializeField]
 		float m_WidthMultiplier = 1f;
-		[SerializeField]
-		float m_StartWidth = 1f;
-		[SerializeField]
-		float m_EndWidth = 1f;
-		[SerializeField]
-		bool m_UseWorldSpace = true;
-		[SerializeField]
-		bool m_Loop;
 
 		public int positionCount
 		{
@@ -291,18 +215,6 @@ namespace UnityEngine
 			return m_Positions[index];
 		}
 
-		public void SetPositions(Vector3[] positions)
-		{
-			Array.Copy(positions, m_Positions, Math.Min(positions.Length, m_Positions.Length));
-		}
-
-		public int GetPositions(Vector3[] positions)
-		{
-			int n = Math.Min(positions.Length, m_Positions.Length);
-			Array.Copy(m_Positions, positions, n);
-			return n;
-		}
-
 		public Color startColor
 		{
 			get { return m_StartColor; }
@@ -319,30 +231,6 @@ namespace UnityEngine
 		{
 			get { return m_WidthMultiplier; }
 			set { m_WidthMultiplier = value; }
-		}
-
-		public float startWidth
-		{
-			get { return m_StartWidth; }
-			set { m_StartWidth = value; }
-		}
-
-		public float endWidth
-		{
-			get { return m_EndWidth; }
-			set { m_EndWidth = value; }
-		}
-
-		public bool useWorldSpace
-		{
-			get { return m_UseWorldSpace; }
-			set { m_UseWorldSpace = value; }
-		}
-
-		public bool loop
-		{
-			get { return m_Loop; }
-			set { m_Loop = value; }
 		}
 	}
 
@@ -372,11 +260,4 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-	public enum ShadowCastingMode
-	{
-		Off = 0,
-		On = 1,
-		TwoSided = 2,
-		ShadowsOnly = 3
-	}
 }

@@ -18,19 +18,6 @@ namespace UnityEngine
 		BGRA32 = 14
 	}
 
-	public enum FilterMode
-	{
-		Point = 0,
-		Bilinear = 1,
-		Trilinear = 2
-	}
-
-	public enum TextureWrapMode
-	{
-		Repeat = 0,
-		Clamp = 1
-	}
-
 	public class Texture : Object
 	{
 		[SerializeField]
@@ -53,10 +40,6 @@ namespace UnityEngine
 			get { return m_Height; }
 			set { m_Height = value; }
 		}
-
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-
-		public TextureWrapMode wrapMode { get; set; }
 	}
 
 	public sealed class Texture2D : Texture
@@ -90,16 +73,6 @@ namespace UnityEngine
 			for (int i = 0; i < m_Pixels.Length; i++) m_Pixels[i] = Opaque(m_Pixels[i]);
 		}
 
-		public TextureFormat format
-		{
-			get { return m_Format; }
-		}
-
-		public int mipmapCount
-		{
-			get { return m_MipChain ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(m_Width, m_Height)), 2)) : 1; }
-		}
-
 		// A format without alpha reads back opaque.
 		Color32 Opaque(Color32 c)
 		{
@@ -120,24 +93,6 @@ namespace UnityEngine
 				return;
 			}
 			for (int i = 0; i < m_Pixels.Length; i++) m_Pixels[i] = Opaque(colors[i]);
-		}
-
-		public Color[] GetPixels()
-		{
-			return Array.ConvertAll(m_Pixels, c => (Color)c);
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			SetPixels32(colors != null ? Array.ConvertAll(colors, c => (Color32)c) : null);
-		}
-
-		public Color GetPixel(int x, int y)
-		{
-			if (m_Width == 0 || m_Height == 0) return Color.clear;
-			x = Mathf.Clamp(x, 0, m_Width - 1);
-			y = Mathf.Clamp(y, 0, m_Height - 1);
-			return m_Pixels[y * m_Width + x];
 		}
 
 		public void SetPixel(int x, int y, Color color)
@@ -163,20 +118,8 @@ namespace UnityEngine
 		{
 		}
 
-		public void Apply(bool updateMipmaps)
-		{
-		}
-
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
 		{
-		}
-
-		public bool Resize(int width, int height)
-		{
-			m_Width = width;
-			m_Height = height;
-			m_Pixels = new Color32[Math.Max(0, width * height)];
-			return true;
 		}
 	}
 
@@ -200,26 +143,6 @@ namespace UnityEngine
 			m_Width = width;
 			m_Height = height;
 			m_Depth = depth;
-		}
-
-		public int depth
-		{
-			get { return m_Depth; }
-			set { m_Depth = value; }
-		}
-
-		public bool Create()
-		{
-			return true;
-		}
-
-		public void Release()
-		{
-		}
-
-		public bool IsCreated()
-		{
-			return true;
 		}
 	}
 
@@ -258,30 +181,9 @@ namespace UnityEngine
 			return sprite;
 		}
 
-		public Texture2D texture
-		{
-			get { return m_Texture; }
-		}
-
 		public Rect rect
 		{
 			get { return m_Rect; }
-		}
-
-		public Rect textureRect
-		{
-			get { return m_Rect; }
-		}
-
-		/// <summary>The pivot in pixels from the bottom-left of the rect.</summary>
-		public Vector2 pivot
-		{
-			get { return m_Pivot; }
-		}
-
-		public float pixelsPerUnit
-		{
-			get { return m_PixelsPerUnit; }
 		}
 
 		/// <summary>The box of the sprite in its local space (world units), around its pivot.</summary>
@@ -300,21 +202,6 @@ namespace UnityEngine
 	{
 		public Font()
 		{
-		}
-
-		public Font(string name)
-		{
-			this.name = name;
-		}
-
-		public int fontSize
-		{
-			get { return 16; }
-		}
-
-		public bool dynamic
-		{
-			get { return true; }
 		}
 	}
 }

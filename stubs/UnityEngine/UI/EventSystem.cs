@@ -102,44 +102,19 @@ namespace UnityEngine.EventSystems
 		{
 			system = eventSystem;
 		}
-
-		public bool used { get; private set; }
-
-		public GameObject selectedObject
-		{
-			get { return system != null ? system.currentSelectedGameObject : EventSystem.selected; }
-		}
-
-		public void Use()
-		{
-			used = true;
-		}
 	}
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton
-		{
-			Left = 0,
-			Right = 1,
-			Middle = 2
-		}
-
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem)
 		{
 		}
 
 		public Vector2 position { get; set; }
 
-		public Vector2 delta { get; set; }
-
 		public GameObject pointerEnter { get; set; }
 
-		public GameObject pointerPress { get; set; }
-
 		public GameObject pointerDrag { get; set; }
-
-		public InputButton button { get; set; }
 
 		public int clickCount { get; set; }
 
@@ -149,13 +124,7 @@ namespace UnityEngine.EventSystems
 	public struct RaycastResult
 	{
 		public GameObject gameObject;
-		public float distance;
 		public int index;
-
-		public bool isValid
-		{
-			get { return gameObject != null; }
-		}
 	}
 
 	public class EventSystem : UIBehaviour
@@ -168,11 +137,6 @@ namespace UnityEngine.EventSystems
 		{
 			get { return currentSystem; }
 			set { currentSystem = value; }
-		}
-
-		public GameObject currentSelectedGameObject
-		{
-			get { return selected; }
 		}
 
 		protected override void OnEnable()
@@ -190,11 +154,6 @@ namespace UnityEngine.EventSystems
 			return hovered != null && hovered.activeInHierarchy;
 		}
 
-		public bool IsPointerOverGameObject(int pointerId)
-		{
-			return IsPointerOverGameObject();
-		}
-
 		/// <summary>What lies under the pointer: the object it is over and the raycast-target graphics above it.</summary>
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
 		{
@@ -209,11 +168,6 @@ namespace UnityEngine.EventSystems
 					raycastResults.Add(new RaycastResult { gameObject = t.gameObject, index = i++ });
 				}
 			}
-		}
-
-		public void SetSelectedGameObject(GameObject selection)
-		{
-			Select(selection);
 		}
 
 		static void Select(GameObject selection)

@@ -38,16 +38,6 @@ namespace UnityEngine.UI
 			get { return transform as RectTransform; }
 		}
 
-		public CanvasRenderer canvasRenderer
-		{
-			get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); }
-		}
-
-		public Canvas canvas
-		{
-			get { return GetComponentInParent<Canvas>(); }
-		}
-
 		public virtual bool Raycast(Vector2 sp, Camera eventCamera)
 		{
 			return isActiveAndEnabled;
@@ -61,46 +51,22 @@ namespace UnityEngine.UI
 		{
 		}
 
-		public virtual void SetAllDirty()
-		{
-			SetVerticesDirty();
-			SetMaterialDirty();
-		}
-
 		protected virtual void OnPopulateMesh(VertexHelper vh)
 		{
 			vh.Clear();
-		}
-
-		public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-		{
-			canvasRenderer.SetAlpha(alpha);
-		}
-
-		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-		{
-			color = useAlpha ? targetColor : new Color(targetColor.r, targetColor.g, targetColor.b, color.a);
 		}
 	}
 
 	public abstract class MaskableGraphic : Graphic
 	{
-		public bool maskable { get; set; } = true;
 	}
 
 	public class Text : MaskableGraphic, IScreenText
 	{
 		[SerializeField]
 		string m_Text = "";
-		public Font font;
 		public int fontSize = 14;
-		public FontStyle fontStyle;
-		public TextAnchor alignment;
-		public bool supportRichText = true;
-		public bool resizeTextForBestFit;
 		public float lineSpacing = 1f;
-		public HorizontalWrapMode horizontalOverflow;
-		public VerticalWrapMode verticalOverflow;
 
 		public virtual string text
 		{
@@ -148,40 +114,13 @@ namespace UnityEngine.UI
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type
-		{
-			Simple = 0,
-			Sliced = 1,
-			Tiled = 2,
-			Filled = 3
-		}
-
-		public enum FillMethod
-		{
-			Horizontal = 0,
-			Vertical = 1,
-			Radial90 = 2,
-			Radial180 = 3,
-			Radial360 = 4
-		}
-
 		[SerializeField]
 		Sprite m_Sprite;
-		public Type type;
-		public FillMethod fillMethod;
 		public bool preserveAspect;
-		public bool fillClockwise = true;
-		public int fillOrigin;
 		[SerializeField]
 		float m_FillAmount = 1f;
 
 		public Sprite sprite
-		{
-			get { return m_Sprite; }
-			set { m_Sprite = value; }
-		}
-
-		public Sprite overrideSprite
 		{
 			get { return m_Sprite; }
 			set { m_Sprite = value; }
@@ -197,56 +136,21 @@ namespace UnityEngine.UI
 	public class RawImage : MaskableGraphic
 	{
 		public Texture texture;
-		public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
 	}
 
 	public class VertexHelper
 	{
 		readonly List<Vector3> positions = new List<Vector3>();
 
-		public int currentVertCount
-		{
-			get { return positions.Count; }
-		}
-
 		public void Clear()
 		{
 			positions.Clear();
 		}
-
-		public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
-		{
-			positions.Add(position);
-		}
-
-		public void AddTriangle(int idx0, int idx1, int idx2)
-		{
-		}
-	}
-
-	public enum HorizontalWrapMode
-	{
-		Wrap = 0,
-		Overflow = 1
-	}
-
-	public enum VerticalWrapMode
-	{
-		Truncate = 0,
-		Overflow = 1
 	}
 }
 
 namespace UnityEngine
 {
-	public enum FontStyle
-	{
-		Normal = 0,
-		Bold = 1,
-		Italic = 2,
-		BoldAndItalic = 3
-	}
-
 	public enum TextAnchor
 	{
 		UpperLeft = 0,

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI's layout and canvas pieces (Unity engine): Canvas, CanvasGroup, CanvasRenderer,
-// CanvasScaler, layout groups and fitters, masks and shadows. They hold their settings; nothing is laid out on a
+// CanvasScaler, the layout group, element and aspect fitter. They hold their settings; nothing is laid out on a
 // screen, except that a LayoutGroup lists its children for the subclasses that place them.
 using System;
 using System.Collections.Generic;
@@ -8,32 +8,11 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-	public enum RenderMode
-	{
-		ScreenSpaceOverlay = 0,
-		ScreenSpaceCamera = 1,
-		WorldSpace = 2
-	}
-
 	public sealed class Canvas : Behaviour
 	{
-		public RenderMode renderMode;
-		public Camera worldCamera;
 		public float scaleFactor = 1f;
 		public bool overrideSorting;
 		public int sortingOrder;
-		public float planeDistance = 100f;
-		public int sortingLayerID;
-		public string sortingLayerName = "Default";
-
-		public bool isRootCanvas
-		{
-			get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; }
-		}
-
-		public static void ForceUpdateCanvases()
-		{
-		}
 	}
 
 	public sealed class CanvasGroup : Behaviour
@@ -47,19 +26,11 @@ namespace UnityEngine
 	public sealed class CanvasRenderer : Component
 	{
 		float alpha = 1f;
-		public Color color = Color.white;
 
 		public void SetAlpha(float value)
 		{
 			alpha = value;
 		}
-
-		public float GetAlpha()
-		{
-			return alpha;
-		}
-
-		public bool cull { get; set; }
 	}
 
 	public interface ICanvasRaycastFilter
@@ -77,14 +48,6 @@ namespace UnityEngine
 
 		public RectOffset()
 		{
-		}
-
-		public RectOffset(int left, int right, int top, int bottom)
-		{
-			this.left = left;
-			this.right = right;
-			this.top = top;
-			this.bottom = bottom;
 		}
 
 		public int horizontal
@@ -120,10 +83,6 @@ namespace UnityEngine
 		public void Add(Object driver, RectTransform rectTransform, DrivenTransformProperties drivenProperties)
 		{
 		}
-
-		public void Clear()
-		{
-		}
 	}
 
 	public static class RectTransformUtility
@@ -134,18 +93,6 @@ namespace UnityEngine
 			var hovered = EventSystem.hovered;
 			return hovered != null && rect != null && hovered.transform.IsChildOf(rect);
 		}
-
-		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-		{
-			return RectangleContainsScreenPoint(rect, screenPoint);
-		}
-
-		public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
-		{
-			var p = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, 0f));
-			localPoint = new Vector2(p.x, p.y);
-			return true;
-		}
 	}
 }
 
@@ -153,84 +100,21 @@ namespace UnityEngine.UI
 {
 	public class CanvasScaler : UIBehaviour
 	{
-		public enum ScaleMode
-		{
-			ConstantPixelSize = 0,
-			ScaleWithScreenSize = 1,
-			ConstantPhysicalSize = 2
-		}
-
-		public ScaleMode uiScaleMode;
-		public float scaleFactor = 1f;
 		public Vector2 referenceResolution = new Vector2(1920f, 1080f);
-		public float matchWidthOrHeight;
 	}
 
 	public class GraphicRaycaster : UIBehaviour
 	{
 	}
 
-	public class Mask : UIBehaviour
-	{
-		public bool showMaskGraphic = true;
-	}
-
-	public class RectMask2D : UIBehaviour
-	{
-	}
-
-	public abstract class BaseMeshEffect : UIBehaviour
-	{
-	}
-
-	public class Shadow : BaseMeshEffect
-	{
-		public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
-		public Vector2 effectDistance = new Vector2(1f, -1f);
-		public bool useGraphicAlpha = true;
-	}
-
-	public class Outline : Shadow
-	{
-	}
-
 	public class AspectRatioFitter : UIBehaviour
 	{
-		public enum AspectMode
-		{
-			None = 0,
-			WidthControlsHeight = 1,
-			HeightControlsWidth = 2,
-			FitInParent = 3,
-			EnvelopeParent = 4
-		}
-
-		public AspectMode aspectMode;
 		public float aspectRatio = 1f;
-	}
-
-	public class ContentSizeFitter : UIBehaviour
-	{
-		public enum FitMode
-		{
-			Unconstrained = 0,
-			MinSize = 1,
-			PreferredSize = 2
-		}
-
-		public FitMode horizontalFit;
-		public FitMode verticalFit;
 	}
 
 	public class LayoutElement : UIBehaviour
 	{
 		public bool ignoreLayout;
-		public float minWidth = -1f;
-		public float minHeight = -1f;
-		public float preferredWidth = -1f;
-		public float preferredHeight = -1f;
-		public float flexibleWidth = -1f;
-		public float flexibleHeight = -1f;
 	}
 
 	public abstract class LayoutGroup : UIBehaviour
@@ -269,26 +153,6 @@ namespace UnityEngine.UI
 				return transform.children.OfType<RectTransform>()
 					.Where(c => c.gameObject.activeInHierarchy && !(c.GetComponent<LayoutElement>()?.ignoreLayout ?? false)).ToList();
 			}
-		}
-
-		public float minWidth
-		{
-			get { return minSize.x; }
-		}
-
-		public float preferredWidth
-		{
-			get { return preferredSize.x; }
-		}
-
-		public float minHeight
-		{
-			get { return minSize.y; }
-		}
-
-		public float preferredHeight
-		{
-			get { return preferredSize.y; }
 		}
 
 		public virtual void CalculateLayoutInputHorizontal()
@@ -362,64 +226,6 @@ namespace UnityEngine.UI
 			SetLayoutHorizontal();
 			CalculateLayoutInputVertical();
 			SetLayoutVertical();
-		}
-	}
-
-	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-	{
-		public float spacing;
-		public bool childForceExpandWidth = true;
-		public bool childForceExpandHeight = true;
-		public bool childControlWidth = true;
-		public bool childControlHeight = true;
-
-		public override void CalculateLayoutInputVertical()
-		{
-		}
-
-		public override void SetLayoutHorizontal()
-		{
-		}
-
-		public override void SetLayoutVertical()
-		{
-		}
-	}
-
-	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-	{
-	}
-
-	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
-	{
-	}
-
-	public class GridLayoutGroup : LayoutGroup
-	{
-		public Vector2 cellSize = new Vector2(100f, 100f);
-		public Vector2 spacing;
-
-		public override void CalculateLayoutInputVertical()
-		{
-		}
-
-		public override void SetLayoutHorizontal()
-		{
-		}
-
-		public override void SetLayoutVertical()
-		{
-		}
-	}
-
-	public static class LayoutRebuilder
-	{
-		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-		{
-		}
-
-		public static void MarkLayoutForRebuild(RectTransform rect)
-		{
 		}
 	}
 }

@@ -73,18 +73,11 @@ namespace UnityEngine.UI
 		public Transition transition = Transition.ColorTint;
 		public ColorBlock colors = ColorBlock.defaultColorBlock;
 		public Navigation navigation = Navigation.defaultNavigation;
-		public Graphic targetGraphic;
 
 		public bool interactable
 		{
 			get { return m_Interactable; }
 			set { m_Interactable = value; }
-		}
-
-		public Image image
-		{
-			get { return targetGraphic as Image; }
-			set { targetGraphic = value; }
 		}
 
 		/// <summary>False when this or a CanvasGroup above it is not interactable.</summary>
@@ -125,11 +118,6 @@ namespace UnityEngine.UI
 
 		public virtual void OnDeselect(BaseEventData eventData)
 		{
-		}
-
-		public virtual void Select()
-		{
-			EventSystem.current?.SetSelectedGameObject(gameObject);
 		}
 	}
 
@@ -187,11 +175,6 @@ namespace UnityEngine.UI
 			set { Set(value, true); }
 		}
 
-		public void SetIsOnWithoutNotify(bool value)
-		{
-			Set(value, false);
-		}
-
 		protected override void Start()
 		{
 			if (m_Group != null && !m_Group.toggles.Contains(this)) m_Group.toggles.Add(this);
@@ -224,34 +207,6 @@ namespace UnityEngine.UI
 	{
 		internal readonly List<Toggle> toggles = new List<Toggle>();
 		public bool allowSwitchOff;
-
-		public bool AnyTogglesOn()
-		{
-			return toggles.Any(t => t.isOn);
-		}
-
-		public IEnumerable<Toggle> ActiveToggles()
-		{
-			return toggles.Where(t => t.isOn);
-		}
-
-		public void SetAllTogglesOff()
-		{
-			bool old = allowSwitchOff;
-			allowSwitchOff = true;
-			foreach (var t in toggles.ToArray()) t.isOn = false;
-			allowSwitchOff = old;
-		}
-
-		public void RegisterToggle(Toggle toggle)
-		{
-			if (!toggles.Contains(toggle)) toggles.Add(toggle);
-		}
-
-		public void UnregisterToggle(Toggle toggle)
-		{
-			toggles.Remove(toggle);
-		}
 	}
 
 	public class Scrollbar : Selectable
@@ -263,7 +218,6 @@ namespace UnityEngine.UI
 
 		[SerializeField]
 		float m_Value;
-		public float size = 0.2f;
 		public int numberOfSteps;
 		public ScrollEvent onValueChanged = new ScrollEvent();
 
@@ -289,7 +243,6 @@ namespace UnityEngine.UI
 		public class OptionData
 		{
 			public string text;
-			public Sprite image;
 
 			public OptionData()
 			{
@@ -335,12 +288,6 @@ namespace UnityEngine.UI
 		public void AddOptions(List<string> options)
 		{
 			m_Options.AddRange(options.Select(o => new OptionData(o)));
-			RefreshShownValue();
-		}
-
-		public void AddOptions(List<OptionData> options)
-		{
-			m_Options.AddRange(options);
 			RefreshShownValue();
 		}
 
@@ -400,16 +347,6 @@ namespace UnityEngine.UI
 		public bool isFocused
 		{
 			get { return EventSystem.selected == gameObject; }
-		}
-
-		public void ActivateInputField()
-		{
-			EventSystem.current?.SetSelectedGameObject(gameObject);
-		}
-
-		public void DeactivateInputField()
-		{
-			if (isFocused) EventSystem.current?.SetSelectedGameObject(null);
 		}
 
 		public override void OnDeselect(BaseEventData eventData)

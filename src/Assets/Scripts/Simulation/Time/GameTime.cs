@@ -215,7 +215,7 @@ public class GameTime : MonoBehaviour
 
 	/// <summary>
 	/// Calls the update on every system of that kind that is still registered when its turn comes.
-	/// Systems may add or remove systems meanwhile. An exception of one system is logged and does not stop the others.
+	/// Systems may add or remove systems meanwhile.
 	/// </summary>
 	private void Dispatch<T>(Action<T> update) where T : class
 	{
@@ -229,14 +229,7 @@ public class GameTime : MonoBehaviour
 			if (updatable == null || !registered.Contains(system))
 				continue;
 
-			try
-			{
-				update(updatable);
-			}
-			catch (Exception exception)
-			{
-				Debug.LogException(exception, system);
-			}
+			update(updatable);
 		}
 
 		dispatching.Clear();
