@@ -43,10 +43,13 @@ namespace Crest.Tests
 			string saved;
 			Vector3[] positions;
 			string data;
-			using (var play = new Play("Game", seed: 1, input: new[] { "wait 60", "press F1" }))
+			using (var play = new Play("Game", seed: 1, input: new[] { "wait 60", "press F1", "wait 2", "press F2" }))
 			{
 				data = play.DataDir;
 				play.Frames(70);
+				// a trade on its way: the deal is held by both cities and by the trader's action
+				Map.current.cities[0].cProps.trade.ForceStartTrade(Map.current.cities[1]);
+				play.Frames(5);
 				saved = World();
 				positions = Positions();
 				Assert.NotEmpty(Map.current.cmdManager.commandments);
@@ -58,6 +61,7 @@ namespace Crest.Tests
 				while (!play.Log.Contains("Loading (100 %): Done") && play.Frames(1) == 1) { }
 
 				Assert.Equal(saved, World());
+				Assert.Same(Map.current.cities[0].cProps.trade.activeTradeDeals.Single(), Map.current.cities[1].cProps.trade.activeTradeDeals.Single());
 				Assert.All(Positions().Zip(positions), p => Assert.InRange(Vector3.Distance(p.First, p.Second), 0f, 0.5f));	// (a frame's walk)
 				Assert.Equal(0, Engine.ExceptionCount);
 				float time = GameTime.GetTotalTime;

@@ -1,7 +1,7 @@
 using System;
 using ProtoBuf;
 
-[ProtoContract]
+[ProtoContract(AsReferenceDefault = true)]
 [Serializable]
 public class TradeDeal
 {
