@@ -49,6 +49,10 @@ namespace Crest.Tests
 				play.Frames(70);
 				// a trade on its way: the deal is held by both cities and by the trader's action
 				Map.current.cities[0].cProps.trade.ForceStartTrade(Map.current.cities[1]);
+				// a follower on its way to its city's monument, which the city holds too
+				var city = Map.current.cities[0];
+				city.followers[0].agent.AddOrder(Skynet.FollowerOrder.Create().SetAndClear(Skynet.Task.Move)
+					.AddAction(Skynet.Action.Create<Skynet.Actions.WalkToTarget>().Set(0, false, city.cProps.monument)));
 				play.Frames(5);
 				saved = World();
 				positions = Positions();
@@ -58,10 +62,11 @@ namespace Crest.Tests
 			Assert.True(File.Exists(Path.Combine(data, "saves", "Crest.sav")));
 			using (var play = new Play("Menu", seed: 2, dataDir: data, input: new[] { "wait 2", "click Canvas/Menu/Continue" }))
 			{
-				while (!play.Log.Contains("Loading (100 %): Done") && play.Frames(1) == 1) { }
+				for (int frame = 0; frame < 300 && !play.Log.Contains("Loading (100 %): Done"); frame++) play.Frames(1);
 
 				Assert.Equal(saved, World());
 				Assert.Same(Map.current.cities[0].cProps.trade.activeTradeDeals.Single(), Map.current.cities[1].cProps.trade.activeTradeDeals.Single());
+				Assert.Same(Map.current.cities[0].GetComponent<CityMonument>(), Map.current.cities[0].cProps.monument);
 				Assert.All(Positions().Zip(positions), p => Assert.InRange(Vector3.Distance(p.First, p.Second), 0f, 0.5f));	// (a frame's walk)
 				Assert.Equal(0, Engine.ExceptionCount);
 				float time = GameTime.GetTotalTime;

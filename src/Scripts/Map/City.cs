@@ -42,7 +42,7 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
     public List<Farm> cityFarms;
     [ProtoMember(6)] [NonSerialized]
     public List<DeathHut> deathHuts;
-    [ProtoMember(7, AsReference = true), NonSerialized]
+    [ProtoMember(40, AsReference = true), NonSerialized]
     public List<Follower> followers;
     [NonSerialized]
     public List<Follower> deadFollowers;
