@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Animator, AnimatorStateInfo, RuntimeAnimatorController and StateMachineBehaviour (Unity
-// engine): the animator keeps its parameters (by name or by hash, the same hash as Unity's) and layer weights. The
+// engine): the animator keeps the parameters its states read (bools, triggers, floats; by name or by hash, Unity's hash). The
 // state machine is only what the host gives a controller (stand-in only: AddState, AddTransition): named, tagged states
 // on the base layer, entered through a trigger (consumed) or a bool; without states no state is ever entered. A state's
 // clip may key the object's active flag (AddActiveKey). An animator whose object becomes active
@@ -17,15 +17,10 @@ namespace UnityEngine
 		[SerializeField]
 		RuntimeAnimatorController m_Controller;
 		[SerializeField]
-		bool m_ApplyRootMotion;
-		[SerializeField]
 		AnimatorUpdateMode m_UpdateMode;
-		float m_Speed = 1f;
 		readonly Dictionary<int, float> floats = new Dictionary<int, float>();
-		readonly Dictionary<int, int> ints = new Dictionary<int, int>();
 		readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
 		readonly List<string> layerNames = new List<string> { "Base Layer" };
-		readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
 		readonly HashSet<int> triggers = new HashSet<int>();
 		int m_State = -1;
 		// How long the current state has played, and how many of its active keys were applied.
@@ -71,9 +66,9 @@ namespace UnityEngine
 			floats[id] = value;
 		}
 
+		/// <summary>No state of the stand-in reads an integer parameter.</summary>
 		public void SetInteger(int id, int value)
 		{
-			ints[id] = value;
 		}
 
 		public void SetBool(string name, bool value)
@@ -116,9 +111,9 @@ namespace UnityEngine
 			return index;
 		}
 
+		/// <summary>The stand-in's states are on the base layer only: no layer's weight changes them.</summary>
 		public void SetLayerWeight(int layerIndex, float weight)
 		{
-			layerWeights[layerIndex] = weight;
 		}
 
 		/// <summary>The state of the base layer when the controller has states (the first is the default one); else the
@@ -170,7 +165,7 @@ namespace UnityEngine
 		{
 			if (m_State < 0) return;
 			var keys = m_Controller.states[m_State].activeKeys;
-			m_StateTime += deltaTime * m_Speed;
+			m_StateTime += deltaTime;
 			while (m_KeysApplied < keys.Count && keys[m_KeysApplied].time <= m_StateTime)
 			{
 				gameObject.SetActive(keys[m_KeysApplied++].active);
@@ -183,7 +178,7 @@ namespace UnityEngine
 			m_State = -1;
 		}
 
-		/// <summary>Advances by deltaTime: computes the root motion and sends OnAnimatorMove (or applies the motion).</summary>
+		/// <summary>Advances by deltaTime: computes the root motion and sends OnAnimatorMove.</summary>
 		public void Update(float deltaTime)
 		{
 			m_DeltaPosition = Vector3.zero;
@@ -195,14 +190,12 @@ namespace UnityEngine
 			if (rule != null)
 			{
 				float multiplier = rule.speedParameter != 0 && floats.TryGetValue(rule.speedParameter, out var m) ? m : 1f;
-				m_DeltaPosition = transform.forward * (rule.metresPerSecond * multiplier * m_Speed * deltaTime);
+				m_DeltaPosition = transform.forward * (rule.metresPerSecond * multiplier * deltaTime);
 			}
-			bool handled = false;
 			foreach (var mb in gameObject.GetComponents<MonoBehaviour>())
 			{
-				if (mb.isActiveAndEnabled) handled |= Engine.CallMessage(mb, "OnAnimatorMove", null);
+				if (mb.isActiveAndEnabled) Engine.CallMessage(mb, "OnAnimatorMove", null);
 			}
-			if (!handled && m_ApplyRootMotion) transform.position += m_DeltaPosition;
 			StepEvents(deltaTime);
 		}
 
@@ -217,7 +210,7 @@ namespace UnityEngine
 					continue;
 				}
 				eventClocks.TryGetValue(e, out float before);
-				float after = before + deltaTime * m_Speed;
+				float after = before + deltaTime;
 				eventClocks[e] = after;
 				int fired = 0;
 				if (e.loop && e.time > 0f) fired = Mathf.FloorToInt(after / e.time) - Mathf.FloorToInt(before / e.time);
