@@ -1,7 +1,7 @@
 // The Game scene, sound and the rest: the sound libraries and the 2D player, the music playlist and its underworld
 // music, the ambience of the ground under the camera, the 3D world's pitch on the speed toggles, the sounds of workers,
 // animals, huts and boats (animation events on their clips), click sounds, the bulletin board's list, the select popup,
-// the follower popups, tooltips, the minimap, the options (UI scale, input profile, tutorial), the Steam review popup and the snow.
+// the follower popups, tooltips, the minimap, the terrain tooltip, the options (UI scale, input profile, tutorial), the Steam review popup and the snow.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -136,6 +136,15 @@ namespace Crest.Host
 				"mouseClickPosOffsetX", -250f, "mouseClickPosOffsetZ", -250f);
 			Build.Add<MiniMap>(miniMap, "miniMapCamera", miniMapCameraScript);
 			Build.Add<MiniMapMarker>(Build.Obj("MiniMapMarker", g.camera.transform), "height", 300f, "rotation", new Vector3(90f, 0f, 0f));
+
+			// ---- Terrain tooltip: the tile under the pointer (type, water, vegetation, a resource near it), after a still moment ----
+			var tileGetter = Build.Add<TileInfoGetter>(Build.Obj("TileInfoGetter"), "layerMask", new LayerMask { value = 1 << LayerMask.NameToLayer("Terrain") }, "size", 1);
+			var tileTooltip = Build.Ui("TileInfoTooltip", ui);
+			tileTooltip.AddComponent<Animator>();
+			tileTooltip.AddComponent<CanvasGroup>();
+			Build.Add<TileInfoTooltip>(tileTooltip, "tileTypeText", Build.Label("Type", tileTooltip.transform), "tileWaterLevelText", Build.Label("Water", tileTooltip.transform),
+				"tileVegetationLevelText", Build.Label("Vegetation", tileTooltip.transform), "tileResourceText", Build.Label("Resource", tileTooltip.transform),
+				"getter", tileGetter, "tooltipOffsetX", 20f, "tooltipOffsetY", -20f, "timeToDisplay", 0.5f);
 
 			// ---- Options: the UI scale (the canvas and the windows on the right follow it), the keyboard's input profile, the tutorial ----
 			ui.gameObject.AddComponent<CanvasScale>();
@@ -317,7 +326,7 @@ namespace Crest.Host
 			var go = Inactive(Build.Ui("FollowerPopup", rightWindows.transform));
 			var t = go.transform;
 			var nameObject = Build.Ui("Name", t);
-			nameObject.AddComponent<InputField>();
+			nameObject.AddComponent<InputField>().textComponent = Build.Label("Text", nameObject.transform);
 			var nameField = Build.Add<FilteredInputField>(nameObject, "messageText", Build.Label("Message", nameObject.transform));
 			Image Icon(string name, Transform parent) => Build.Ui(name, parent).AddComponent<Image>();
 			Image[] Icons(string name, int count)

@@ -227,6 +227,10 @@ namespace Crest.Tests
 					+ LocalizationUtility.GetTextValue("FOLLOWERPOPUP_REASON_" + follower.agent.GetCurrentOrderReasonString().ToUpper()),
 					Find<Text>("Canvas/RightWindows/FollowerPopup/Action").text);
 				Assert.Equal(follower.homeCity.CityName, Find<Tooltip>("Canvas/RightWindows/FollowerPopup/CityIcon")._text);
+				// its name, and its two strongest needs as two sentences; its hut rose with the building sound
+				Assert.Equal(follower.CurrentName.ToUpper(), Find<Text>("Canvas/RightWindows/FollowerPopup/Name/Text").text);
+				Assert.Matches(@"^[^,]+\. [^,]+\.$", Find<Text>("Canvas/RightWindows/FollowerPopup/Needs").text);
+				Assert.Equal("buildingHutBuild", follower.homeHut.GetComponent<AudioSource>().lastOneShotClip.name);
 
 				// its information button opens the page on followers, and time stands still until it is closed
 				play.Frames(1);
@@ -328,6 +332,13 @@ namespace Crest.Tests
 				// the speed toggles' tooltips
 				play.Frames(1);
 				Assert.Equal("Fastest (3)", Find<Text>("Canvas/Tooltip/Label").text);
+
+				// the terrain tooltip: the tile under a still pointer, here the first city's
+				play.Frames(Loaded);
+				var point = Camera.main.WorldToScreenPoint(Map.current.cities[0].centerTile.point);
+				UnityEngine.Input.Play(new[] { "mouse " + point.x + " " + point.y });
+				play.Frames(20);
+				Assert.EndsWith(", City", Find<Text>("Canvas/TileInfoTooltip/Type").text);
 			}
 		}
 

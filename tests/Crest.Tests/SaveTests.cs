@@ -72,6 +72,11 @@ namespace Crest.Tests
 				float time = GameTime.GetTotalTime;
 				play.Frames(20);
 				Assert.True(GameTime.GetTotalTime > time);
+				// the game's start stays the first city's ground when another city is founded
+				UnityEngine.Input.Play(new[] { "press F2" });
+				play.Frames(2);
+				Assert.Equal(Map.current.cities[0].centerTile.type, Statistics.GetInstance().Data.startLocation);
+				Assert.NotEqual(Map.current.cities[0].centerTile.type, Map.current.cities.Last().centerTile.type);
 			}
 		}
 

@@ -31,7 +31,7 @@ namespace Skynet
 		{
 			get
 			{
-				return (currentOrder != null && actionIndex > -1 && actionIndex < currentOrder.actions.Count) ? currentOrder.actions[actionIndex] : null;
+				return (actionIndex > -1 && actionIndex < currentOrder.actions.Count) ? currentOrder.actions[actionIndex] : null;
 			}
 		}
 		public abstract IActionPerformer ActionPerformer { get; }

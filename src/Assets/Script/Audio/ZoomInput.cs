@@ -37,15 +37,6 @@ public class ZoomInput : MonoBehaviour
         cameraController = Camera.main.GetComponent<CameraController>();
     }
 
-    void Update()
-    {
-        zoom = ZoomAmount;
-        if (1f - zoom > altitude)
-            timehigh += Time.unscaledDeltaTime;
-        else
-            timelow += Time.unscaledDeltaTime;
-    }
-
     public CameraAltitude GetAltitude()
     {
         if (timehigh > timelow)

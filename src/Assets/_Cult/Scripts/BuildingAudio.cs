@@ -30,10 +30,10 @@ public class BuildingAudio : MonoBehaviour
   {
 		switch (buildingType) {
 			case Building.DeathHut:
-				clip = GlobalSFXStore.Store.buildingHutBuild;
+				clip = GlobalSFXStore.Store.buildingHutCollapse;
 				break;
 			case Building.DistrictHut:
-				clip = GlobalSFXStore.Store.buildingHutCollapse;
+				clip = GlobalSFXStore.Store.buildingHutBuild;
 				break;
 			case Building.Monument:
 				clip = GlobalSFXStore.Store.monumentBuiltRising;

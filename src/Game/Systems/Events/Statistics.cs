@@ -120,7 +120,7 @@ public class Statistics : GameTimeSystem, ICycleUpdate
 
 
 
-	bool isFirstCityBuilt;
+	[NonSerialized, ProtoMember(5)] bool isFirstCityBuilt;
 
 
 	public void CycleUpdate()

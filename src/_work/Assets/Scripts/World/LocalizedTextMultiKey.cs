@@ -10,7 +10,7 @@ using UnityEngine.UI;
 public class LocalizedTextMultiKey : MonoBehaviour
 {
     public string[] localizedKeys = new string[2];
-    [SerializeField] private string separator = ", ";
+    [SerializeField] private string separator = " ";
 
     private Text textObject;
 
