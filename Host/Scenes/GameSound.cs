@@ -137,8 +137,9 @@ namespace Crest.Host
 			Build.Add<MiniMap>(miniMap, "miniMapCamera", miniMapCameraScript);
 			Build.Add<MiniMapMarker>(Build.Obj("MiniMapMarker", g.camera.transform), "height", 300f, "rotation", new Vector3(90f, 0f, 0f));
 
-			// ---- Terrain tooltip: the tile under the pointer (type, water, vegetation, a resource near it), after a still moment ----
-			var tileGetter = Build.Add<TileInfoGetter>(Build.Obj("TileInfoGetter"), "layerMask", new LayerMask { value = 1 << LayerMask.NameToLayer("Terrain") }, "size", 1);
+			// ---- Terrain tooltip: the tile under the pointer (type, water, vegetation, a resource near it), after a still moment;
+			// its getter looks through the main camera and rests with it in the underworld ----
+			var tileGetter = Build.Add<TileInfoGetter>(Build.Obj("TileInfoGetter", g.camera.transform), "layerMask", new LayerMask { value = 1 << LayerMask.NameToLayer("Terrain") }, "size", 1);
 			var tileTooltip = Build.Ui("TileInfoTooltip", ui);
 			tileTooltip.AddComponent<Animator>();
 			tileTooltip.AddComponent<CanvasGroup>();

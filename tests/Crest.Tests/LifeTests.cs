@@ -19,12 +19,19 @@ namespace Crest.Tests
 				foreach (var agent in agents())
 				{
 					Action previous;
-					if (current.TryGetValue(agent, out previous) && previous != null && previous != agent.CurrentAction)
+					if (current.TryGetValue(agent, out previous) && previous != null && previous != Current(agent))
 						finished.Add(previous.GetType().Name);
-					current[agent] = agent.CurrentAction;
+					current[agent] = Current(agent);
 				}
 			}
 			return finished;
+		}
+
+		/// <summary>The agent's action, none between orders (CurrentAction wants an order).</summary>
+		static Action Current(Agent agent)
+		{
+			var order = typeof(Agent).GetField("currentOrder", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(agent);
+			return order != null ? agent.CurrentAction : null;
 		}
 
 		static void NoErrors(Play play)
