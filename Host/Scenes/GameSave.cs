@@ -67,7 +67,7 @@ namespace Crest.Host
 			g.context.gameOver = g.gameOver;
 		}
 
-		/// <summary>The time speed toggles (pause, 1, 2, 3), locked while the underworld is shown.</summary>
+		/// <summary>The time speed toggles (pause, 1, 2, 3) and their keys, locked while the underworld is shown.</summary>
 		static ScriptableSpeed SpeedToggles(GameScene g, Transform ui)
 		{
 			var panel = Build.Ui("TimeSpeed", ui);
@@ -81,8 +81,21 @@ namespace Crest.Host
 				toggle.onValueChanged.AddPersistentListener(g.speeds, "SetSpeed", speed);
 				return toggle;
 			}
-			return Build.Add<ScriptableSpeed>(panel, "pauseToggle", Speed("Pause", 0), "speed1Toggle", Speed("Speed1", 1),
+			var speeds = Build.Add<ScriptableSpeed>(panel, "pauseToggle", Speed("Pause", 0), "speed1Toggle", Speed("Speed1", 1),
 				"speed2Toggle", Speed("Speed2", 2), "speed3Toggle", Speed("Speed3", 3));
+
+			// ---- Hotkeys: Alpha1-Alpha3 turn the speed toggles on, Space pauses or goes back to the speed before ----
+			var hotkeys = new List<Hotkeys.Hotkey>
+			{
+				new Hotkeys.Hotkey { key = KeyAction.Speed1 },
+				new Hotkeys.Hotkey { key = KeyAction.Speed2 },
+				new Hotkeys.Hotkey { key = KeyAction.Speed3 },
+				new Hotkeys.Hotkey { key = KeyAction.Pause },
+			};
+			for (int i = 0; i < 3; i++) hotkeys[i].action.AddPersistentListener(speeds, "SetSpeed", i + 1);
+			hotkeys[3].action.AddPersistentListener(speeds, "TogglePause");
+			Build.Add<Hotkeys>(Build.Obj("SpeedHotkeys", g.managers), "hotkeys", hotkeys);
+			return speeds;
 		}
 	}
 }

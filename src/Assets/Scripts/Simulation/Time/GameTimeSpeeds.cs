@@ -4,7 +4,7 @@ using ProtoBuf;
 using UnityEngine;
 
 /// <summary>
-/// The game speed chosen by the player (keys Speed1, Speed2, Speed3 and Pause) and the speeds that
+/// The game speed chosen by the player (the speed toggles of ScriptableSpeed) and the speeds that
 /// other parts of the game force for a while (PushOverrideSpeed/PopOverrideSpeed, latest first).
 /// Speed 0 is paused.
 /// </summary>
@@ -28,18 +28,6 @@ public class GameTimeSpeeds : MonoBehaviour
 	private int speedBeforePause;
 
 	private readonly Stack<int> overrideSpeeds = new Stack<int>();
-
-	void Update()
-	{
-		if (cInput.GetKeyDown(KeyAction.Speed1))
-			SetSpeed(1);
-		if (cInput.GetKeyDown(KeyAction.Speed2))
-			SetSpeed(2);
-		if (cInput.GetKeyDown(KeyAction.Speed3))
-			SetSpeed(3);
-		if (cInput.GetKeyDown(KeyAction.Pause))
-			TogglePause();
-	}
 
 	public void SetDefaultSpeed()
 	{
