@@ -1,14 +1,16 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Behaviors.Scaled;
 using ProtoBuf;
 using Random = UnityEngine.Random;
 
 /// <summary>
 /// Lays out the seasons of each cycle's periods and tells listeners when the season changes.
+/// Puts a snow cloud over each island while the rain season lasts.
 /// </summary>
 [ProtoContract(AsReferenceDefault = true)]
-public class SeasonManager : GameTimeSystem, IAgeUpdate
+public class SeasonManager : GameTimeSystem, IPeriodUpdate
 {
 	public static SeasonManager instance { get; private set; }
 
@@ -35,9 +37,16 @@ public class SeasonManager : GameTimeSystem, IAgeUpdate
 
 	public SeasonType CurrentSeasonType { get { return currentSeason; } }
 
+	[Tooltip("The snow cloud put over each island in the rain season; its position is the cloud's height over the island")]
+	[SerializeField]
+	private SnowCloud snowCloudPrefab;
+
+	private readonly List<SnowCloud> snowClouds = new List<SnowCloud>();
+
 	private void Awake()
 	{
 		instance = this;
+		OnSeasonChange += SetSnowClouds;
 	}
 
 	private void OnDestroy()
@@ -65,7 +74,7 @@ public class SeasonManager : GameTimeSystem, IAgeUpdate
 		return periodSeasons[period - 1];
 	}
 
-	public void AgeUpdate()
+	public void PeriodUpdate()
 	{
 		if (periodSeasons.Count == 0)
 		{
@@ -77,6 +86,33 @@ public class SeasonManager : GameTimeSystem, IAgeUpdate
 		{
 			currentSeason = season;
 			OnSeasonChange(currentSeason);
+		}
+	}
+
+	/// <summary>
+	/// Puts a snow cloud over each island when the rain season begins and removes them when it ends.
+	/// </summary>
+	private void SetSnowClouds(SeasonType season)
+	{
+		foreach (SnowCloud cloud in snowClouds)
+		{
+			Destroy(cloud.gameObject);
+		}
+		snowClouds.Clear();
+
+		if (season != SeasonType.Rain)
+		{
+			return;
+		}
+
+		foreach (Island island in World.GetInstance().islands)
+		{
+			SnowCloud cloud = Instantiate(snowCloudPrefab, transform);
+			cloud.BaseScale = snowCloudPrefab.transform.localScale;
+			cloud.ScaleScalar = island.size;
+			cloud.SetScale(1f);
+			cloud.SetPosition(Behavior.Constant(island.transform.position + snowCloudPrefab.transform.position));
+			snowClouds.Add(cloud);
 		}
 	}
 

@@ -171,10 +171,13 @@ namespace Crest.Host
 			Build.Add<SteamReviewPopup>(review, "hoursPlayedBeforeEnable", 5f, "animationRate", 2f, "animationMagnitude", 0.05f,
 				"closeButton", Build.Button("Close", review.transform, "Close"), "openURLButton", Build.Button("Review", review.transform, "Review"));
 
-			// ---- Weather: a snow cloud over the world, snowing when the game starts in the rain season ----
-			var snow = Build.Obj("SnowCloud", g.world.transform);
-			snow.transform.position = new Vector3(0f, 30f, 0f);
-			Build.Add<SnowCloud>(snow, "snow", Build.Obj("Snow", snow.transform).AddComponent<ParticleSystem>());
+			// ---- Weather: the snow cloud SeasonManager puts 30 units over each island while the rain season lasts ----
+			var snow = Build.Prefab("SnowCloud", go =>
+			{
+				go.transform.position = new Vector3(0f, 30f, 0f);
+				Build.Add<SnowCloud>(go, "snow", Build.Obj("Snow", go.transform).AddComponent<ParticleSystem>());
+			});
+			Build.Set(g.seasonManager, "snowCloudPrefab", snow.GetComponent<SnowCloud>());
 		}
 
 		/// <summary>The sounds of the living world: animation events on the workers', animals' and boats' clips.</summary>
