@@ -149,7 +149,7 @@ namespace Crest.Tests
 		[Fact]
 		public void AnAssociationFormsAndAPriestOfItsBlessedCityCarriesItToTheNextCity()
 		{
-			using (var play = new Play("Game", input: Proclaim(Word.Savannah, Verb.Produce, Word.Jungle, "press C", "press Alpha3")))
+			using (var play = new Play("Game", seed: 4, input: Proclaim(Word.Savannah, Verb.Produce, Word.Jungle, "press C", "press Alpha3")))
 			{
 				play.Frames(70);
 				// a second city beside the first, as followers found one

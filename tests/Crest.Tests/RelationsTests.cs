@@ -154,7 +154,7 @@ namespace Crest.Tests
 		[Fact]
 		public void TheCalendarShowsTheSeasonsAndAStarvingCitysChallengeUntilItEatsAgain()
 		{
-			using (var play = new Play("Game", seed: 1))
+			using (var play = new Play("Game", seed: 4))
 			{
 				var map = Start(play);
 				var city = Found(map, map.cities[0].island);
