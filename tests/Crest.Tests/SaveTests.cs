@@ -72,11 +72,13 @@ namespace Crest.Tests
 				float time = GameTime.GetTotalTime;
 				play.Frames(20);
 				Assert.True(GameTime.GetTotalTime > time);
-				// the game's start stays the first city's ground when another city is founded
-				UnityEngine.Input.Play(new[] { "press F2" });
-				play.Frames(2);
-				Assert.Equal(Map.current.cities[0].centerTile.type, Statistics.GetInstance().Data.startLocation);
-				Assert.NotEqual(Map.current.cities[0].centerTile.type, Map.current.cities.Last().centerTile.type);
+				// the game's start stays the first city's ground when a city is founded on other ground (as F2 founds one)
+				var island = Map.current.cities[0].island;
+				var start = Map.current.cities[0].centerTile.type;
+				var location = Enumerable.Range(0, 100).Select(_ => IslandGetters.FindAnyCityLocation(island))
+					.First(l => l.HasValue && l.Value._1.type != start).Value;
+				Map.current.CreateCity(island, location._1, location._2.ToList(), Map.current.CreateFollowerDomain(location._1));
+				Assert.Equal(start, Statistics.GetInstance().Data.startLocation);
 			}
 		}
 

@@ -23,15 +23,10 @@ public class GameTimeSpeeds : MonoBehaviour
 	[ProtoMember(1)]
 	private int speed;
 
-	[NonSerialized]
-	[ProtoMember(2)]
-	private int speedBeforePause;
-
 	private readonly Stack<int> overrideSpeeds = new Stack<int>();
 
 	public void SetDefaultSpeed()
 	{
-		speedBeforePause = defaultSpeed;
 		SetSpeed(defaultSpeed);
 	}
 
@@ -45,18 +40,8 @@ public class GameTimeSpeeds : MonoBehaviour
 	/// </summary>
 	public void SetSpeed(int speed)
 	{
-		if (this.speed != 0)
-			speedBeforePause = this.speed;
 		this.speed = speed;
 		Apply();
-	}
-
-	/// <summary>
-	/// Pauses, or goes back to the speed before the pause.
-	/// </summary>
-	public void TogglePause()
-	{
-		SetSpeed(speed == 0 ? Mathf.Max(speedBeforePause, 1) : 0);
 	}
 
 	/// <summary>
