@@ -627,7 +627,7 @@ public class TabletGUI : MonoBehaviour
             .Concat(Enumerable.Repeat("Associated", 1))
             .Concat(Enumerable.Repeat("Unassociated", 1))
             .Concat(Map.current.cities.Where(c => !c.isRazed).Select(c => "City: " + c.CityName))
-            .Concat(islandsInhabited.Count() < 1 ?
+            .Concat(islandsInhabited.Count() >= 1 ?
                 islandsInhabited.Scan(0, (acc, _) => acc + 1).Tail().Select(n => "Island: " + n) :
                 Enumerable.Empty<string>())
             .Concat(cmdManager.commandments.Select(c => c.foundation)
