@@ -91,8 +91,8 @@ namespace Crest.Host
 			g.tablet = Build.Add<TabletGUI>(tabletObject, "itemPrefab", TabletItemPrefab(g), "itemSpacing", 10f, "itemMargin", 10f,
 				"charactersPerLine", 30, "tabletItemRepositionTime", 0.3f, "noCommandmentsText", noCommandments,
 				"discoPanelNotifyer", g.cmdTabletNotifier, "tooltip", g.tooltip,
-				"sortDropdown", Build.Ui("Sort", tabletObject.transform).AddComponent<Dropdown>(),
-				"filterDropdown", Build.Ui("Filter", tabletObject.transform).AddComponent<Dropdown>(),
+				"sortDropdown", Dropdown("Sort", tabletObject.transform),
+				"filterDropdown", Dropdown("Filter", tabletObject.transform),
 				"scrollbar", Build.Ui("Scrollbar", tabletObject.transform).AddComponent<Scrollbar>(),
 				"OtherWordParent", (RectTransform)Build.Ui("OtherWords", tabletObject.transform).transform,
 				"CommandmentSubtitle", Build.Label("Subtitle", tabletObject.transform),
@@ -437,6 +437,13 @@ namespace Crest.Host
 			if (type == global::WordSlot.Type.Condition) Build.Add<Tooltip>(go, "tooltip", tooltip);
 			return Build.Add<WordSlot>(go, "type", type, "image", image, "text", subtitle,
 				"unaffectedImage", Build.Ui("Unaffected", go.transform).AddComponent<Image>());
+		}
+
+		/// <summary>A dropdown with the caption its chosen option is written to.</summary>
+		static Dropdown Dropdown(string name, Transform parent)
+		{
+			var go = Build.Ui(name, parent);
+			return Build.Add<Dropdown>(go, "captionText", Build.Label("Label", go.transform));
 		}
 
 		static Notifier Notifier(string name, Transform parent)
