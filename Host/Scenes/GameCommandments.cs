@@ -70,7 +70,7 @@ namespace Crest.Host
 
 			// ---- DoctrineManager (tag DoctrineManager): the doctrines' values ----
 			g.doctrineManager = Build.Add<DoctrineManager>(Build.Obj("DoctrineManager", g.managers, "DoctrineManager"),
-				"commandmentLibrary", ScriptableObject.CreateInstance<DoctrineCommandmentLibrary>(),
+				"commandmentLibrary", Build.Asset<DoctrineCommandmentLibrary>("Values/DoctrineCommandmentLibrary"),
 				"blankValue", Build.Asset<CityDoctrineValues>("Values/CityDoctrineValues_Blank"),
 				"uiData", ScriptableObject.CreateInstance<DoctrineUIData>(),
 				"values", new[]

@@ -77,6 +77,42 @@ namespace Crest.Tests
 		}
 
 		[Fact]
+		public void ACommandmentOneDoctrineLikesAndAnotherDislikesIsJudgedSo()
+		{
+			using (var play = new Play("Game", input: Proclaim(Word.Savannah, Verb.Produce, Word.Metals, "click Canvas/BulletinBoard/Open", "wait 2")))
+			{
+				play.Frames(55);
+				// a second city beside the first; the first follows the Profiteers (abundance first), the second the
+				// Maintainers (abundance last)
+				var first = Map.current.cities[0];
+				IslandGetters.FindCityLocation(first.island, first.centerTile, first.GetProminentBiome(), null).Do(t =>
+				{
+					var city = Map.current.CreateCity(first.island, t._1, t._2.ToList(), Map.current.CreateFollowerDomain(t._1));
+					for (int i = 0; i < 4; i++) city.BirthFollower();
+				});
+				var second = Map.current.cities.Single(c => c != first);
+				first.cProps.doctrine.SetNewDoctrineValuesByType(DoctrineType.Profiteers);
+				second.cProps.doctrine.SetNewDoctrineValuesByType(DoctrineType.Maintainers);
+				first.cProps.faith.ChangeCurrentFaithUnits(-50);
+				float firstFaith = first.cProps.faith.GetCurrentFaithUnits(), secondFaith = second.cProps.faith.GetCurrentFaithUnits();
+
+				play.Frames(15);
+
+				// producing metals raises abundance: the Profiteers love it, the Maintainers hate it, and their faith follows
+				var commandment = Assert.Single(CommandmentManager.instance.commandments);
+				Assert.Equal(CityFaith.CommandmentLikeState.Popular, first.cProps.faith.GetCommandmentFaithList().Single(f => f.commandment == commandment).likedState);
+				Assert.Equal(CityFaith.CommandmentLikeState.Unpopular, second.cProps.faith.GetCommandmentFaithList().Single(f => f.commandment == commandment).likedState);
+				// (both cities gain the god's presence bonus of a proclamation besides)
+				Assert.Equal(Values.cityFaith.popularCommandmentEffect - Values.cityFaith.unpopularCommandmentEffect,
+					(first.cProps.faith.GetCurrentFaithUnits() - firstFaith) - (second.cProps.faith.GetCurrentFaithUnits() - secondFaith));
+				var screen = Screen();
+				Assert.Contains(screen, l => l.EndsWith("/Title: A commandment is liked"));
+				Assert.Contains(screen, l => l.EndsWith("/Title: A commandment is disliked"));
+				NoErrors(play);
+			}
+		}
+
+		[Fact]
 		public void ACondemnedCommandmentCostsFaithRunsOutOfLifeAndIsRemovedWhileTheTabletIsShown()
 		{
 			using (var play = new Play("Game", input: Proclaim(Word.Savannah, Verb.Produce, Word.Metals, "press C")))
