@@ -147,6 +147,14 @@ namespace Crest.Tests
 				Assert.Contains("Canvas/Calendar/Period: 2", screen);
 				RunUntil(play, () => opinion.LastOpinionChange != 0f, 100);
 				Assert.Equal(opinion.LastOpinionChange, opinion.Opinion);
+
+				// every fourth period the faithful cities give 2 influence each, announced as a gain
+				RunUntil(play, () => CalendarProgressionSystem.instance.currentPeriod == 5, 600);
+				play.Frames(1);
+				screen = Screen();
+				Assert.Contains("Canvas/GodCurrencyNotification/Text: +4 Influence", screen);
+				Assert.Contains("Canvas/BulletinBoard/NewMessage/Message/Description: 4 influence gained.", screen);
+				Assert.Contains("Canvas/Influence: 8/100", screen);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}

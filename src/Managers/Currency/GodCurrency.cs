@@ -70,7 +70,7 @@ public class GodCurrency : GameTimeSystem, IPeriodUpdate
             currentInfluence = Values.ClampInfluence(value);
             OnInfluenceChanged(oldValue, currentInfluence);
 
-            int reward = currentInfluence - oldValue;
+            int reward = currentInfluence - Mathf.Max(oldValue, 0);
             bool isReward = reward > 0;
 
             if(currentInfluenceText != null)
@@ -116,7 +116,7 @@ public class GodCurrency : GameTimeSystem, IPeriodUpdate
     {
         if(gameTime.totalPeriods % Values.influenceValues.periodsPerReward == 0)
         {
-            currentInfluence += Values.TotalInfluenceReward(map);
+            SetCurrency(currentInfluence + Values.TotalInfluenceReward(map));
         }
 
         BaseIncrease();
