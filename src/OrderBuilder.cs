@@ -1147,7 +1147,7 @@ namespace Skynet
 						foreach ( var opinion in opinions )
 						{
 							CityFeelings feeling = opinion.GetCurrentFeeling();
-							if ( !opinion.allianceCommandedByGod && feeling == CityFeelings.Indifference )
+							if ( !opinion.allianceCommandedByGod && feeling == CityFeelings.Love )
 							{
 								if(opinion.Concern < DiplomacyRules.instance.minimumConcernToAllianceOrWar)
 								{

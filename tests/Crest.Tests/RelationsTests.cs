@@ -227,14 +227,13 @@ namespace Crest.Tests
 				ours.Concern = 90f;
 				Assert.True(DiplomacyRules.IsAlliancePossible(ours));
 
-				// long acquainted and inclined to ally; the alliance needs our indifference and their love
+				// long acquainted, inclined to ally and in love with each other
 				foreach (var opinion in new[] { ours, theirs })
 				{
 					opinion.Concern = 100f;
 					opinion.allianceInclination = 100f;
+					opinion.OverrideOpinion(100f);
 				}
-				ours.OverrideOpinion(-15f);
-				theirs.OverrideOpinion(100f);
 				// we want metal, which they have plenty of
 				second.cProps.storage.GiveResource(1000, Resource.Metal);
 				first.cProps.trade.IncreaseTradeDesire(Resource.Metal, true);
@@ -265,7 +264,7 @@ namespace Crest.Tests
 					Assert.True(line.outwealthSpriteGO.activeSelf && line.metalSpriteGO.activeSelf && !line.foodSpriteGO.activeSelf);
 
 					RunUntil(play, () => ours.allianceActive, 600);
-					Assert.Equal(new[] { first, second }, allied);
+					Assert.Equal(new[] { first, second }, allied.OrderBy(map.cities.IndexOf));
 					Assert.True(theirs.allianceActive);
 					Assert.Contains(Screen(), l => l.Contains("eventAllianceStarted"));
 					RunUntil(play, () => completed.Count > 0, 600);
@@ -273,6 +272,23 @@ namespace Crest.Tests
 					Assert.Empty(first.cProps.trade.activeTradeDeals);
 					play.Frames(1);
 					Assert.Empty(UnityEngine.Object.FindObjectsOfType<RelationsLine>());
+
+					// the envoy has ended on both sides: the city that received it sends one of its own to a new city
+					var third = Found(map, first.island);
+					play.Frames(1);
+					var toThird = second.cityRelations.GetOpinionByCity(third);
+					var fromThird = third.cityRelations.GetOpinionByCity(second);
+					foreach (var opinion in new[] { toThird, fromThird })
+					{
+						opinion.allianceInclination = 100f;
+						opinion.OverrideOpinion(100f);
+					}
+					toThird.Concern = 100f; // only the second city is concerned enough to send
+					RunUntil(play, () => toThird.sendingDiplomat, 100);
+					RunUntil(play, () => toThird.allianceActive, 600);
+					Assert.Equal(new[] { first, second, second, third }, allied.OrderBy(map.cities.IndexOf));
+					// the alliances hold
+					Assert.True(ours.allianceActive && theirs.allianceActive && fromThird.allianceActive);
 				}
 				finally
 				{

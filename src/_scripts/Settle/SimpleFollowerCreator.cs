@@ -31,7 +31,7 @@ public class SimpleFollowerCreator
 
     /// <summary>
     /// A diplomat of each city walks to its meeting tile; once both have arrived they negotiate and walk home.
-    /// Only one side judges the alliance, and only if an alliance is attempted.
+    /// If an alliance is attempted, each side judges it and clears its city's envoy flag.
     /// </summary>
     public void CreateDiplomatFollowers(Map map, Island island, City ourCity, City theirCity, Tile ourTile, Tile theirTile, bool attemptAlliance)
     {
@@ -54,7 +54,7 @@ public class SimpleFollowerCreator
         theirOrder.AddAction(Action.Create<WalkToTarget>().Set(0, false, theirTile));
         theirOrder.AddAction(Action.Create<SignalSemaphore>().Set(theirArrival, false));
         theirOrder.AddAction(Action.Create<WaitForSemaphore>().Set(ourArrival, false, true, ourDiplomat));
-        theirOrder.AddAction(Action.Create<Diplomat>().Set(null, null, ourDiplomat, 6, false, ourDiplomat));
+        theirOrder.AddAction(Action.Create<Diplomat>().Set(attemptAlliance ? theirCity : null, attemptAlliance ? ourCity : null, ourDiplomat, 6, false, ourDiplomat));
         theirOrder.AddAction(Action.Create<WalkToTarget>().Set(0, false, theirCity));
         theirOrder.AddAction(Action.Create<DestroySelf>());
         theirDiplomat.agent.AddOrder(theirOrder);

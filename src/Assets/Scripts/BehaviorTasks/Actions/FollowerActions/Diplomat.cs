@@ -136,7 +136,7 @@ namespace Skynet.Actions
             float minimumInclination = DiplomacyRules.instance.minimunAllianceInclinationNeeded;
             return (opinion.allianceInclination > minimumInclination &&
                     theirOpinion.allianceInclination > minimumInclination &&
-                    opinion.GetCurrentFeeling() == CityFeelings.Indifference &&
+                    opinion.GetCurrentFeeling() == CityFeelings.Love &&
                     theirOpinion.GetCurrentFeeling() == CityFeelings.Love);
         }
 
