@@ -43,6 +43,16 @@ namespace Crest.Tests
 				yield return (Skynet.FollowerOrder)order;
 		}
 
+		/// <summary>A second city with four followers beside the first, as followers found one.</summary>
+		static void FoundBeside(City first)
+		{
+			IslandGetters.FindCityLocation(first.island, first.centerTile, first.GetProminentBiome(), null).Do(t =>
+			{
+				var city = Map.current.CreateCity(first.island, t._1, t._2.ToList(), Map.current.CreateFollowerDomain(t._1));
+				for (int i = 0; i < 4; i++) city.BirthFollower();
+			});
+		}
+
 		static void NoErrors(Play play)
 		{
 			Assert.DoesNotContain(play.Log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
@@ -85,11 +95,7 @@ namespace Crest.Tests
 				// a second city beside the first; the first follows the Profiteers (abundance first), the second the
 				// Maintainers (abundance last)
 				var first = Map.current.cities[0];
-				IslandGetters.FindCityLocation(first.island, first.centerTile, first.GetProminentBiome(), null).Do(t =>
-				{
-					var city = Map.current.CreateCity(first.island, t._1, t._2.ToList(), Map.current.CreateFollowerDomain(t._1));
-					for (int i = 0; i < 4; i++) city.BirthFollower();
-				});
+				FoundBeside(first);
 				var second = Map.current.cities.Single(c => c != first);
 				first.cProps.doctrine.SetNewDoctrineValuesByType(DoctrineType.Profiteers);
 				second.cProps.doctrine.SetNewDoctrineValuesByType(DoctrineType.Maintainers);
@@ -190,11 +196,7 @@ namespace Crest.Tests
 				play.Frames(70);
 				// a second city beside the first, as followers found one
 				var first = Map.current.cities[0];
-				IslandGetters.FindCityLocation(first.island, first.centerTile, first.GetProminentBiome(), null).Do(t =>
-				{
-					var city = Map.current.CreateCity(first.island, t._1, t._2.ToList(), Map.current.CreateFollowerDomain(t._1));
-					for (int i = 0; i < 4; i++) city.BirthFollower();
-				});
+				FoundBeside(first);
 				var commandment = CommandmentManager.instance.commandments[0];
 
 				for (int i = 0; i < 40 && commandment.associations.Count == 0; i++) play.Frames(25);
