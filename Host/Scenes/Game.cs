@@ -1,5 +1,6 @@
 // The Game scene: the objects every part of the game finds (GameTime, SaveDataContext, World, Map, the main camera,
 // the UI canvas), then each part's objects and prefabs (Game*.cs beside this file), in this order.
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -16,6 +17,7 @@ namespace Crest.Host
 		public Map map;
 		public Camera camera;
 		public Transform canvas;
+		public readonly List<Hotkeys.Hotkey> hotkeys = new List<Hotkeys.Hotkey>(); // every part's keys, in the one Hotkeys
 	}
 
 	public static partial class Scenes
@@ -45,6 +47,7 @@ namespace Crest.Host
 			GameRelations(g);
 			GameSave(g);
 			GameSound(g);
+			Build.Add<Hotkeys>(Build.Obj("Hotkeys", g.managers), "hotkeys", g.hotkeys); // one, so typing a name disables them all
 		}
 
 		static partial void GameWorld(GameScene g);

@@ -163,7 +163,7 @@ namespace Crest.Host
 			hotkeys[0].action.AddPersistentListener(cmdToggle, "set_isOn", true);
 			hotkeys[1].action.AddPersistentListener(wordToggle, "set_isOn", true);
 			hotkeys[2].action.AddPersistentListener(g.wordTreeUI, "ToggleShow");
-			Build.Add<Hotkeys>(Build.Obj("TabletHotkeys", g.managers), "hotkeys", hotkeys);
+			g.hotkeys.AddRange(hotkeys);
 
 			// ---- InformationPanel: a page for each name the game opens, closed ----
 			var infoObject = Build.Ui("InformationPanel", ui);

@@ -322,7 +322,7 @@ namespace Crest.Host
 			hotkeys[1].action.AddPersistentListener(g.faithPopup, "ToggleShow");
 			hotkeys[2].action.AddPersistentListener(g.dispositions, "ToggleShow");
 			hotkeys[3].action.AddPersistentListener(g.worldOverview, "ToggleShow");
-			Build.Add<Hotkeys>(Build.Obj("RelationsHotkeys", g.managers), "hotkeys", hotkeys);
+			g.hotkeys.AddRange(hotkeys);
 		}
 
 		/// <summary>The animator of a panel that closes through its "Closing" bool: its closing clip ends by deactivating the

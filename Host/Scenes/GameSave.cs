@@ -94,7 +94,7 @@ namespace Crest.Host
 			};
 			for (int i = 0; i < 3; i++) hotkeys[i].action.AddPersistentListener(speeds, "SetSpeed", i + 1);
 			hotkeys[3].action.AddPersistentListener(speeds, "TogglePause");
-			Build.Add<Hotkeys>(Build.Obj("SpeedHotkeys", g.managers), "hotkeys", hotkeys);
+			g.hotkeys.AddRange(hotkeys);
 			return speeds;
 		}
 	}

@@ -108,6 +108,14 @@ namespace Crest.Tests
 				Input.Play(new[] { "click Canvas/RightWindows/CityPopup/NeedsTab" });
 				play.Frames(2);
 				Assert.Contains("Canvas/RightWindows/CityPopup/NeedsPage/Needs/Sustenance/Name: Sustenance", Screen());
+				// typing a name renames the city (its nameplate and the chronicle follow); a "!" is refused as it is typed
+				Input.Play(new[] { "click Canvas/RightWindows/CityPopup/Name", "type Odd!", "press Return" });
+				play.Frames(6);
+				screen = Screen();
+				Assert.Equal("Odd", first.CityName);
+				Assert.Contains("Canvas/RightWindows/CityPopup/Name/Message: Only letters and digits are allowed city names", screen);
+				Assert.Contains("Canvas/CityNameplates/CityNameplate(Clone)/Name: Odd", screen);
+				Assert.Contains(HistoryManager.GetInstance().historyEvents, e => (e as HistoryEvents.HistoryEventCityRenamed)?.newName == "Odd");
 				Input.Play(new[] { "click Canvas/RightWindows/CityPopup/Close" });
 				play.Frames(2);
 				Assert.DoesNotContain(Screen(), l => l.Contains("CityPopup"));

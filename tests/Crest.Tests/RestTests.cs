@@ -240,6 +240,13 @@ namespace Crest.Tests
 				Assert.Null(GameObject.Find("Canvas/InformationPanel/Panel"));
 				Assert.Equal(1f, Time.timeScale);
 
+				// typing into its name field and Return rename it; the space and the digit typed change no speed
+				UnityEngine.Input.Play(new[] { "click Canvas/RightWindows/FollowerPopup/Name", "type Ada Vo 2", "press Return" });
+				play.Frames(10);
+				Assert.Equal("Ada Vo 2", follower.CurrentName);
+				Assert.Equal("ADA VO 2", Find<Text>("Canvas/RightWindows/FollowerPopup/Name/Text").text);
+				Assert.Equal(1f, Time.timeScale);
+
 				// a monument rises with its sound; a click on it opens the select popup on its page
 				var monument = follower.homeCity.cProps.monument;
 				monument.ChooseTiles();

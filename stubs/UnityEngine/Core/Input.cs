@@ -1,9 +1,10 @@
 // Stand-in for UnityEngine.Input (Unity engine): a device stand-in. The player's actions come from a text file that
 // the host names (Input.Play), one command a line, read frame by frame:
 //   wait N | frame N | press KEY | down KEY | up KEY | mouse X Y | wheel D | click PATH | hover PATH |
-//   drag PATH PATH | screen | quit | # comment
+//   drag PATH PATH | type TEXT | screen | quit | # comment
 // KEY is a KeyCode name (C, Space, Alpha1, F2, Escape, Mouse0); PATH is a hierarchy path (Canvas/Menu/NewGame), or
-// GUI/text for a button an OnGUI draws. `screen` prints what the player would see: every active UI Text and TextMesh
+// GUI/text for a button an OnGUI draws. `type` types TEXT a character a frame: each is pressed as its key and goes
+// into the focused InputField; Return ends the edit. `screen` prints what the player would see: every active UI Text and TextMesh
 // with its path, and what OnGUI drew.
 using System;
 using System.Collections.Generic;
@@ -19,6 +20,7 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> releaseNext = new HashSet<KeyCode>();
 		static Queue<string> script = new Queue<string>();
+		static readonly Queue<char> typing = new Queue<char>();
 		static int resumeFrame;
 		static float wheel;
 		static Vector3 mouse;
@@ -31,6 +33,7 @@ namespace UnityEngine
 			down.Clear();
 			up.Clear();
 			releaseNext.Clear();
+			typing.Clear();
 			script = new Queue<string>();
 			resumeFrame = 0;
 			wheel = 0f;
@@ -61,10 +64,11 @@ namespace UnityEngine
 			releaseNext.Clear();
 			wheel = 0f;
 			lastMouse = mouse;
-			while (script.Count > 0 && Time.frameCount >= resumeFrame)
+			while (script.Count > 0 && typing.Count == 0 && Time.frameCount >= resumeFrame)
 			{
 				Execute(script.Dequeue().Trim());
 			}
+			if (typing.Count > 0) Type(typing.Dequeue());
 		}
 
 		internal static void EndFrame()
@@ -120,6 +124,9 @@ namespace UnityEngine
 					var paths = arg.Split(' ');
 					EventSystems.EventSystem.PointerDrag(FindPath(paths[0]), FindPath(paths[1]), arg);
 					break;
+				case "type":
+					foreach (var c in arg) typing.Enqueue(c);
+					break;
 				case "screen":
 					printScreen = true;
 					break;
@@ -135,6 +142,20 @@ namespace UnityEngine
 		static void Press(KeyCode k)
 		{
 			if (held.Add(k)) down.Add(k);
+			if (k == KeyCode.Return) EventSystems.EventSystem.EndEdit();
+		}
+
+		/// <summary>Types a character as a keyboard does: its key is pressed for a frame and the focused InputField gets it.</summary>
+		static void Type(char c)
+		{
+			var k = (KeyCode)char.ToLowerInvariant(c);
+			if (Enum.IsDefined(typeof(KeyCode), k))
+			{
+				Press(k);
+				releaseNext.Add(k);
+			}
+			var field = EventSystems.EventSystem.FocusedInputField;
+			if (field != null) field.TypeCharacter(c);
 		}
 
 		static GameObject FindPath(string path)

@@ -179,6 +179,18 @@ namespace UnityEngine.EventSystems
 			if (selection != null) Execute<ISelectHandler>(selection, h => h.OnSelect(new BaseEventData(current)));
 		}
 
+		/// <summary>The InputField that has the focus, or null.</summary>
+		internal static UI.InputField FocusedInputField
+		{
+			get { return selected != null ? selected.GetComponent<UI.InputField>() : null; }
+		}
+
+		/// <summary>Return in a focused InputField ends the edit: the field loses the focus (onEndEdit).</summary>
+		internal static void EndEdit()
+		{
+			if (FocusedInputField != null) Select(null);
+		}
+
 		/// <summary>Sends the event to the first object from target upwards that has a handler; returns it.</summary>
 		internal static GameObject Execute<T>(GameObject target, Action<T> send) where T : class, IEventSystemHandler
 		{

@@ -311,7 +311,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class InputField : Selectable
+	public class InputField : Selectable, IPointerClickHandler
 	{
 		[Serializable]
 		public class SubmitEvent : UnityEvent<string>
@@ -347,6 +347,25 @@ namespace UnityEngine.UI
 		public bool isFocused
 		{
 			get { return EventSystem.selected == gameObject; }
+		}
+
+		bool allSelected;
+
+		/// <summary>A click focuses the field (the event system selects it); Input types into it and Return ends the edit.</summary>
+		public void OnPointerClick(PointerEventData eventData)
+		{
+		}
+
+		/// <summary>Focused, the field's text is all selected (Unity's onFocusSelectAll): the first character typed replaces it.</summary>
+		public override void OnSelect(BaseEventData eventData)
+		{
+			allSelected = true;
+		}
+
+		internal void TypeCharacter(char c)
+		{
+			text = (allSelected ? "" : m_Text) + c;
+			allSelected = false;
 		}
 
 		public override void OnDeselect(BaseEventData eventData)
