@@ -200,7 +200,7 @@ public class EnvironmentalSoundManager : GameTimeSystem, ITimeUpdate {
 		}
 		
 		if (index >= 0) {
-			environmentSounds[index].targetVolume = Mathf.Min(volume, 1f);
+			environmentSounds[index].targetVolume = Mathf.Min(environmentSounds[index].targetVolume + volume, 1f);
 		}
 	}
 	

@@ -61,6 +61,14 @@ public class SeasonManager : GameTimeSystem, IPeriodUpdate
 		OnSeasonChange(currentSeason);
 	}
 
+	/// <summary>
+	/// After a load: the snow clouds of the loaded season.
+	/// </summary>
+	public void OnDeserialized()
+	{
+		SetSnowClouds(currentSeason);
+	}
+
 	public void OnNewCycle()
 	{
 		LayOutSeasons();
@@ -107,11 +115,12 @@ public class SeasonManager : GameTimeSystem, IPeriodUpdate
 
 		foreach (Island island in World.GetInstance().islands)
 		{
-			SnowCloud cloud = Instantiate(snowCloudPrefab, transform);
+			Vector3 position = island.transform.position + snowCloudPrefab.transform.position;
+			SnowCloud cloud = Instantiate(snowCloudPrefab, position, snowCloudPrefab.transform.rotation, transform);
 			cloud.BaseScale = snowCloudPrefab.transform.localScale;
 			cloud.ScaleScalar = island.size;
 			cloud.SetScale(1f);
-			cloud.SetPosition(Behavior.Constant(island.transform.position + snowCloudPrefab.transform.position));
+			cloud.SetPosition(Behavior.Constant(position));
 			snowClouds.Add(cloud);
 		}
 	}

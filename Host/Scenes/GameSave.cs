@@ -83,6 +83,7 @@ namespace Crest.Host
 			}
 			var speeds = Build.Add<ScriptableSpeed>(panel, "pauseToggle", Speed("Pause", 0), "speed1Toggle", Speed("Speed1", 1),
 				"speed2Toggle", Speed("Speed2", 2), "speed3Toggle", Speed("Speed3", 3));
+			Build.Set(g.speeds, "scriptableSpeed", speeds);
 
 			// ---- Hotkeys: Alpha1-Alpha3 turn the speed toggles on, Space pauses or goes back to the speed before ----
 			var hotkeys = new List<Hotkeys.Hotkey>

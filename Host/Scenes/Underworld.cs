@@ -15,7 +15,7 @@ namespace Crest.Host
 			var root = Build.Obj("Underworld", null, "UnderWorldScene");
 
 			// The camera: its animator's states tagged AdvisorsCamera/ChroniclerCamera are where AncestorScreen shows a screen.
-			var cameraObject = Build.Obj("UnderworldCamera", root.transform);
+			var cameraObject = Build.Obj("UnderworldCamera", root.transform, "MainCamera"); // Camera.main while the world's camera rests
 			var camera = cameraObject.AddComponent<Camera>();
 			Build.Add<QualityOverride>(cameraObject, "qualityLevelOverride", 5, "shadowDistance", 40f); // the underworld in full quality
 			var controller = new RuntimeAnimatorController { name = "UnderworldCamera" };

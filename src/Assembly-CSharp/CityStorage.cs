@@ -151,14 +151,12 @@ public class CityStorage : MonoBehaviour
 
 	public bool IsResourceAboveSatisfied(Resource resource)
 	{
-		int amount = resource == Resource.Food ? (int)GetTotalFood() : GetAmount(resource);
-		return amount > GetMax(resource) * Values.storage.satisfiedPercentage;
+		return GetAmount(resource) > GetMax(resource) * Values.storage.satisfiedPercentage;
 	}
 
 	public bool IsResourceAboveAbundant(Resource resource)
 	{
-		int amount = resource == Resource.Food ? (int)GetTotalFood() : GetAmount(resource);
-		return amount > GetMax(resource) * Values.storage.abundancePercentage;
+		return GetAmount(resource) > GetMax(resource) * Values.storage.abundancePercentage;
 	}
 
 	public int GetWealth()

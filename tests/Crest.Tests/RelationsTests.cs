@@ -297,6 +297,10 @@ namespace Crest.Tests
 					Assert.Equal(new[] { first, second, second, third }, allied.OrderBy(map.cities.IndexOf));
 					// the alliances hold
 					Assert.True(ours.allianceActive && theirs.allianceActive && fromThird.allianceActive);
+					// a city sells from its store: its followers' own food does not make it a seller of food
+					foreach (var follower in second.followers) follower.food = Values.storage.foodMax;
+					second.cProps.storage.food = 0f;
+					Assert.False(second.cProps.storage.IsResourceAboveSatisfied(Resource.Food) || second.cProps.storage.IsResourceAboveAbundant(Resource.Food));
 				}
 				finally
 				{

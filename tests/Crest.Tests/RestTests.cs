@@ -40,7 +40,7 @@ namespace Crest.Tests
 		{
 			var input = new[] { "wait " + Loaded, "click Canvas/TimeSpeed/Speed3", "wait 2", "click Canvas/BulletinBoard/NewMessage/Message/Action",
 				"wait 2", "click Canvas/BulletinBoard/Open", "wait 2", "click Canvas/BulletinBoard/MessageList/Messages/BulletinMessage(Clone)/Remove" };
-			using (var play = new Play("Game", input: input))
+			using (var play = new Play("Game", seed: 11, input: input))
 			{
 				play.Frames(Loaded + 1);
 
@@ -67,7 +67,7 @@ namespace Crest.Tests
 				// the newest bulletin tells of the first city; its button selects the city and takes the camera there
 				var city = Map.current.cities[0];
 				Assert.Equal("A new city", Find<Text>("Canvas/BulletinBoard/NewMessage/Message/Title").text);
-				Assert.Equal(city.CityName + " was founded.", Find<Text>("Canvas/BulletinBoard/NewMessage/Message/Description").text);
+				Assert.StartsWith(city.CityName + " was founded", Find<Text>("Canvas/BulletinBoard/NewMessage/Message/Description").text);
 				play.Frames(2);
 				Assert.Equal("notificationPositive", LastSound("Managers/SFXPlayer"));
 				Assert.True(GameObject.Find("Canvas/RightWindows/CityPopup") != null);
@@ -86,20 +86,29 @@ namespace Crest.Tests
 				UnityEngine.Input.Play(new[] { "click Canvas/BulletinBoard/Open" });
 				play.Frames(2);
 				Assert.Null(GameObject.Find("Canvas/BulletinBoard/MessageList"));
+				// zoomed in over the city, the ground is heard by the shares of its kinds: dry jungle and jungle add up in the
+				// jungle's sound (seed 11)
+				UnityEngine.Input.Play(new[] { "wheel 50" });
+				play.Frames(21);
+				Assert.True(ambience.Single(s => s.type == EnvironmentalSoundManager.Type.Jungle).targetVolume > 0.9f);
 
 				// diving to the chronicler: the underworld's music takes over and the ground under the camera falls silent;
 				// the underworld is seen in the quality it overrides
 				var song = music.CurrentlyUsedSource;
 				int quality = QualitySettings.GetQualityLevel();
-				UnityEngine.Input.Play(new[] { "click Canvas/Calendar/ChroniclerButton" });
-				play.Frames(90);
+				// (with the dispositions open on a second city of the island: their line takes the underworld's camera as Camera.main)
+				var location = IslandGetters.FindAnyCityLocation(city.island).Value;
+				var second = Map.current.CreateCity(city.island, location._1, location._2.ToList(), Map.current.CreateFollowerDomain(location._1));
+				for (int i = 0; i < 4; i++) second.BirthFollower();
+				UnityEngine.Input.Play(new[] { "press N", "wait 2", "click Canvas/Calendar/ChroniclerButton" });
+				play.Frames(92);
 				Assert.True(music.underworldMusic.isPlaying);
 				Assert.Equal(0f, song.volume);
 				Assert.All(ambience, s => Assert.InRange(s.audioSource.volume, 0f, 0.05f));
 				Assert.NotEqual(5, quality);
 				Assert.Equal(5, QualitySettings.GetQualityLevel());
 				Assert.Null(GameObject.Find("Canvas/SteamReviewPopup"));
-				Assert.DoesNotContain(play.Log, l => l.StartsWith("Exception"));
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 

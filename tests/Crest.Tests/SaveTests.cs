@@ -37,16 +37,22 @@ namespace Crest.Tests
 			return GameObject.Find(path).GetComponent<Text>().text;
 		}
 
+		static Toggle Toggle(string name)
+		{
+			return GameObject.Find("Canvas/TimeSpeed/" + name).GetComponent<Toggle>();
+		}
+
 		[Fact]
 		public void QuitSavesTheGameAndContinueRestoresTheSameWorld()
 		{
 			string saved;
 			Vector3[] positions;
 			string data;
-			using (var play = new Play("Game", seed: 1, input: new[] { "wait 60", "press F1", "wait 2", "press F2" }))
+			using (var play = new Play("Game", seed: 1, input: new[] { "wait 60", "press F1", "wait 2", "press F2", "wait 12", "press Space" }))
 			{
 				data = play.DataDir;
 				play.Frames(70);
+				Assert.True(Toggle("Speed1").isOn);	// the speed a new game runs at
 				// a trade on its way: the deal is held by both cities and by the trader's action
 				Map.current.cities[0].cProps.trade.ForceStartTrade(Map.current.cities[1]);
 				// a follower on its way to its city's monument, which the city holds too
@@ -69,9 +75,18 @@ namespace Crest.Tests
 				Assert.Same(Map.current.cities[0].GetComponent<CityMonument>(), Map.current.cities[0].cProps.monument);
 				Assert.All(Positions().Zip(positions), p => Assert.InRange(Vector3.Distance(p.First, p.Second), 0f, 0.5f));	// (a frame's walk)
 				Assert.Equal(0, Engine.ExceptionCount);
+				// it was saved paused in the rain season (seed 1): paused it comes back, with a snow cloud over each island
+				Assert.True(Toggle("Pause").isOn);
+				Assert.Equal(SeasonType.Rain, SeasonManager.instance.CurrentSeasonType);
+				var clouds = UnityEngine.Object.FindObjectsOfType<SnowCloud>();
+				Assert.All(global::World.GetInstance().islands, i => Assert.Single(clouds, c => Mathf.Abs(c.transform.position.x - i.transform.position.x)
+					+ Mathf.Abs(c.transform.position.z - i.transform.position.z) < 0.01f));
+				// Space goes on at speed 1
 				float time = GameTime.GetTotalTime;
+				UnityEngine.Input.Play(new[] { "press Space" });
 				play.Frames(20);
 				Assert.True(GameTime.GetTotalTime > time);
+				Assert.True(Toggle("Speed1").isOn);
 				// the game's start stays the first city's ground when a city is founded on other ground (as F2 founds one)
 				var island = Map.current.cities[0].island;
 				var start = Map.current.cities[0].centerTile.type;

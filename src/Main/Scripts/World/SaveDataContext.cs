@@ -118,6 +118,7 @@ public class SaveDataContext : MonoBehaviour
 
         gameTime.OnDeserialized();
         gameTimeSpeeds.OnDeserialized();
+        seasonManager.OnDeserialized();
 
         LoadingScreen.SetProgress(1, "Done");
 

@@ -19,6 +19,10 @@ public class GameTimeSpeeds : MonoBehaviour
 	[SerializeField]
 	private int defaultSpeed = 1;
 
+	[Tooltip("The speed toggles: the toggle of the speed set at the start and after a load is on")]
+	[SerializeField]
+	private ScriptableSpeed scriptableSpeed;
+
 	[NonSerialized]
 	[ProtoMember(1)]
 	private int speed;
@@ -28,11 +32,13 @@ public class GameTimeSpeeds : MonoBehaviour
 	public void SetDefaultSpeed()
 	{
 		SetSpeed(defaultSpeed);
+		scriptableSpeed.SetSpeed(defaultSpeed);
 	}
 
 	public void OnDeserialized()
 	{
 		Apply();
+		scriptableSpeed.SetSpeed(speed);
 	}
 
 	/// <summary>
