@@ -47,7 +47,6 @@ namespace Crest.Host
 			GameRelations(g);
 			GameSave(g);
 			GameSound(g);
-			Build.Add<Hotkeys>(Build.Obj("Hotkeys", g.managers), "hotkeys", g.hotkeys); // one, so typing a name disables them all
 		}
 
 		static partial void GameWorld(GameScene g);

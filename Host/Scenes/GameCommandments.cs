@@ -164,6 +164,8 @@ namespace Crest.Host
 			hotkeys[1].action.AddPersistentListener(wordToggle, "set_isOn", true);
 			hotkeys[2].action.AddPersistentListener(g.wordTreeUI, "ToggleShow");
 			g.hotkeys.AddRange(hotkeys);
+			// one Hotkeys for the scene (the later parts add their keys to its list), so typing a name disables them all
+			Build.Add<Hotkeys>(Build.Obj("Hotkeys", g.managers), "hotkeys", g.hotkeys);
 
 			// ---- InformationPanel: a page for each name the game opens, closed ----
 			var infoObject = Build.Ui("InformationPanel", ui);
