@@ -4,8 +4,8 @@
 //   drag PATH PATH | type TEXT | screen | quit | # comment
 // KEY is a KeyCode name (C, Space, Alpha1, F2, Escape, Mouse0); PATH is a hierarchy path (Canvas/Menu/NewGame), or
 // GUI/text for a button an OnGUI draws. `type` types TEXT a character a frame: each is pressed as its key and goes
-// into the focused InputField; Return ends the edit. `screen` prints what the player would see: every active UI Text and TextMesh
-// with its path, and what OnGUI drew.
+// into the focused InputField; Return ends the edit. `screen` prints what the player would see: every active UI Text
+// and TextMesh with its path, and what OnGUI drew.
 using System;
 using System.Collections.Generic;
 using System.IO;
