@@ -85,7 +85,7 @@ namespace Skynet.Actions
             if (UpdateTimeUnits())
                 return Status.Running;
 
-            if (followerAnimation && followerAnimation.tools[2].activeInHierarchy == false && followerAnimation.tools[3].activeInHierarchy == false)
+            if (!followerAnimation || (followerAnimation.tools[2].activeInHierarchy == false && followerAnimation.tools[3].activeInHierarchy == false))
             {
                 if (target.FeedAnimal(follower, foodCost) && foodCost < follower.food)
                 {
