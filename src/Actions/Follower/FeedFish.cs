@@ -82,14 +82,15 @@ namespace Skynet.Actions
             }
             else
             {
-                followerAnimation.Stop();
+                if (followerAnimation)
+                    followerAnimation.Stop();
                 return Status.Success;
             }
         }
 
         protected override void End()
         {
-            if (plannedChange > 0f)
+            if (plannedChange > 0f && target != null)
                 target.ReturnReservedTime(TimeUnits);
         }
 
