@@ -85,7 +85,7 @@ namespace Skynet.Actions
 
         protected override void End()
         {
-            if (TimeUnits > 0)
+            if (TimeUnits > 0 && target)
                 target.ReturnReservedTime(TimeUnits);
         }
 
