@@ -95,7 +95,8 @@ namespace Skynet.Actions
             bool success = !target.FightOrFlight(follower);
             if (success)
             {
-                followerAnimation.Success();
+                if (followerAnimation)
+                    followerAnimation.Success();
 
                 follower.AddResource(Resource.Food, Values.follower.GetFoodForHuntingAnimal(target.animalType));
                 target.Die();
@@ -107,9 +108,12 @@ namespace Skynet.Actions
             }
 
 
-            followerAnimation.DisableAllTools();
-            followerAnimation.EnableTool(1, true);
-            followerAnimation.Stop();
+            if (followerAnimation)
+            {
+                followerAnimation.DisableAllTools();
+                followerAnimation.EnableTool(1, true);
+                followerAnimation.Stop();
+            }
 
             return Status.Success;
         }
