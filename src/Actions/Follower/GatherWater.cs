@@ -41,8 +41,8 @@ namespace Skynet.Actions
                 if (followerAnimation)
                 {
                     followerAnimation.LookToPoint(targetTile.centerTile.point);
+                    followerAnimation.Special4();
                 }
-                followerAnimation.Special4();
             return Status.Running;
         }
 
@@ -60,7 +60,8 @@ namespace Skynet.Actions
 
             if (UpdateTimeUnits())
             {
-                followerAnimation.Special4();
+                if (followerAnimation)
+                    followerAnimation.Special4();
                 timeUnitsSpent ++;
                 return Status.Running;
             }
