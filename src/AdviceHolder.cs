@@ -115,7 +115,7 @@ public class AdviceHolder : MonoBehaviour {
 		key = string.Empty;
 		var tempAmount = topic.amount;
 		var tempNeed = topic.need;
-		var templCategory = RefineSearch(returnDoctrineType.ToString().ToUpper(), AdviceKeys);
+		var templCategory = this.AdviceKeys;
 		templCategory = RefineSearch(tempNeed.ToString().ToUpper(), templCategory);
 		templCategory = RefineSearch(tempAmount.ToString().ToUpper(), templCategory);
 		
@@ -131,7 +131,7 @@ public class AdviceHolder : MonoBehaviour {
 			return returnDoctrineType;
 		}
 
-		var usedCategory = RefineSearch(returnDoctrineType.ToString().ToUpper(), this.UsedAdviceKeys);
+		var usedCategory = this.UsedAdviceKeys;
 		usedCategory = RefineSearch(tempNeed.ToString().ToUpper(), usedCategory);
 		usedCategory = RefineSearch(tempAmount.ToString().ToUpper(), usedCategory);
 
@@ -188,7 +188,7 @@ public class AdviceHolder : MonoBehaviour {
 		key = string.Empty;
 		var tempAmount = topic.amount;
 		var tempNeed = topic.need;
-		var usedCategory = RefineSearch(returnDoctrineType.ToString().ToUpper(), this.UsedAdviceKeys);
+		var usedCategory = this.UsedAdviceKeys;
 		usedCategory = RefineSearch(tempNeed.ToString().ToUpper(), usedCategory);
 		usedCategory = RefineSearch(tempAmount.ToString().ToUpper(), usedCategory);
 		if (usedCategory.Count > 0) {
