@@ -35,7 +35,7 @@ public class Harbour {
 
         path = Memory.New<List<Vector2>>();
 
-        World.GetInstance().FindSeaPath(target.city.island, Vector2.zero, target.city.island, Vector2.zero, path);
+        World.GetInstance().FindSeaPath(city.island, Vector2.zero, target.city.island, Vector2.zero, path);
 
         seaPaths.Add(target, path);
 
