@@ -204,7 +204,7 @@ public class Hut : MonoBehaviour, ITarget, IClaimable {
 
         list.Reserve(childCount);
 
-        var step = tiles.Count / childCount;
+        var step = childCount > 0 ? tiles.Count / childCount : 0;
         for (int i = 0; i < childCount; i++) {
             list.Add(tiles[i * step]);
         }
