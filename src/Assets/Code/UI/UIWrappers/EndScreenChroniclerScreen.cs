@@ -247,6 +247,8 @@ public class EndScreenChroniclerScreen : MonoBehaviour
 		if (HistoryEventButtons.Count > 0)
 		{
 			SelectHistoryEventByIndex(0);
+			this.Offset = StartRotation(from: this.Offset(), to: SelectedIndex);
+			historyEventOverview.SetHistoryEvent(HistoryEventButtons[SelectedIndex].historyEvent);
 			HistoryEventButtons[SelectedIndex].EnableSelection(true, false);
 			chroniclerSpeechText.text = HistoryEventButtons[SelectedIndex].historyEvent.text;
 		}
