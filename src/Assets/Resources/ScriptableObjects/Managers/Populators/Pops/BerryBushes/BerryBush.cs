@@ -77,7 +77,7 @@ public class BerryBush : GameTimeSystem, ITarget, IAgeUpdate, IDangerous, IClaim
         transform.rotation = Quaternion.Euler(0f, UnityEngine.Random.Range(0, 360), 0f);
 
         if (!IsWithered) {
-            IncreaseScaleWhileGrowing(currentModelIndex);
+            IncreaseScaleWhileGrowing(currentModelIndex >= 0 ? currentModelIndex : 1);
         }
         else {
             DecreaseScaleWhileWithered();
