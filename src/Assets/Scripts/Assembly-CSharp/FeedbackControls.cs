@@ -211,7 +211,7 @@ public class FeedbackControls : MonoBehaviour
 			}
 		}
 
-        if (selectedCities.Count == 0 && firstSelectedCity && firstSelectedCity.isRazed)
+        if (firstSelectedCity && firstSelectedCity.isRazed)
         {
             selectedCities.Remove(firstSelectedCity);
             firstSelectedCity.HighlightCity(City.HighlightedBy.Selection, false);
