@@ -314,7 +314,7 @@ public class TabletGUI : MonoBehaviour
         cmdGUI.condition.enabled = true;
         cmdGUI.action.sprite = cmds.GetVerbSprite(foundation.action);
 
-        cmdGUI.targetBackground.sprite = Values.commandment.wordBackgroundSprite;
+        cmdGUI.targetBackground.sprite = targetAltered ? Values.commandment.associationBackgroundSprite : Values.commandment.wordBackgroundSprite;
         cmdGUI.target.sprite = cmds.GetWordSprite(foundation.target);
         cmdGUI.target.enabled = true;
     }
@@ -640,14 +640,14 @@ public class TabletGUI : MonoBehaviour
     private void OnAnyCityEvent(City a)
     {
         UpdateFilterDropdownValues();
-        FilterItemsWithCurrentFiltering();
+        SetCurrentFilter(FilterFunctionFromString(filterDropdown.options.Select(o => o.text).ElementAtOrDefault(filterDropdown.value)));
         SortItemsWithCurrentSorting();
     }
 
     private void OnNewCommandment(Commandment a)
     {
         UpdateFilterDropdownValues();
-        FilterItemsWithCurrentFiltering();
+        SetCurrentFilter(FilterFunctionFromString(filterDropdown.options.Select(o => o.text).ElementAtOrDefault(filterDropdown.value)));
         SortItemsWithCurrentSorting();
     }
 
@@ -722,7 +722,7 @@ public class TabletGUI : MonoBehaviour
                     .FromMaybe(_ => false);
 
             case "Word:":
-                var wordMaybe = EnumHelper.Values<Word>().Find(w => w.ToString() == wordsTail);
+                var wordMaybe = EnumHelper.Values<Word>().Find(w => w.ToString().CamelToTitle() == wordsTail);
 
                 return wordMaybe.Select<Func<TabletItem, bool>>(w =>
                     item => item.currentCommandment.foundation.condition == w
