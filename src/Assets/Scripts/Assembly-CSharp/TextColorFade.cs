@@ -29,6 +29,8 @@ public class TextColorFade : ValueFade
 	
 	private void UpdateColor()
 	{
+		if (textMesh == null)
+			textMesh = GetComponent<TextMesh>();
 		textMesh.color = Color.Lerp(a,b,fade);
 	}
 
