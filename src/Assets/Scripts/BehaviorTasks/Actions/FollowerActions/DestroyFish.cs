@@ -90,13 +90,13 @@ namespace Skynet.Actions
             if (UpdateTimeUnits())
                 return Status.Running;
 
-            animation.Stop();
+            if (animation) animation.Stop();
             return Status.Success;
         }
 
         protected override void End()
         {
-            if (reservedDestruction > 0) target.ReturnReservedTime(reservedDestruction);
+            if (reservedDestruction > 0 && target) target.ReturnReservedTime(reservedDestruction);
         }
 
         public override object GetTargetObject()
