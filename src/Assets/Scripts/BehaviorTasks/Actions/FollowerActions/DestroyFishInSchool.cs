@@ -95,7 +95,7 @@ namespace Skynet.Actions
 
         protected override void End()
         {
-            if (reservedDestruction > 0) target.ReturnReservedTime(reservedDestruction);
+            if (reservedDestruction > 0 && target) target.ReturnReservedTime(reservedDestruction);
         }
 
         public override object GetTargetObject()
