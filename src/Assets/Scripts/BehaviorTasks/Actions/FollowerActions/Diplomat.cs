@@ -68,7 +68,7 @@ namespace Skynet.Actions
             {
                 // animation
 
-                if ((target != null) && (other != null))
+                if ((target != null) && (other != null) && animation)
                 {
                     animation.LookToPoint(other.centerTile.point);
                 }
@@ -122,7 +122,10 @@ namespace Skynet.Actions
             }
 
             // animation
-            animation.Success();
+            if (animation)
+            {
+                animation.Success();
+            }
             return Status.Success;
         }
 
