@@ -58,7 +58,10 @@ namespace Skynet.Actions
         {
             InformationPanel.instance.Open("Distribute");
 
-            simpleFollower.followerAnimation.Work();
+            if (simpleFollower.followerAnimation)
+            {
+                simpleFollower.followerAnimation.Work();
+            }
 
             return Status.Running;
         }
