@@ -71,7 +71,7 @@ namespace Skynet.Actions
                 }
                 else
                 {
-                    float actualCannibalFood = values.cannibalFood - follower.hunger;
+                    float actualCannibalFood = values.cannibalFood * ((target.hunger + 0.01f) / (target.hungerMax) * 2) - follower.hunger;
                     follower.hunger = 0;
                     follower.AddResource(Resource.Food, actualCannibalFood, true);
                 }
