@@ -155,7 +155,12 @@ public class CameraController : MonoBehaviour
 		var ray = GetComponent<Camera>().ScreenPointToRay(Input.mousePosition);
 		var ground = new Plane(Vector3.up, new Vector3(0f, groundHeight, 0f));
 		float enter;
-		ground.Raycast(ray, out enter);
+		if (!ground.Raycast(ray, out enter))
+		{
+			var point = ray.GetPoint(maxFocusPointDistance);
+			point.y = groundHeight;
+			return point;
+		}
 		return ray.GetPoint(enter);
 	}
 }
