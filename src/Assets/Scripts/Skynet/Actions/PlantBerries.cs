@@ -2,6 +2,7 @@ using UnityEngine;
 
 namespace Skynet.Actions
 {
+	[ProtoBuf.ProtoContract]
 	public class PlantBerries : FollowerAction
 	{
 		#region Serialized
@@ -36,7 +37,7 @@ namespace Skynet.Actions
 
 			follower.needs.ActionDone(Need.Sustenance, 1f);
 			follower.needs.ActionDone(Need.Abundance, 1f);
-			follower.followerAnimation.Work();
+			if (follower.followerAnimation) follower.followerAnimation.Work();
 
 			return Action.Status.Running;
 		}
@@ -53,7 +54,7 @@ namespace Skynet.Actions
 			if (!base.UpdateTimeUnits())
 			{
 				CreateNewBush();
-				animation.Stop();
+				if (animation) animation.Stop();
 				return Action.Status.Success;
 			}
 
