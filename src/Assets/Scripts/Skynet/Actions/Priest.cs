@@ -128,12 +128,12 @@ namespace Skynet.Actions
 				// Log church follows history event
 				HistoryManager.AttemptAddHistoryEvent(new HistoryEvents.HistoryEventCommandmentConverted(HistoryEvents.EventType.CommandmentConverted, city1, city2, association.commandment.GetFoundationByCity(city2), association.foundation, association.commandment.foundation));
 
-				animation.Success();
+				if (animation) animation.Success();
 				association.commandment.RemoveCityCompletelyFromFollowing(city2);
 				association.AddCityToFollowingAndRemoveFromOriginal(city2, true);
 				association.commandment.OrderRemovalOfNotFollowedAssociations();
 				
-				animation.Stop();
+				if (animation) animation.Stop();
 				return Action.Status.Success;
 			}
 			
