@@ -119,7 +119,10 @@ namespace Skynet.Actions
 
 					if (this.buildProject.IsComplete)
 					{
-						follower.followerAnimation.Stop();
+						if (follower.followerAnimation)
+						{
+							follower.followerAnimation.Stop();
+						}
 
 						return Action.Status.Success;
 					}
