@@ -106,14 +106,14 @@ namespace Skynet.Actions
 					{
 						attacked = false;
 						
-						animation.Looping();
+						if (animation) animation.Looping();
 						follower.homeCity.needs.NegativeActionForAll(Need.Safety, 1f);
 					}
 				}
 
 				if (attacked && AnimalHabitatInRange(target, follower) && AnimalHabitatInRange(target, follower) && !target.habitat.IsScared)
 				{
-					animation.Success();
+					if (animation) animation.Success();
 					target.habitat.ScareAway();
 				}
 
@@ -123,7 +123,7 @@ namespace Skynet.Actions
 			if (this.finishTime-- > 0)
 				return Action.Status.Running;
 
-			animation.Stop();
+			if (animation) animation.Stop();
 			return Action.Status.Success;
 		}
 		
