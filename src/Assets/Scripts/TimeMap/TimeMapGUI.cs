@@ -133,6 +133,8 @@ public class TimeMapGUI : MonoBehaviour
     {
         int eventCount = histManager.historyEvents.Count;
         bool firstRun = historyEventButtons.Count == 0;
+        HistoryEvent selectedEvent = null;
+        SelectedButton.Do(b => { selectedEvent = b.historyEvent; });
 
         int j = 0;        
         for (int i = 0; i < eventCount; i++)
@@ -170,7 +172,7 @@ public class TimeMapGUI : MonoBehaviour
         TimeMapController.instance.UpdateHistoryEventList(historyEventButtons);
         spiralChunks.SetOverlayButtons(historyEventButtons);
 
-        SelectedButton = SelectedButton.SelectMaybe(b => historyEventButtons.Contains(b) ? Maybe.Just(b) : Maybe.Nothing);
+        SelectedButton = historyEventButtons.AsEnumerable().Find(b => b.historyEvent == selectedEvent);
 
         if (firstRun && historyEventButtons.Count > 0)
         {
