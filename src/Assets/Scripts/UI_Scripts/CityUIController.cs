@@ -45,7 +45,8 @@ public class CityUIController : MonoBehaviour
     {
         for (int i = 0; i < followerNumberTexts.Count; ++i)
         {
-            followerNumberTexts[i].text = city.followers.Count.ToString();
+            if (followerNumberTexts[i].GetComponentInParent<City>() == city)
+                followerNumberTexts[i].text = city.followers.Count.ToString();
         }
     }
 
