@@ -103,6 +103,10 @@ public class War : MonoBehaviour
 	public void CreateAndAttack(City attacker, City defender, ReasonForWar reason = ReasonForWar.Religion)
 	{
 		Instance instance = Create(attacker, defender, reason);
+		if (instance == null)
+		{
+			return;
+		}
 		Attack(instance);
 		defender.cityRelations.ChangeOpinionOfCity(attacker, OpinionAffectedBy.WagedWarOnUs);
 		List<CityOpinion> allyList = Smooth.Pools.ListPool<CityOpinion>.Instance.Borrow();
@@ -537,6 +541,7 @@ public class War : MonoBehaviour
                 instance.pillagedMines = pm;
                 instance.pillagedObsidianMines = pomm;
                 instance.pillagedGoldMines = pgom;
+				lastOrder = Order.Create().SetAndClear(Task.WarAttacking);
 				Tile target = i < instance.attackCity.followers.Count ? instance.attackCity.followers[i].homeHut.centerTile : instance.attackCity.followers[instance.attackCity.followers.Count - 1].homeHut.centerTile;
 				lastOrder.AddAction(Action.Create<WalkToTarget>().Set(0, false, target));
                 instance.survivors++;
