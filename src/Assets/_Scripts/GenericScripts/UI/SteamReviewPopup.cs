@@ -31,8 +31,12 @@ public class SteamReviewPopup : MonoBehaviour
     public Button closeButton;
     public Button openURLButton;
 
+    private Vector3 baseScale;
+
     private void Awake()
     {
+        baseScale = transform.localScale;
+
         closeButton.onClick.AddListener(AnalyticHelper.ReviewPopupClosed);
         closeButton.onClick.AddListener(Close);
 
@@ -53,7 +57,7 @@ public class SteamReviewPopup : MonoBehaviour
         }
 
         var time = Behaviors.Unscaled.Behavior.Time;
-        var originalScale = transform.localScale;
+        var originalScale = baseScale;
 
         ScaleAnimation = () => originalScale + Mathf.Sin(time() * animationRate) * Vector3.one * animationMagnitude;
 
