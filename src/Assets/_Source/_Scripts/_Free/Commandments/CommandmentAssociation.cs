@@ -220,6 +220,9 @@ public class CommandmentAssociation
 				}
 			}
 
+			freshAssociation.action = p_base.action;
+			freshAssociation.condition = p_base.condition;
+
 			// Filter to only those that work well with CommandmentFoundation
 			// We can't use CommandmentAssocition.followingCities because we don't care
 			// if anyone follows this 'preview'.
