@@ -96,7 +96,7 @@ public class CommandmentFoundation
 			return false;
 		}
 
-		return base.Equals (obj) && this == cf;
+		return this == cf;
 	}
 
 	public override int GetHashCode()
