@@ -48,7 +48,7 @@ public class CityTiers : GameObjectArray
 		}
 		else if (city.isRazed)
 		{
-			SetIndex(currentTier - 1);
+			SetIndex(Math.Max(currentTier - 1, 0));
 		}
 		else
 		{
