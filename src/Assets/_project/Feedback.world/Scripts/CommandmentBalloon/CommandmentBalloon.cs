@@ -116,6 +116,10 @@ public partial class CommandmentBalloon : MonoBehaviour
                 FadeIn();
             }
         }
+        else if (isFading)
+        {
+            FadeIn();
+        }
     }
 
     public void Hide()
@@ -387,12 +391,12 @@ public partial class CommandmentBalloon : MonoBehaviour
                 float heightRatio = (cameraTransform.position.y - minCameraHeight) / (maxCameraHeight - minCameraHeight);
                 localpos.y = (leaderMinLocalHeight) + (leaderMaxLocalHeight - leaderMinLocalHeight) * heightRatio * delta.normalized.y;
                 setPos = localpos + delta.normalized * offsetTowardsCamera;
-                setPos.y = Mathf.Clamp(transform.localPosition.y, leaderMinLocalHeight, leaderMaxLocalHeight);
+                setPos.y = Mathf.Clamp(setPos.y, leaderMinLocalHeight, leaderMaxLocalHeight);
                 transform.localPosition = setPos;
 
                 if (isCityLeader)
                 {
-                    localpos = transform.localPosition;
+                    localpos = setPos - delta.normalized * offsetTowardsCamera;
                     PositionCylinder pc = Camera.main.GetComponentInParent<PositionCylinder>();
                     if (pc != null)
                     {
