@@ -68,7 +68,7 @@ public class CoastGrid : MonoBehaviour
 		{
 			for (int x = 0; x < width; x++)
 			{
-				Vector3 castFrom = transform.TransformPoint(x * tileSize - gridStartX, castY, y * tileSize - gridStartY);
+				Vector3 castFrom = transform.TransformPoint(x * tileSize - gridStartX + tileSize / 2, castY, y * tileSize - gridStartY + tileSize / 2);
 				
 				Vector3 castSize = new Vector3(tileSize / 2, 1, tileSize / 2);
 				
@@ -125,12 +125,12 @@ public class CoastGrid : MonoBehaviour
 				bool top = GetCost(costs, x, y+1, out adjacentCost) && adjacentCost == (int)SeaCost.Blocked;
 				bool bottom = GetCost(costs, x, y-1, out adjacentCost) && adjacentCost == (int)SeaCost.Blocked;
 				
-				// If all conditions are met, then we're inside
-				bool isAlone = (left && right && top && bottom);
+				// If no adjacent tile is blocked, then we're away from the coast
+				bool isAlone = !(left || right || top || bottom);
 				
 				Point point = new Point { x = x, y = y };
 				
-				// If even one tile is not blocked, then it's not an interior region
+				// If even one adjacent tile is blocked, then it's a coast cell
 				if (!isAlone)
 				{
 					map[x, y] = 0;
