@@ -17,6 +17,12 @@ public class UIScalerMinMax : MonoBehaviour {
         UpdateScale((Options.UIScale - 0.35f) / 0.4f);
     }
 
+    private void OnDestroy() {
+        if (cachedUIScalers != null) {
+            cachedUIScalers.Remove(this);
+        }
+    }
+
     private static void AddScaler(UIScalerMinMax uiScaler) {
         if (cachedUIScalers == null || cachedUIScalers.Count == 0) {
             cachedUIScalers = new List<UIScalerMinMax>(FindObjectsOfType<UIScalerMinMax>());
