@@ -115,6 +115,7 @@ public class CalendarProgressionSystem : GameTimeSystem, IAgeUpdate
 
     public void OnDeserialized()
     {
+        TotalAges = (_currentCycle - 1) * agesPerCycle + cycleAgeIndex;
         SetPeriodTextIndex(_currentPeriod);
         SetCycleTextIndex(_currentCycle);
     }
