@@ -24,6 +24,7 @@ public class CityOpinionButton : MonoBehaviour
   private CityOpinion cityOpinionShown;
   private bool areAllies;
   private CityFeelings feeling = CityFeelings.Indifference;
+  private bool wasOutOfReach;
 
   public void SetInitialValues(City ourCity, City theirCity, CityOpinion cityOpinion)
   {
@@ -40,16 +41,18 @@ public class CityOpinionButton : MonoBehaviour
     if (this.IsOutOfReach())
     {
       this.SetAsOutOfReach();
+      this.wasOutOfReach = true;
     }
     else
     {
       CityFeelings currentFeeling = this.cityOpinionShown.GetCurrentFeeling();
       bool allianceActive = this.cityOpinionShown.allianceActive;
-      if (this.feeling == currentFeeling && allianceActive == this.areAllies)
+      if (!this.wasOutOfReach && this.feeling == currentFeeling && allianceActive == this.areAllies)
         return;
       this.SetDispositionSprite();
       this.feeling = currentFeeling;
       this.areAllies = allianceActive;
+      this.wasOutOfReach = false;
     }
   }
 
