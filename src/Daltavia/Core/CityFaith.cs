@@ -109,8 +109,9 @@ public class CityFaith : MonoBehaviour
 	public void RejudgeAllCommandments()
 	{
 		if(commandmentList.Count > 0){
-			for(int i = 0; i < commandmentList.Count; i++){
-				RejudgeCommandment(commandmentList[i].commandment);
+			var commandmentsToRejudge = commandmentList.Select(c => c.commandment).ToList();
+			for(int i = 0; i < commandmentsToRejudge.Count; i++){
+				RejudgeCommandment(commandmentsToRejudge[i]);
 			}
 		}
 	}
@@ -220,7 +221,8 @@ public class CityFaith : MonoBehaviour
 		if(!CommandmentExistsInList(p_commandment)){
 			JudgeAndAddNewCommandment(p_commandment);
 		}
-		return GetCommandmentFaith(p_commandment).likedState;
+		var commandmentFaith = GetCommandmentFaith(p_commandment);
+		return commandmentFaith != null ? commandmentFaith.likedState : CommandmentLikeState.Neutral;
 	}
 	
 	public CommandmentLikeState GetAverageCommandmentLikedState()
