@@ -117,6 +117,8 @@ public class WaterDangers : GameTimeSystem, ITimeUpdate, ITimeUnitUpdate
     private void CreateWave(Vector3 position, Quaternion rotation)
     {
         var wave = wavePool.Borrow();
+        var forward = rotation * Vector3.forward;
+        wave.direction = new Vector2(forward.x, forward.z);
         var transform = wave.transform;
         transform.gameObject.SetActive(true);
         transform.SetPositionAndRotation(position, rotation);
