@@ -169,11 +169,12 @@ public class CommandmentManager : GameTimeSystem, ITimeUpdate
 
     public void AgeUpdate()
     {
+        bool cityCountChanged = latestCityRaizedCount != map.GetUnrazedCityCount();
         for (int i = 0; i < commandments.Count;) {
             Commandment cmd = commandments[i];
             cmd.AgeUpdate();
 
-            if (latestCityRaizedCount != map.GetUnrazedCityCount()) {
+            if (cityCountChanged) {
                 latestCityRaizedCount = map.GetUnrazedCityCount();
                 cmd.UpdateCityVotesAndCleanVotelist();
             }
