@@ -259,10 +259,10 @@ public static class IEnumerableExtension {
 
         do {
 
-            i += bufferSize;
+            i += bufferSize - 1;
 
             yield return e.ChainRepeat(bufferSize);
-        } while(i - bufferSize < count);
+        } while(i + 1 < count);
     }
 
     /* 
