@@ -109,7 +109,7 @@ public static class ListExtension {
                 timer += GameTime.deltaTime;
 
                 int numElementsLeft = list.Count - indexStart;
-                int numIterationsAssumed = Mathf.FloorToInt(timer / interval);
+                int numIterationsAssumed = interval > 0.0f ? Mathf.FloorToInt(timer / interval) : numElementsLeft;
                 int numIterationsClamped = Mathf.Min(numIterationsAssumed, numElementsLeft);
 
                 int indexCount = 0;
@@ -149,7 +149,7 @@ public static class ListExtension {
                 timer += GameTime.deltaTime;
 
                 int numElementsLeft = list.Count - indexStart;
-                int numIterationsAssumed = Mathf.FloorToInt(timer / interval);
+                int numIterationsAssumed = interval > 0.0f ? Mathf.FloorToInt(timer / interval) : numElementsLeft;
                 int numIterationsClamped = Mathf.Min(numIterationsAssumed, numElementsLeft);
 
                 int indexCount = 0;
