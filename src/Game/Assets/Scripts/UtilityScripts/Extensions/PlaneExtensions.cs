@@ -11,6 +11,6 @@ public static class PlaneExtensions {
 
     public static Vector3 GetOrigin(this Plane plane) {
 
-        return plane.normal * plane.distance;
+        return -plane.normal * plane.distance;
     }
 }
