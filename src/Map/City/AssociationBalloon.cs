@@ -67,6 +67,10 @@ public class AssociationBalloon : MonoBehaviour
     {
         if(gameObject.activeSelf) //if it's already active and running, don't bother
         {
+            if(isFading)
+            {
+                CrossFadeAlpha(1, fadeDuration, true);
+            }
             return;
         }
         gameObject.SetActive(true);
@@ -283,7 +287,7 @@ public class AssociationBalloon : MonoBehaviour
                 float distancePercent = (cameraTransform.position.y - minCameraHeight) / (maxCameraHeight - minCameraHeight);
                 localpos.y = leaderMinLocalHeight + ((leaderMaxLocalHeight - leaderMinLocalHeight) * distancePercent * camDirection.normalized.y);
                 setPos = localpos + (camDirection.normalized * offsetTowardsCamera);
-                setPos.y = Mathf.Clamp(transform.localPosition.y, leaderMinLocalHeight, leaderMaxLocalHeight);
+                setPos.y = Mathf.Clamp(setPos.y, leaderMinLocalHeight, leaderMaxLocalHeight);
                 transform.localPosition = setPos;
             }
 
