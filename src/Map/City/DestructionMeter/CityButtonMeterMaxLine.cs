@@ -77,6 +77,11 @@ public class CityButtonMeterMaxLine : MonoBehaviour
 
         lastMaxPercent = p_heightPercent;
 
+        if (!lineIsBuilt)
+        {
+            BuildDotLine();
+        }
+
         float offsetHeight = (borderGraphic.transform as RectTransform).rect.height * borderGraphicHeightOffsetScale;
 
         float height = (borderGraphic.transform as RectTransform).rect.height * 0.5f;
