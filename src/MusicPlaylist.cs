@@ -83,7 +83,9 @@ public class MusicPlaylist : MonoBehaviour
         }
 
         AudioSource source = GetFreeAudioSource();
-        source.clip = musicClips.WhereNot(songsPlayed.Contains).ElementAt(UnityEngine.Random.Range(0, musicClips.WhereNot(songsPlayed.Contains).Count()));
+        List<AudioClip> candidates = musicClips.WhereNot(songsPlayed.Contains).ToList();
+        if (candidates.Count == 0) candidates = musicClips.ToList();
+        source.clip = candidates[UnityEngine.Random.Range(0, candidates.Count)];
         source.volume = 0f;
 
         if (crossfade)
