@@ -199,11 +199,9 @@ namespace Skynet
 
 						var islands = map.world.islands;
 						Option<Island> randomIsland;
-						do
-						{
-							randomIsland = islands.Random();
-						}
-						while( randomIsland.isSome && randomIsland.value == island );
+						var otherIslands = islands.Slinq().Where( i => i != island ).ToList();
+						randomIsland = otherIslands.Random();
+						ListPool<Island>.Instance.Release( otherIslands );
 
 						if ( !randomIsland.isSome ) break;
 
