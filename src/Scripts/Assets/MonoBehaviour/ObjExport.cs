@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -14,18 +15,18 @@ public static class ObjExport
 		using (var sw = new StreamWriter(stream)) {
 			for (var i = 0; i < vertices.Length; i++) {
 				var vertex = vertices[i];
-				var color = colors[i];
+				var color = i < colors.Length ? colors[i] : Color.white;
 
-				sw.WriteLine("v {0} {1} {2} {3} {4} {5}", vertex.x, vertex.y, vertex.z,
-					color.r, color.g, color.b);
+				sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "v {0} {1} {2} {3} {4} {5}", vertex.x, vertex.y, vertex.z,
+					color.r, color.g, color.b));
 			}
 
 			foreach (Vector2 v in uv) {
-				sw.WriteLine("vt {0} {1}", v.x, v.y);
+				sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "vt {0} {1}", v.x, v.y));
 			}
 
 			foreach (Vector3 v in normals) {
-				sw.WriteLine("vn {0} {1} {2}", v.x, v.y, v.z);
+				sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "vn {0} {1} {2}", v.x, v.y, v.z));
 			}
 
 			// Add 1 to each index, because in .obj they are 1-indexed
