@@ -477,8 +477,8 @@ public class CityTrade : GameTimeSystem, IAgeUpdate {
         DrawTradeRelationsLine.instance.RemoveTradeRelation(td);
         if (td.tradeCityA == myCity && sendingTraders > 0) {
             sendingTraders--;
-        } else if (td.tradeCityB.cProps.trade.sendingTraders > 0) {
-            td.tradeCityB.cProps.trade.sendingTraders--;
+        } else if (activeTradeDeals.Contains(td) && td.tradeCityA.cProps.trade.sendingTraders > 0) {
+            td.tradeCityA.cProps.trade.sendingTraders--;
         }
 
         td.tradeCityA.cProps.trade.activeTradeDeals.Remove(td);
@@ -515,7 +515,7 @@ public class CityTrade : GameTimeSystem, IAgeUpdate {
     /// <returns></returns>
     public bool IsTrading(City tradePartner) {
         foreach (TradeDeal tradeDeal in activeTradeDeals) {
-            if (tradeDeal.tradeCityB == tradePartner) {
+            if (tradeDeal.tradeCityB == tradePartner || tradeDeal.tradeCityA == tradePartner) {
                 return true;
             }
         }
