@@ -92,7 +92,7 @@ namespace Skynet
 			return pool.Borrow();
 		}
 		
-		public void Destroy ()
+		public virtual void Destroy ()
 		{
 			for (int i = 0, count = actions.Count; i < count; i++)
 			{
@@ -193,6 +193,16 @@ namespace Skynet
 		public static new FollowerOrder Create ()
 		{
 			return pool.Borrow();
+		}
+
+		public override void Destroy ()
+		{
+			for (int i = 0, count = actions.Count; i < count; i++)
+			{
+				actions[i].Destroy();
+			}
+
+			pool.Release(this);
 		}
 
 		public new FollowerOrder AddAction (Action action)
