@@ -334,8 +334,14 @@ public class AdvisorManager : MonoBehaviour
 
                 // Sorting algorythm, choose top answer
                 int bestTopic = 0;
+                bool allEqual = true;
                 for (int i = 0; i < topics.Count; i++)
                 {
+                    if (GetDistanceToWantedNeed(wellbeing[topics[i].need], topics[i].amount) !=
+                        GetDistanceToWantedNeed(wellbeing[topics[0].need], topics[0].amount))
+                    {
+                        allEqual = false;
+                    }
                     if (GetDistanceToWantedNeed(wellbeing[topics[i].need], topics[i].amount) >
                         GetDistanceToWantedNeed(wellbeing[topics[bestTopic].need], topics[bestTopic].amount))
                     {
@@ -344,7 +350,7 @@ public class AdvisorManager : MonoBehaviour
                 }
 
                 // In the case all doctrines are equally distand, pick one at random.
-                if (bestTopic == 0)
+                if (allEqual)
                 {
                     bestTopic = UnityEngine.Random.Range(0, topics.Count);
                 }
