@@ -151,7 +151,7 @@ public class AStar {
       int index = result.Count;
       int j = 0;
       for (node = goal; node != null; node = node.parent) {
-         pathCost += node.gCost;
+         if (node == goal) { pathCost = node.gCost; }
          result[index - ++j] = node.point;
       }
       return pathCost;
