@@ -1281,7 +1281,7 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
 
     public float GetDistanceToCity(City p_otherCity)
     {
-        return Vector2.Distance(transform.position, p_otherCity.transform.position);
+        return Vector2.Distance(new Vector2(transform.position.x, transform.position.z), new Vector2(p_otherCity.transform.position.x, p_otherCity.transform.position.z));
     }
 
     public void HighlightCity(HighlightedBy highlightingObject, bool highlight = true)
