@@ -68,7 +68,7 @@ namespace Skynet.Actions
 			{
 				if (WalkableIsFollower)
 					ShowFollowerBalloon();
-				if (!PathIsValid())
+				if (target != null && !PathIsValid())
 					FindPath();
 				var animation = walkable.animation;
 				if (!animation)
