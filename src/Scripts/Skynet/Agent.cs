@@ -92,6 +92,7 @@ namespace Skynet
 				}
 				currentOrder.Destroy();
 				currentOrder = null;
+				actionIndex = -1;
 			}
 
 			// Others
@@ -144,6 +145,7 @@ namespace Skynet
 			{
 				if (currentOrder != null)
 				{
+					ReturnClaim(currentOrder.claim);
 					currentOrder.Destroy();
 					currentOrder = null;
 				}
