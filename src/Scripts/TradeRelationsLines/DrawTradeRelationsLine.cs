@@ -40,7 +40,7 @@ public class DrawTradeRelationsLine : MonoBehaviour
                     }
                     else if (ourCity == trade.tradeCityB)
                     {
-                        DrawRelation(trade.tradeCityB, trade.tradeCityA, trade.resourceSold, trade.resourceBought, trade, false);
+                        DrawRelation(trade.tradeCityB, trade.tradeCityA, trade.resourceBought, trade.resourceSold, trade, false);
                     }
                 }
             }
@@ -85,6 +85,7 @@ public class DrawTradeRelationsLine : MonoBehaviour
 
         if (positions > 0)
         {
+            thisTradeDeal.tradeRelationsLine = relationsLine;
             UpdateTradeSprites(relationsLine, positions);
         }
         else
