@@ -416,7 +416,7 @@ public class TabletItem : MonoBehaviour {
                 break;
             case WordSlot.Type.Target:
                 holder = commandmentGUI.target;
-            return;
+                break;
             case WordSlot.Type.Action:
                 holder = commandmentGUI.action;
 
@@ -569,7 +569,7 @@ public class TabletItem : MonoBehaviour {
 
     public void SetVotes(int value) {
         if (value != votes) {
-            votes = value;
+            Votes = value;
         }
     }
 
