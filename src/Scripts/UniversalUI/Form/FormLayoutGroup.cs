@@ -110,7 +110,7 @@ namespace UI
 				actualCellCountX = Mathf.Clamp(cellCountX, 1, Mathf.CeilToInt(rectChildren.Count / (Single)cellsPerMainAxis));
 			}
 			
-			Vector2 requiredSpace = new Vector2(actualCellCountX * (labelWidth+itemWidth) + (actualCellCountX - 1) * spacing.x, actualCellCountY * cellHeight + (actualCellCountY - 1) * spacing.y);
+			Vector2 requiredSpace = new Vector2(labelWidth + (actualCellCountX - 1) * (itemWidth + spacing.x), actualCellCountY * cellHeight + (actualCellCountY - 1) * spacing.y);
 			Vector2 startOffset = new Vector2(GetStartOffset(0, requiredSpace.x), GetStartOffset(1, requiredSpace.y));
 			
 			for(Int32 i = 0; i < rectChildren.Count; i++)
@@ -133,7 +133,7 @@ namespace UI
 				if(cornerY == 1)
 					positionY = actualCellCountY - 1 - positionY;
 			
-				SetChildAlongAxis(rectChildren[i], 0, startOffset.x + (labelWidth + spacing.x) * positionX, ((i % 2) == 0) ? labelWidth : itemWidth );
+				SetChildAlongAxis(rectChildren[i], 0, startOffset.x + (labelWidth + spacing.x) * positionX, (positionX == 0) ? labelWidth : itemWidth );
 				SetChildAlongAxis(rectChildren[i], 1, startOffset.y + (cellHeight + spacing.y) * positionY, cellHeight);
 			}
 		}
