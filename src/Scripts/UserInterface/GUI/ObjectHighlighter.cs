@@ -59,7 +59,7 @@ public class ObjectHighlighter : MonoBehaviour
             rect.SetParent(p_object.transform, false);
             rect.SetAsLastSibling();
             RectTransform targetRect = p_object.transform as RectTransform;
-            rect.sizeDelta = (targetRect != null ? targetRect.sizeDelta : Vector2.zero) + padding;
+            rect.sizeDelta = (targetRect != null ? targetRect.rect.size : Vector2.zero) + padding;
             highlight = highlightObject.GetComponent<Image>();
             highlight.sprite = highlightSprite;
             highlight.color = highlightColor;
