@@ -213,6 +213,11 @@ public class WordTreeConditions
 		
 		wrapper = city =>
 		{
+			if (!city.HasHarbor)
+			{
+				return;
+			}
+
 			if (Counter(data!.coastHarbourCount, values.coastHarbourCount, Word.Coast, out var count))
 			{
 				wordTreeDiscovery.OnCityCreated -= wrapper;
