@@ -544,7 +544,7 @@ public class Commandment {
 		if (associations.Count == 0) return null;
 
 		CommandmentAssociation associationToBeRemovedFirst = associations[0];
-		bool removalOrdered = associationToBeRemovedFirst.orderedToBeRemoved;
+		bool removalOrdered = !associationToBeRemovedFirst.orderedToBeRemoved && p_city.IsApplicable(associationToBeRemovedFirst.foundation);
 
 		CityDoctrine cityDoctrine = p_city.cProps.doctrine;
 		CityFaith.CommandmentLikeState foundLikeState = (removalOrdered ? cityDoctrine.JudgeCommandmentFoundationReturnLikedState(associations[0].foundation) : CityFaith.CommandmentLikeState.Unpopular);
