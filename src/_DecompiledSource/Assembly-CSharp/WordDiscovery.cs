@@ -165,6 +165,10 @@ public class WordDiscovery : MonoBehaviour
 		if (this.discoveredWords == null)
 		{
 			this.discoveredWords = Memory.New<HashSet<Word>>();
+			if (!this.startersSet)
+			{
+				this.SetupStarters();
+			}
 			this.InitDiscoveredWords();
 		}
 		if (this.WordTreeDiscovery != null)
