@@ -61,7 +61,7 @@ namespace Skynet.Actions
 
         public override Status Update()
         {
-            if (targetToLookAt != null && follower != null)
+            if (targetToLookAt != null)
             {
                 AnimationBase animation = walkable.animation;
                 if ((bool)animation)
