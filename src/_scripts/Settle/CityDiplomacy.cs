@@ -122,8 +122,8 @@ public class CityDiplomacy : MonoBehaviour {
     {
         ReasonForWar reason = ReasonForWar.Count;
 
-        if (highestModifier < 25
-            || reason == ReasonForWar.Count
+        if (Mathf.Abs(highestModifier) < 25
+            || affectedBy == OpinionAffectedBy.Undefined
             || opinion.DoctrineMatchBonus() < highestModifier)
         {
             return reason = ReasonForWar.Ambition;
@@ -141,7 +141,7 @@ public class CityDiplomacy : MonoBehaviour {
             case OpinionAffectedBy.PriestConverting: return ReasonForWar.Religion;
             case OpinionAffectedBy.WagedWarOnAllies: return ReasonForWar.Hate;
             case OpinionAffectedBy.WagedWarOnUs: return ReasonForWar.Hate;
-            default: return ReasonForWar.Count;
+            default: return ReasonForWar.Ambition;
         }
     }
 
