@@ -143,6 +143,7 @@ public class CityDoctrine : MonoBehaviour
         currentDoctrine = values.doctrineType;
         doctrineReceived = values.doctrineType != DoctrineType.Undefined;
         immuneToChange = doctrineReceived;
+        ResetImmunityTimer();
         city.cProps.faith.RejudgeAllCommandments();
 
         city.cityLeaderAnimator.SetCurrentDoctrine(values.doctrineType);
