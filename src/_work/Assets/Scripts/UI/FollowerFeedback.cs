@@ -270,6 +270,8 @@ public class FollowerFeedback : MonoBehaviour {
 			case Resource.Age:
 			case Resource.Metal:
 			case Resource.Gems:
+			case Resource.Gold:
+			case Resource.Obsidian:
 			case Resource.Hunger:
 			case Resource.Fertility:
 				return IndicatorType.Bar;
