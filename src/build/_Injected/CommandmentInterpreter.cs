@@ -793,7 +793,7 @@ namespace Skynet
                     actions.createAlliance.AddPriority(priority, foundation);
                     break;
                 case Word.Trade:
-                    actions.trade.AddPriority(-priority, foundation);
+                    actions.trade.AddPriority(priority, foundation);
                     break;
                 case Word.Farm:
                     actions.buildFarm.AddPriority(priority, foundation);
