@@ -29,6 +29,8 @@ public class SpriteColorFade : ValueFade
 	
 	private void UpdateColor()
 	{
+		if (spriteRenderer == null)
+			spriteRenderer = GetComponent<SpriteRenderer>();
 		spriteRenderer.color = Color.Lerp(a,b,fade);
 	}
 }
