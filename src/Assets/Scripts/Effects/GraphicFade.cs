@@ -31,6 +31,8 @@ public class GraphicFade : ValueFade
 
 	private void UpdateColor()
 	{
+		if (graphic == null)
+			graphic = GetComponent<Graphic>();
 		graphic.color = Color.Lerp(a, b, fade);
 	}
 }
