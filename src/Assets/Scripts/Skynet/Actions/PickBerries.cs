@@ -36,8 +36,11 @@ namespace Skynet.Actions
 			follower.needs.ActionDone(Need.Sustenance, 1f);
 			follower.needs.ActionDone(Need.Abundance, 1f);
 
-			follower.followerAnimation.DisableAllTools();
-			follower.followerAnimation.Special1();
+			if (follower.followerAnimation)
+			{
+				follower.followerAnimation.DisableAllTools();
+				follower.followerAnimation.Special1();
+			}
 
 			return Action.Status.Running;
 		}
@@ -63,7 +66,7 @@ namespace Skynet.Actions
 			}
 			else
 			{
-				animation.Stop();
+				if (animation) animation.Stop();
 				return Action.Status.Success;
 			}
 
