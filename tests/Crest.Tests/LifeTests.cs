@@ -61,6 +61,11 @@ namespace Crest.Tests
 				Assert.True(Statistics.GetInstance().followerBirths >= 1);
 				Assert.True(city.followers.Count > 4);
 				Assert.Contains(play.Log, l => l.Contains("Current order: Hunter") || l.Contains("Current order: Farmer"));
+				// a follower whose orders are all cancelled (as when it beats off an animal) has no action, and is not at sea
+				var busy = Map.current.followers.First(f => Current(f.agent) != null);
+				busy.agent.CancelAllOrders();
+				Assert.Null(busy.agent.CurrentAction);
+				Assert.False(busy.IsAtSea);
 				NoErrors(play);
 			}
 		}
