@@ -327,9 +327,16 @@ namespace Crest.Tests
 					opinion.OverrideOpinion(-100f);
 					opinion.Concern = 100f;
 					opinion.warInclination = 100f;
+					opinion.historicOpinionModifiers[OpinionAffectedBy.BorderTransgression] = -50f;
 				}
 
+				// the grudge that weighs most gives the reason for the war
+				War.Instance war = null;
+				Action<War.Instance> started = w => war = w;
+				War.OnWarStarted += started;
 				RunUntil(play, () => ours.atWar, 60);
+				War.OnWarStarted -= started;
+				Assert.Equal(ReasonForWar.BorderControl, war.warReason);
 				Assert.True(theirs.atWar);
 				play.Frames(1);
 				var screen = Screen();
