@@ -114,6 +114,24 @@ namespace Crest.Tests
 				var screen = Screen();
 				Assert.Contains(screen, l => l.EndsWith("/Title: A commandment is liked"));
 				Assert.Contains(screen, l => l.EndsWith("/Title: A commandment is disliked"));
+
+				// a third city and two more commandments: when the city takes a doctrine it judges each of them anew
+				FoundBeside(first);
+				var third = Map.current.cities.Single(c => c != first && c != second);
+				var cmdManager = CommandmentManager.instance;
+				GodCurrency.instance.IncreaseCurrency(100);
+				foreach (var target in new[] { Word.Food, Word.Metals })
+				{
+					cmdManager.currentCmd.foundation.condition = Word.Jungle;
+					cmdManager.currentCmd.foundation.action = Verb.Produce;
+					cmdManager.currentCmd.foundation.target = target;
+					cmdManager.TryCreateCommandment();
+				}
+				play.Frames(2);
+				third.cProps.doctrine.SetNewDoctrineValuesByType(DoctrineType.Maintainers);
+				Assert.Equal(2, third.cProps.faith.GetCommandmentFaithList().Count);
+				Assert.All(third.cProps.faith.GetCommandmentFaithList(), f =>
+					Assert.Equal(third.cProps.doctrine.JudgeCommandmentFoundationReturnLikedState(f.commandment.foundation), f.likedState));
 				NoErrors(play);
 			}
 		}
