@@ -543,11 +543,11 @@ public class Commandment {
 	public CommandmentAssociation FindMostLikedApplicableAssociationByCity(City p_city) {
 		if (associations.Count == 0) return null;
 
-		CommandmentAssociation associationToBeRemovedFirst = associations[0];
-		bool removalOrdered = !associationToBeRemovedFirst.orderedToBeRemoved && p_city.IsApplicable(associationToBeRemovedFirst.foundation);
+		CommandmentAssociation mostLikedAssociation = associations[0];
+		bool foundApplicable = !mostLikedAssociation.orderedToBeRemoved && p_city.IsApplicable(mostLikedAssociation.foundation);
 
 		CityDoctrine cityDoctrine = p_city.cProps.doctrine;
-		CityFaith.CommandmentLikeState foundLikeState = (removalOrdered ? cityDoctrine.JudgeCommandmentFoundationReturnLikedState(associations[0].foundation) : CityFaith.CommandmentLikeState.Unpopular);
+		CityFaith.CommandmentLikeState foundLikeState = (foundApplicable ? cityDoctrine.JudgeCommandmentFoundationReturnLikedState(associations[0].foundation) : CityFaith.CommandmentLikeState.Unpopular);
 
 		for (int i = 1; i < associations.Count; i++) {
 			if (associations[i].orderedToBeRemoved || !p_city.IsApplicable(associations[i].foundation)) continue;
@@ -555,12 +555,12 @@ public class Commandment {
 			CityFaith.CommandmentLikeState cLikeState = cityDoctrine.JudgeCommandmentFoundationReturnLikedState(associations[i].foundation);
 			if (cLikeState < foundLikeState) {
 				foundLikeState = cLikeState;
-				associationToBeRemovedFirst = associations[i];
-				removalOrdered = true;
+				mostLikedAssociation = associations[i];
+				foundApplicable = true;
 			}
 		}
 
-		return (removalOrdered ? associationToBeRemovedFirst : null);
+		return (foundApplicable ? mostLikedAssociation : null);
 	}
 
 	public bool HasAssociations {

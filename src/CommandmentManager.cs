@@ -20,7 +20,7 @@ public class CommandmentManager : GameTimeSystem, ITimeUpdate
     public List<Commandment> commandments;
     public Commandment currentCmd, hoverCmd;	// If not the current cmd; it gets confusing.
 
-    private int latestCityRaizedCount;
+    private int latestUnrazedCityCount;
 
     public Map map;
     public Button AddCommandmentButton;
@@ -169,13 +169,13 @@ public class CommandmentManager : GameTimeSystem, ITimeUpdate
 
     public void AgeUpdate()
     {
-        bool cityCountChanged = latestCityRaizedCount != map.GetUnrazedCityCount();
+        bool cityCountChanged = latestUnrazedCityCount != map.GetUnrazedCityCount();
         for (int i = 0; i < commandments.Count;) {
             Commandment cmd = commandments[i];
             cmd.AgeUpdate();
 
             if (cityCountChanged) {
-                latestCityRaizedCount = map.GetUnrazedCityCount();
+                latestUnrazedCityCount = map.GetUnrazedCityCount();
                 cmd.UpdateCityVotesAndCleanVotelist();
             }
 

@@ -1550,8 +1550,8 @@ namespace Skynet
 							return bushesAroundChunk < bushValues.spawnCountPerCluster.max;
 						};
 						
-						HashSet<Tile> hut = influence.tiles;
-						var target = GetBestTarget<Tile>( follower, lastTile, timeUnitsAvailable, tasks, potentialAction, hut, null, isValidTile );
+						HashSet<Tile> influenceTiles = influence.tiles;
+						var target = GetBestTarget<Tile>( follower, lastTile, timeUnitsAvailable, tasks, potentialAction, influenceTiles, null, isValidTile );
 
 						if ( target.item == null )
 							break;
@@ -1794,23 +1794,23 @@ namespace Skynet
 
 				IWordApplicable applicable = item as IWordApplicable;
 
-				float num = 0f;
+				float commandmentPriority = 0f;
 				//find out how much we want to do this with what we got
 
 				if ( applicable != null )
 				{
-					num += CommandmentInterpreter.GetWordApplicablePriority( follower, applicable, task.targetPriorities );
-					num += CommandmentInterpreter.GetWordApplicablePriority( follower, applicable, queue.targetPriorities );
+					commandmentPriority += CommandmentInterpreter.GetWordApplicablePriority( follower, applicable, task.targetPriorities );
+					commandmentPriority += CommandmentInterpreter.GetWordApplicablePriority( follower, applicable, queue.targetPriorities );
 				}
 				else
 				{
-					num += CommandmentInterpreter.GetItemPriority( follower, item, task.targetPriorities );
-					num += CommandmentInterpreter.GetItemPriority( follower, item, queue.targetPriorities );
+					commandmentPriority += CommandmentInterpreter.GetItemPriority( follower, item, task.targetPriorities );
+					commandmentPriority += CommandmentInterpreter.GetItemPriority( follower, item, queue.targetPriorities );
 				}
 
-				target.priority += num;
+				target.priority += commandmentPriority;
 
-				if ( !task.requiresTargets || num > 0f )
+				if ( !task.requiresTargets || commandmentPriority > 0f )
 				{
 					potentials.Add( target );
 				}

@@ -192,20 +192,20 @@ public class CityTrade : GameTimeSystem, IAgeUpdate {
     /// <param name="resource"></param>
     /// <returns></returns>
     private City FindCityWhoCanSell(Resource resource) {
-        City friendliestCity = null;
+        City seller = null;
         foreach (City partner in potentialTradePartners) {
             CityStorage cityStorage = partner.cProps.storage;
             if (cityStorage.IsResourceAboveAbundant(resource)) {
-                friendliestCity = partner;
+                seller = partner;
                 break;
             }
 
-            if (friendliestCity == null && cityStorage.IsResourceAboveSatisfied(resource)) {
-                friendliestCity = partner;
+            if (seller == null && cityStorage.IsResourceAboveSatisfied(resource)) {
+                seller = partner;
             }
         }
 
-        return friendliestCity;
+        return seller;
     }
 
     /// <summary>

@@ -573,20 +573,20 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
                           .Select (v => v.y)
                           .Min ();
         Vector3 hutPos = new Vector3 (followerTile.point.x, nextY, followerTile.point.z);
-        Follower simpleFollower = PrefabHelper.Spawn<Follower> (this.map.followerPrefab, this.transform);
+        Follower newFollower = PrefabHelper.Spawn<Follower> (this.map.followerPrefab, this.transform);
         Hut hut = PrefabHelper.Spawn<Hut> (this.map.followerHutPrefab, hutPos, Quaternion.identity, this.transform);
         FollowerValues followerValues = Values.follower;
 
-        this.AddFollower (simpleFollower);
-        this.map.followers.Add (simpleFollower);
-        simpleFollower.Initialize (this, followerTile, hut, this.map, this.cmdManager, this.feedbackControls, followerValues.foodBirthStart, followerValues.hunger, followerValues.hungerMax, ++this.numberOfBirthedFollowers, 0);
+        this.AddFollower (newFollower);
+        this.map.followers.Add (newFollower);
+        newFollower.Initialize (this, followerTile, hut, this.map, this.cmdManager, this.feedbackControls, followerValues.foodBirthStart, followerValues.hunger, followerValues.hungerMax, ++this.numberOfBirthedFollowers, 0);
         if (this.cProps.doctrine.specificValues.doctrineType != DoctrineType.Undefined) {
             hut.ActivateDecorByDoctrineType (this.cProps.doctrine.specificValues.doctrineType);
         }
 
         this.fillerHuts.ActivateFillerHutGroupByParentTile (followerTile, true);
         hut.Init ();
-        return simpleFollower;
+        return newFollower;
     }
 
     public void BirthFollowerToParent(Follower parent) {
@@ -881,16 +881,16 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
                 return false;
             }
             case Word.Alliance: {
-                foreach (var eachTrade in cityRelations.opinionsOfOthers.Values) {
-                    if (eachTrade.allianceActive) {
+                foreach (var eachOpinion in cityRelations.opinionsOfOthers.Values) {
+                    if (eachOpinion.allianceActive) {
                         return true;
                     }
                 }
                 return false;
             }
             case Word.War: {
-                foreach (var eachTrade in cityRelations.opinionsOfOthers.Values) {
-                    if (eachTrade.atWar) {
+                foreach (var eachOpinion in cityRelations.opinionsOfOthers.Values) {
+                    if (eachOpinion.atWar) {
                         return true;
                     }
                 }
@@ -1181,15 +1181,15 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
                 i--;
             }
         }
-        foreach (var eachTrade in cityRelations.opinionsOfOthers.Values) {
-            for (int i = 0; i < eachTrade.theirCity.cProps.trade.activeTradeDeals.Count; i++) {
-                TradeDeal tradeConnection = eachTrade.theirCity.cProps.trade.activeTradeDeals[i];
+        foreach (var eachOpinion in cityRelations.opinionsOfOthers.Values) {
+            for (int i = 0; i < eachOpinion.theirCity.cProps.trade.activeTradeDeals.Count; i++) {
+                TradeDeal tradeConnection = eachOpinion.theirCity.cProps.trade.activeTradeDeals[i];
                 if (tradeConnection.tradeCityA == this || tradeConnection.tradeCityB == this) {
-                    eachTrade.theirCity.cProps.trade.activeTradeDeals.RemoveAt(i);
+                    eachOpinion.theirCity.cProps.trade.activeTradeDeals.RemoveAt(i);
                     i--;
                 }
             }
-            eachTrade.theirCity.cityRelations.RemoveCityFromRelationsList(this);
+            eachOpinion.theirCity.cityRelations.RemoveCityFromRelationsList(this);
         }
         cityRelations.opinionsOfOthers.Clear();
         for (int i = 0; i < this.cProps.trade.activeTradeDeals.Count; i++) {

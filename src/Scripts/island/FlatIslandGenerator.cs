@@ -6,7 +6,7 @@ public class FlatIslandGenerator : IIslandGenerator
 {
 	public override void Generate(out List<Tile> tilesResult, out List2D<Tile> tiles2DResult, List<Mesh> meshes, out int mainLandIndex)
 	{
-		var twoDislandSize		= islandSize / 2.0f;
+		var halfIslandSize		= islandSize / 2.0f;
 		int meshIndex			= 0;
 
 		var mesh				= BeginMesh(meshIndex);
@@ -37,7 +37,7 @@ public class FlatIslandGenerator : IIslandGenerator
 				}
 
 				int verticesCount					= vertices.Count;
-				var point							= GetPoint(twoDislandSize, x, y, 0.0f, tileDistance);
+				var point							= GetPoint(halfIslandSize, x, y, 0.0f, tileDistance);
 
 				vertices.Add(new Vector3(point.x - halfSize, point.y, point.z + halfSize));
 				vertices.Add(new Vector3(point.x + halfSize, point.y, point.z + halfSize));

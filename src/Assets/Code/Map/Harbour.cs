@@ -165,8 +165,8 @@ public class Harbour {
                 harbourBuildings[i].SetOffSetPos();
             }
 
-            int childBuildingCount = harbourBuildings.Count / 2;
-            centerHarborBuilding = harbourBuildings[childBuildingCount];
+            int centerIndex = harbourBuildings.Count / 2;
+            centerHarborBuilding = harbourBuildings[centerIndex];
 
             boatSpawnPosition = harbourBuildings[harbourBuildings.Count / 2].offsetPosition;
             city.boatPosition = boatSpawnPosition;

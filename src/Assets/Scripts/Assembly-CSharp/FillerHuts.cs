@@ -109,14 +109,14 @@ public class FillerHuts : MonoBehaviour
     Tile GetClosestObstructionParent(Tile tile)
     {
         var returnValue = default(Tile);
-        var maxDistance = float.MaxValue;
+        var closestDistance = float.MaxValue;
 
         foreach (var entry in tileGroups)
         {
             var distance = Vector3.Distance(entry.Key.point, tile.point);
-            if (distance < maxDistance)
+            if (distance < closestDistance)
             {
-                maxDistance = distance;
+                closestDistance = distance;
                 returnValue = entry.Key;
             }
         }

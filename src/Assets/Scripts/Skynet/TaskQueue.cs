@@ -277,12 +277,12 @@ namespace Skynet
                     buildFarm.AddPriority(priority * 0.7f, reason);
                     // Hunting Animals - only hunt if ostrich or antelope is discovered
                     bool hasOstrich = discovery.IsWordDiscovered(Word.Ostrich);
-                    bool hasAurochs = discovery.IsWordDiscovered(Word.Antelope);
-                    if (hasOstrich || hasAurochs)
+                    bool hasAntelope = discovery.IsWordDiscovered(Word.Antelope);
+                    if (hasOstrich || hasAntelope)
                     {
                         huntFriendly.AddPriority(priority, reason);
                         // all animals or only a specific one?
-                        if (hasOstrich && hasAurochs)
+                        if (hasOstrich && hasAntelope)
                         {
                             huntFriendly.AddSmallPrioToFriendlyAnimals();
                         }
@@ -290,7 +290,7 @@ namespace Skynet
                         {
                             huntFriendly.AddTargetPriority(Word.Ostrich, 0.1f);
                         }
-                        else if (hasAurochs)
+                        else if (hasAntelope)
                         {
                             huntFriendly.AddTargetPriority(Word.Antelope, 0.1f);
                         }

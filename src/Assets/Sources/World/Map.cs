@@ -626,9 +626,9 @@ public class Map : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate
 			cities[j].AgeUpdate();
 		}
 
-		foreach (var ostrichHabitat in antelopeHabitats)
+		foreach (var antelopeHabitat in antelopeHabitats)
 		{
-			ostrichHabitat.OnAgeUpdate();
+			antelopeHabitat.OnAgeUpdate();
 		}
 
 		foreach (var ostrichHabitat in ostrichHabitats)

@@ -81,9 +81,9 @@ namespace Skynet
 				}
 			}
 
-			foreach (Point tens in biggestEdge)
+			foreach (Point point in biggestEdge)
 			{
-				Tile tile = island.GetTile(tens);
+				Tile tile = island.GetTile(point);
 				result.Add(tile);
 			}
 		}

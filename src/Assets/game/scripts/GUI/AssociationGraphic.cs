@@ -138,20 +138,20 @@ public class AssociationGraphic : MonoBehaviour
 
 		unaffectedImage.gameObject.SetActive(currentAssociation.isUnaffected());
 
-		bool blessedOrCondemned = currentAssociation.IsBlessed;
+		bool blessed = currentAssociation.IsBlessed;
 		bool condemned = currentAssociation.IsCondemned;
-		bool something = blessedOrCondemned || condemned;
+		bool blessedOrCondemned = blessed || condemned;
 		bool everBlessedOrCondemned = currentAssociation.HasEverBeenBlessedOrCondemned;
 
 		blessButton.gameObject.SetActive(!everBlessedOrCondemned);
 		condemnButton.gameObject.SetActive(!everBlessedOrCondemned);
 
-		blessParent.SetActive(blessedOrCondemned);
+		blessParent.SetActive(blessed);
 		condemnParent.SetActive(condemned);
 
-		if (something)
+		if (blessedOrCondemned)
 		{
-			if (blessedOrCondemned)
+			if (blessed)
 			{
 				blessDurationMeter.fillAmount = (float)currentAssociation.BlessCondemnDuration / (float)Values.commandment.associationBlessDuration;
 			}

@@ -40,9 +40,9 @@ namespace Skynet.Actions {
 			var foodPerTile = animal.aValues.herbivoreFoodConsumption / tileCount;
 			var actualEaten = false;
 
-			int furtherOnIntrudersPresent = animal.habitat.inhabitants.Count;
+			int inhabitantCount = animal.habitat.inhabitants.Count;
 			for (int t=0; t < tileCount; t++) {
-				float noiseVal = (t  * 0.01f) * furtherOnIntrudersPresent / tileCount;
+				float noiseVal = (t  * 0.01f) * inhabitantCount / tileCount;
 				float noise = UnityEngine.Mathf.PerlinNoise(noiseVal, noiseVal);
 
 				var habitatTile = animal.habitat.GetTile(t);

@@ -1003,11 +1003,11 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable
 
             if (prey != null)
             {
-                bool animalWillFight = aValues.fightStrength.RandomValue() > prey.GetFightDamage();
+                bool successfulHunt = aValues.fightStrength.RandomValue() > prey.GetFightDamage();
                 finalTile = prey.centerTile;
                 var order = Order.Create().SetAndClear(Task.Unassigned, prey);
                 order.AddAction(Action.Create<Skynet.Actions.WalkToTarget>().Set(0, true, prey, true, false, true));
-                order.AddAction(Action.Create<Skynet.Actions.AnimalHuntFollower>().Set(true, 2, 3, prey, animalWillFight));
+                order.AddAction(Action.Create<Skynet.Actions.AnimalHuntFollower>().Set(true, 2, 3, prey, successfulHunt));
                 finalTile = prey.centerTile;
                 agent.AddOrder(order);
                 return true;
@@ -1109,14 +1109,14 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable
         if (partner)
         {
             fromTile = partner.centerTile;
-            int lossPerAgeUnderPressure = (int)(randiness / aValues.randinessDecreaseDuringMating);
+            int matingTimeUnits = (int)(randiness / aValues.randinessDecreaseDuringMating);
             var claim = new MultiClaimable(2);
             claim.Add(this);
             claim.Add(partner);
             var order = Order.Create().SetAndClear(Task.Unassigned, claim);
             order.AddAction(Action.Create<Skynet.Actions.WalkToTarget>().Set(0, false, partner, false, false, true));
-            order.AddAction(Action.Create<Skynet.Actions.InterruptMatePartner>().Set(true, lossPerAgeUnderPressure, partner));
-            order.AddAction(Action.Create<Skynet.Actions.Mate>().Set(true, lossPerAgeUnderPressure, partner));
+            order.AddAction(Action.Create<Skynet.Actions.InterruptMatePartner>().Set(true, matingTimeUnits, partner));
+            order.AddAction(Action.Create<Skynet.Actions.Mate>().Set(true, matingTimeUnits, partner));
             agent.AddOrder(order);
             finalTile = partner.centerTile;
             return true;
