@@ -211,8 +211,8 @@ public class BulletinBoard : MonoBehaviour
 
   private void UpdateMessageListToUI()
   {
-    int num = this.messages.Count - this.messageListParent.childCount;
-    bool flag = num > 0;
+    int newMessageCount = this.messages.Count - this.messageListParent.childCount;
+    bool hasNewMessages = newMessageCount > 0;
     while (this.messageListParent.childCount < this.messages.Count)
       this.messageUIs.Add(PrefabHelper.Spawn<BulletinMessageUI>(this.messageUIPrefab, this.messageListParent));
     while (this.messageListParent.childCount > this.messages.Count)
@@ -223,7 +223,7 @@ public class BulletinBoard : MonoBehaviour
       child.SetParent((Transform) null);
     }
     for (int index = 0; index < this.messages.Count; ++index)
-      this.messageUIs[index].SetToMessage(this.messages[index], true, flag && index < num);
+      this.messageUIs[index].SetToMessage(this.messages[index], true, hasNewMessages && index < newMessageCount);
   }
 
   public void ClearAllMessages()

@@ -38,15 +38,15 @@ public class BulletinMessageUI : MonoBehaviour
       return;
     this.currentMessage = message;
     this.UpdateText();
-    bool flag = (UnityEngine.Object) message.iconSprite != (UnityEngine.Object) null;
-    this.iconBackground.SetActive(flag);
-    this.iconImage.enabled = flag;
-    if (flag)
+    bool hasIcon = (UnityEngine.Object) message.iconSprite != (UnityEngine.Object) null;
+    this.iconBackground.SetActive(hasIcon);
+    this.iconImage.enabled = hasIcon;
+    if (hasIcon)
     {
-      float num1 = Mathf.Max(1f - message.spriteSize, 0.0f);
-      float num2 = Mathf.Min(message.spriteSize, 1f);
-      this.iconImage.rectTransform.anchorMin = new Vector2(num1, num1);
-      this.iconImage.rectTransform.anchorMax = new Vector2(num2, num2);
+      float anchorMinValue = Mathf.Max(1f - message.spriteSize, 0.0f);
+      float anchorMaxValue = Mathf.Min(message.spriteSize, 1f);
+      this.iconImage.rectTransform.anchorMin = new Vector2(anchorMinValue, anchorMinValue);
+      this.iconImage.rectTransform.anchorMax = new Vector2(anchorMaxValue, anchorMaxValue);
       this.iconImage.rectTransform.anchoredPosition = Vector2.zero;
       this.iconImage.sprite = message.iconSprite;
     }

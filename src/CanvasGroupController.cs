@@ -135,8 +135,8 @@ public class CanvasGroupController : MonoBehaviour
   {
     if (!this.enableDisableGameObject)
       return;
-    bool flag = this.fadeState == CanvasGroupController.FadeState.In;
-    this.canvasGroup.gameObject.SetActive(flag);
+    bool fadingIn = this.fadeState == CanvasGroupController.FadeState.In;
+    this.canvasGroup.gameObject.SetActive(fadingIn);
   }
 
   private float GetAppropriateDeltaTime() => this.deltaTimeType != CanvasGroupController.TimeType.Normal ? Time.unscaledDeltaTime : Time.deltaTime;

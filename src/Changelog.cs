@@ -12,14 +12,14 @@ public class Changelog : MonoBehaviour
 
   private void Start()
   {
-    string text1 = this.changelog.text;
-    int num1 = text1.IndexOf(Changelog.SEPARATOR, 0);
-    int num2 = text1.IndexOf('\n', 0, num1);
-    this.currentTitle.text = text1.Substring(0, num2 - 0);
+    string text = this.changelog.text;
+    int separatorIndex = text.IndexOf(Changelog.SEPARATOR, 0);
+    int titleEnd = text.IndexOf('\n', 0, separatorIndex);
+    this.currentTitle.text = text.Substring(0, titleEnd - 0);
     this.UpdateHorizontalSize(this.currentTitle);
-    this.currentLog.text = text1.Substring(num2 + 1, num1 - num2 - 1);
+    this.currentLog.text = text.Substring(titleEnd + 1, separatorIndex - titleEnd - 1);
     this.UpdateVerticalSize(this.currentLog);
-    this.historyLog.text = text1.Substring(num1 + Changelog.SEPARATOR.Length);
+    this.historyLog.text = text.Substring(separatorIndex + Changelog.SEPARATOR.Length);
     this.UpdateVerticalSize(this.historyLog);
   }
 

@@ -147,9 +147,9 @@ public class FishSchool : MonoBehaviour, ITarget, IClaimable
 			foodPackageAddBuffer += IslandFishManager.values.foodPackageIncreasePerAge * replenishMultiplier;
 			if (foodPackageAddBuffer > 1f)
 			{
-				int num = Mathf.FloorToInt(foodPackageAddBuffer);
+				int wholePackages = Mathf.FloorToInt(foodPackageAddBuffer);
 				foodPackageAddBuffer %= 1f;
-				currentFoodPackages = Mathf.Min(currentFoodPackages + num, IslandFishManager.values.maxFoodPackages);
+				currentFoodPackages = Mathf.Min(currentFoodPackages + wholePackages, IslandFishManager.values.maxFoodPackages);
 			}
 		}
 		else if (customAmount != 0)
@@ -160,18 +160,18 @@ public class FishSchool : MonoBehaviour, ITarget, IClaimable
 
 	public void UpdateVisualsToFoodAmount()
 	{
-		float num = (float)currentFoodPackages / (float)IslandFishManager.values.maxFoodPackages;
-		int num2 = ((num > 0f) ? 1 : 0);
-		int num3 = Mathf.Max((int)((float)fishVisualObjects.Length * num), num2);
+		float fullness = (float)currentFoodPackages / (float)IslandFishManager.values.maxFoodPackages;
+		int minVisible = ((fullness > 0f) ? 1 : 0);
+		int visibleCount = Mathf.Max((int)((float)fishVisualObjects.Length * fullness), minVisible);
 		for (int i = 0; i < fishVisualObjects.Length; i++)
 		{
-			fishVisualObjects[i].SetActive(i < num3);
+			fishVisualObjects[i].SetActive(i < visibleCount);
 		}
-		num2 = ((num > 0f) ? 1 : 0);
-		num3 = Mathf.Max((int)((float)seagullsVisualObjects.Count * num), num2);
+		minVisible = ((fullness > 0f) ? 1 : 0);
+		visibleCount = Mathf.Max((int)((float)seagullsVisualObjects.Count * fullness), minVisible);
 		for (int j = 0; j < seagullsVisualObjects.Count; j++)
 		{
-			seagullsVisualObjects[j].SetActive(j < num3);
+			seagullsVisualObjects[j].SetActive(j < visibleCount);
 		}
 	}
 
@@ -179,18 +179,18 @@ public class FishSchool : MonoBehaviour, ITarget, IClaimable
 	{
 		FishValues values = IslandFishManager.values;
 		float foodPerUpdateByFollowerSkill = Skynet.Actions.FishAtSea.GetFoodPerUpdateByFollowerSkill(fishingFollower);
-		int num = AttemptGetFoodPackages(1);
-		currentFoodPackages -= num;
-		reservedWorkTime -= num;
-		return (float)num * foodPerUpdateByFollowerSkill;
+		int packages = AttemptGetFoodPackages(1);
+		currentFoodPackages -= packages;
+		reservedWorkTime -= packages;
+		return (float)packages * foodPerUpdateByFollowerSkill;
 	}
 
 	public void DestroyFish(int amount)
 	{
-		int num = AttemptGetFoodPackages(amount);
+		int packages = AttemptGetFoodPackages(amount);
 		StartReplenishBlock(byOverfishing: false);
-		currentFoodPackages -= num;
-		reservedWorkTime -= num;
+		currentFoodPackages -= packages;
+		reservedWorkTime -= packages;
 	}
 
 	public void FeedFish()
@@ -209,9 +209,9 @@ public class FishSchool : MonoBehaviour, ITarget, IClaimable
 
 	public int ReserveWorkTime(int requestedTime)
 	{
-		int num = Mathf.Min(availableWorkTime, requestedTime);
-		reservedWorkTime += num;
-		return num;
+		int reserved = Mathf.Min(availableWorkTime, requestedTime);
+		reservedWorkTime += reserved;
+		return reserved;
 	}
 
 	public void RegisterUse()
@@ -234,8 +234,8 @@ public class FishSchool : MonoBehaviour, ITarget, IClaimable
 
 	public void ReturnReservedTime(int time)
 	{
-		int num = Mathf.Max(reservedWorkTime - time, 0);
-		reservedWorkTime = num;
+		int remaining = Mathf.Max(reservedWorkTime - time, 0);
+		reservedWorkTime = remaining;
 	}
 
 	public void StartReplenishBlock(bool byOverfishing = true)

@@ -120,9 +120,9 @@ public class WordBalloon : MonoBehaviour
 		{
 			renderer.color = color;
 		}
-		Color color2 = textMesh.color;
-		Color color3 = new Color(color2.r, color2.g, color2.b, alpha);
-		textMesh.color = color3;
+		Color textColor = textMesh.color;
+		Color fadedTextColor = new Color(textColor.r, textColor.g, textColor.b, alpha);
+		textMesh.color = fadedTextColor;
 	}
 
 	private void Update()
@@ -172,22 +172,22 @@ public class WordBalloon : MonoBehaviour
 
 	private void UpdateVisibility()
 	{
-		bool flag = feedbackLayer.IsVisible(camera, base.transform);
-		if (flag && shouldBeShown && !isShown)
+		bool isVisible = feedbackLayer.IsVisible(camera, base.transform);
+		if (isVisible && shouldBeShown && !isShown)
 		{
 			Show();
 		}
-		if (flag || FadeIsActive)
+		if (isVisible || FadeIsActive)
 		{
-			Vector3 vector = camera.transform.position - base.transform.position;
-			float sqrMagnitude = vector.sqrMagnitude;
-			int num = Mathf.FloorToInt(sqrMagnitude * 100f) * -1;
+			Vector3 toCamera = camera.transform.position - base.transform.position;
+			float sqrMagnitude = toCamera.sqrMagnitude;
+			int sortingOrder = Mathf.FloorToInt(sqrMagnitude * 100f) * -1;
 			for (int i = 0; i < renderers.Count; i++)
 			{
 				SpriteRenderer spriteRenderer = renderers[i];
-				spriteRenderer.sortingOrder = num + i;
+				spriteRenderer.sortingOrder = sortingOrder + i;
 			}
-			textMeshRenderer.sortingOrder = num + renderers.Count;
+			textMeshRenderer.sortingOrder = sortingOrder + renderers.Count;
 			if (cmdBalloon.gameObject.activeSelf)
 			{
 				Transform textTransform = cmdBalloon.GetTextTransform();

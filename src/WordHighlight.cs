@@ -17,15 +17,15 @@ public class WordHighlight : MonoBehaviour
 
 	private void Update()
 	{
-		Word condition = this.cmdManager.hoverCmd.foundation.condition;
-		Word condition2 = this.cmdManager.currentCmd.foundation.condition;
+		Word hoverCondition = this.cmdManager.hoverCmd.foundation.condition;
+		Word currentCondition = this.cmdManager.currentCmd.foundation.condition;
 		int count = this.map.followers.Count;
 		for (int i = 0; i < count; i++)
 		{
 			Follower follower = this.map.followers[i];
 			if (follower.homeHut)
 			{
-				if ((condition != Word.Unassigned && follower.IsApplicable(condition)) || (condition2 != Word.Unassigned && follower.IsApplicable(condition2)))
+				if ((hoverCondition != Word.Unassigned && follower.IsApplicable(hoverCondition)) || (currentCondition != Word.Unassigned && follower.IsApplicable(currentCondition)))
 				{
 					follower.homeHut.HighlightHut(Hut.HighlightedBy.WordHighlight, true);
 				}
