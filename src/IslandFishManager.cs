@@ -131,7 +131,6 @@ public class IslandFishManager : GameTimeSystem, IAgeUpdate, IPeriodUpdate
 				list.Add(fishSchool);
 			}
 		}
-		int count2 = list.Count;
 		for (int i = 0; list.Count > 0 && i < count; i++)
 		{
 			FishSchool item = list.TakeRandom();
@@ -149,53 +148,53 @@ public class IslandFishManager : GameTimeSystem, IAgeUpdate, IPeriodUpdate
 
 	private void CreateSpawnPoints()
 	{
-		List<Tile> list = Memory.New<List<Tile>>();
+		List<Tile> coastEdgeTiles = Memory.New<List<Tile>>();
 		List<Tile> tiles = island.tiles;
 		foreach (Tile item in tiles)
 		{
 			if (item.type == Tile.Type.CoastSeaEdge)
 			{
-				list.Add(item);
+				coastEdgeTiles.Add(item);
 			}
 		}
-		bool flag = false;
-		while (spawnPositions.Count < values.spawnPointCount + values.rainSeasonExtraSchoolCount && !flag && list.Count > 0)
+		bool gaveUp = false;
+		while (spawnPositions.Count < values.spawnPointCount + values.rainSeasonExtraSchoolCount && !gaveUp && coastEdgeTiles.Count > 0)
 		{
-			bool flag2 = false;
-			int num = 0;
-			int num2 = 500;
-			while (!flag2)
+			bool added = false;
+			int attempts = 0;
+			int maxAttempts = 500;
+			while (!added)
 			{
-				if (list.Count <= 1)
+				if (coastEdgeTiles.Count <= 1)
 				{
-					list.Clear();
+					coastEdgeTiles.Clear();
 					break;
 				}
-				int index = UnityEngine.Random.Range(0, list.Count);
-				int index2 = ((index == 0) ? (index + 1) : (index - 1));
-				Tile coastEdgeTile = list[index];
-				Tile neighborTile = list[index2];
-				flag2 = AttemptAddSpawnPosFromTile(coastEdgeTile, neighborTile, values.distanceFromCoast);
-				if (flag2)
+				int index = UnityEngine.Random.Range(0, coastEdgeTiles.Count);
+				int neighborIndex = ((index == 0) ? (index + 1) : (index - 1));
+				Tile coastEdgeTile = coastEdgeTiles[index];
+				Tile neighborTile = coastEdgeTiles[neighborIndex];
+				added = AttemptAddSpawnPosFromTile(coastEdgeTile, neighborTile, values.distanceFromCoast);
+				if (added)
 				{
-					List<Tile> list2 = Memory.New<List<Tile>>();
-					IslandGetters.GetFilledCircle(island, list2, coastEdgeTile.x, coastEdgeTile.y, 4);
-					foreach (Tile item2 in list2)
+					List<Tile> nearbyTiles = Memory.New<List<Tile>>();
+					IslandGetters.GetFilledCircle(island, nearbyTiles, coastEdgeTile.x, coastEdgeTile.y, 4);
+					foreach (Tile nearbyTile in nearbyTiles)
 					{
-						if (list.Contains(item2))
+						if (coastEdgeTiles.Contains(nearbyTile))
 						{
-							list.Remove(item2);
+							coastEdgeTiles.Remove(nearbyTile);
 						}
 					}
 				}
 				else
 				{
-					list.Remove(coastEdgeTile);
+					coastEdgeTiles.Remove(coastEdgeTile);
 				}
-				num++;
-				if (num > num2)
+				attempts++;
+				if (attempts > maxAttempts)
 				{
-					flag = true;
+					gaveUp = true;
 					break;
 				}
 			}
@@ -210,8 +209,8 @@ public class IslandFishManager : GameTimeSystem, IAgeUpdate, IPeriodUpdate
 	{
 		for (int i = 0; i < amount; i++)
 		{
-			bool num = SpawnFishSchool(startOfGame, startRestricted);
-			if (!num)
+			bool spawned = SpawnFishSchool(startOfGame, startRestricted);
+			if (!spawned)
 			{
 				break;
 			}
@@ -220,12 +219,12 @@ public class IslandFishManager : GameTimeSystem, IAgeUpdate, IPeriodUpdate
 
 	private bool AttemptAddSpawnPosFromTile(Tile coastEdgeTile, Tile neighborTile, float distance)
 	{
-		int num = 1;
+		int radius = 1;
 		Tile tile = null;
 		List<Tile> list = Memory.New<List<Tile>>();
 		while (true)
 		{
-			IslandGetters.GetCircle(island, list, coastEdgeTile.x, coastEdgeTile.y, num++);
+			IslandGetters.GetCircle(island, list, coastEdgeTile.x, coastEdgeTile.y, radius++);
 			foreach (Tile item in list)
 			{
 				if (item.type != Tile.Type.Coast && item.type != Tile.Type.CoastSeaEdge && item.height != Tile.Height.BelowSea)
@@ -239,19 +238,19 @@ public class IslandFishManager : GameTimeSystem, IAgeUpdate, IPeriodUpdate
 				break;
 			}
 		}
-		Vector3 point = coastEdgeTile.point;
-		point.y = 0f;
-		Vector3 point2 = tile.point;
-		point2.y = 0f;
-		Vector3 normalized = (point - point2).normalized;
-		Vector3 vector = coastEdgeTile.point + normalized * distance;
-		Vector3 origin = vector + new Vector3(0f, 4f, 0f);
+		Vector3 coastPoint = coastEdgeTile.point;
+		coastPoint.y = 0f;
+		Vector3 inlandPoint = tile.point;
+		inlandPoint.y = 0f;
+		Vector3 normalized = (coastPoint - inlandPoint).normalized;
+		Vector3 spawnPosition = coastEdgeTile.point + normalized * distance;
+		Vector3 origin = spawnPosition + new Vector3(0f, 4f, 0f);
 		Ray ray = new Ray(origin, Vector3.down);
-		if (Physics.Raycast(ray, out RaycastHit hitInfo, 8f, rayCastLayerMask))
+		if (Physics.Raycast(ray, out RaycastHit hitInfo, SpawnRaycastDistance, rayCastLayerMask))
 		{
 			return false;
 		}
-		spawnPositions.Add(new KeyValuePair<Tile, Vector3>(coastEdgeTile, vector));
+		spawnPositions.Add(new KeyValuePair<Tile, Vector3>(coastEdgeTile, spawnPosition));
 		return true;
 	}
 
@@ -262,18 +261,18 @@ public class IslandFishManager : GameTimeSystem, IAgeUpdate, IPeriodUpdate
 		{
 			return false;
 		}
-		int value = option.value;
-		KeyValuePair<Tile, Vector3> keyValuePair = spawnPositions[value];
-		Vector3 value2 = keyValuePair.Value;
-		reservedSpawnPositionIndexes.Add(value);
-		freeSpawnPositionIndexes.Remove(value);
+		int spawnPosIndex = option.value;
+		KeyValuePair<Tile, Vector3> keyValuePair = spawnPositions[spawnPosIndex];
+		Vector3 spawnPosition = keyValuePair.Value;
+		reservedSpawnPositionIndexes.Add(spawnPosIndex);
+		freeSpawnPositionIndexes.Remove(spawnPosIndex);
 		GameObject fishSchoolPrefab = map.fishSchoolPrefab;
 		FishSchool fishSchool = PrefabHelper.Spawn<FishSchool>(fishSchoolPrefab, map.fishFolder);
 		int foodPackages = (startOfGame ? values.startingFoodPackagesGameStart.RandomValue() : values.startingFoodPackagesDuringGame.RandomValue());
 		fishSchool.Init(foodPackages, keyValuePair.Key);
-		fishSchool.spawnPosIndex = value;
-		fishSchool.gameObject.name = "Fish School " + value;
-		fishSchool.transform.position = new Vector3(value2.x, fishSchoolPrefab.transform.position.y, value2.z);
+		fishSchool.spawnPosIndex = spawnPosIndex;
+		fishSchool.gameObject.name = "Fish School " + spawnPosIndex;
+		fishSchool.transform.position = new Vector3(spawnPosition.x, fishSchoolPrefab.transform.position.y, spawnPosition.z);
 		fishSchools.Add(fishSchool);
 		if (startRestricted)
 		{

@@ -90,7 +90,6 @@ public class WordTreeUI : MonoBehaviour {
    }
 
    public void BuildItemList() {
-      var dict = WordDiscovery.instance;
       foreach (var wordStruct in wordSortOrder) {
          int tier = WordTreeValues.GetWordTier(wordStruct.word);
          int iTier = (tier == int.MinValue) ? 0 : tier;

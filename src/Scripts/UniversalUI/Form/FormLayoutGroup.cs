@@ -84,7 +84,7 @@ namespace UI
 					
 					rect.anchorMin = Vector2.up;
 					rect.anchorMax = Vector2.up;
-					rect.sizeDelta = new Vector2(((i  % 2) == 0) ? labelWidth : itemWidth, cellHeight);
+					rect.sizeDelta = new Vector2(((i  % COLUMN_COUNT) == 0) ? labelWidth : itemWidth, cellHeight);
 				}
 				return;
 			}

@@ -107,7 +107,7 @@ namespace Skynet.Actions
 
 			// 2: Opinion bonus
 			CityOpinion opinion = city1.cityRelations.GetOpinionByCity(city2);
-			float opinionBonus = (int)opinion.GetCurrentFeeling() == 0 ? cValues.conversionBonusLove : 
+			float opinionBonus = opinion.GetCurrentFeeling() == CityFeelings.Love ? cValues.conversionBonusLove : 
 								(opinion.GetCurrentFeeling() == CityFeelings.Hate ? cValues.conversionBonusHate : 0f);
 
 			// 3: Alliance bonus (actually not useful as allied cities are not valid target to convert)
