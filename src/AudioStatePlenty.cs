@@ -18,7 +18,7 @@ public class AudioStatePlenty : MusicState {
 		}
 	}
 	public override void EightBeat(){
-		if ( ((float)musicmanager.births / musicmanager.getdeltaTime() <= .03f )){
+		if ( (musicmanager.births / musicmanager.getdeltaTime() <= .03f )){
 			musicmanager.playfromzero = true;
 			musicmanager.BreakTo("audiostatefillin");
 		}

@@ -82,7 +82,7 @@ public class BulletinBoard : MonoBehaviour
     this.listPanelAnimator.gameObject.SetActive(false);
   }
 
-  private void OnDestroy() => BulletinBoard.instance = (BulletinBoard) null;
+  private void OnDestroy() => BulletinBoard.instance = null;
 
   private void LateUpdate()
   {
@@ -219,8 +219,8 @@ public class BulletinBoard : MonoBehaviour
     {
       this.messageUIs.RemoveAt(0);
       Transform child = this.messageListParent.GetChild(0);
-      UnityEngine.Object.Destroy((UnityEngine.Object) child.gameObject);
-      child.SetParent((Transform) null);
+      UnityEngine.Object.Destroy(child.gameObject);
+      child.SetParent(null);
     }
     for (int index = 0; index < this.messages.Count; ++index)
       this.messageUIs[index].SetToMessage(this.messages[index], true, hasNewMessages && index < newMessageCount);

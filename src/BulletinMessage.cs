@@ -23,7 +23,7 @@ public class BulletinMessage
     AudioClip audioClip)
   {
     if (category == BulletinMessage.MessageCategory.Count)
-      Debug.LogError((object) "BulletinMessage: creating message with Count as category. it shouldn't be used like this.");
+      Debug.LogError("BulletinMessage: creating message with Count as category. it shouldn't be used like this.");
     this.category = category;
     this.titleKeys = titleKeys;
     this.descriptionKeys = descriptionKeys;
@@ -43,7 +43,7 @@ public class BulletinMessage
     AudioClip audioClip)
   {
     if (category == BulletinMessage.MessageCategory.Count)
-      Debug.LogError((object) "BulletinMessage: creating message with Count as category. it shouldn't be used like this.");
+      Debug.LogError("BulletinMessage: creating message with Count as category. it shouldn't be used like this.");
     this.category = category;
     this.titleKeys = KeyString.FromParams(KeyString.Key(titleKey));
     this.descriptionKeys = KeyString.FromParams(KeyString.Key(descriptionKey));
@@ -62,14 +62,14 @@ public class BulletinMessage
     }
     catch (Exception ex)
     {
-      Debug.LogErrorFormat("Critical error in BulletinMessage OnClick: {0}", (object) ex.Message);
+      Debug.LogErrorFormat("Critical error in BulletinMessage OnClick: {0}", ex.Message);
     }
     this.AttemptPlaySound();
   }
 
   private void AttemptPlaySound()
   {
-    if (this.soundOnCooldown || !((UnityEngine.Object) this.audioClip != (UnityEngine.Object) null))
+    if (this.soundOnCooldown || !(this.audioClip != null))
       return;
     SFXPlayer.Instance.PlayOneShot(this.audioClip, 1f);
     this.soundOnCooldown = true;

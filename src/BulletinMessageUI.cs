@@ -38,7 +38,7 @@ public class BulletinMessageUI : MonoBehaviour
       return;
     this.currentMessage = message;
     this.UpdateText();
-    bool hasIcon = (UnityEngine.Object) message.iconSprite != (UnityEngine.Object) null;
+    bool hasIcon = message.iconSprite != null;
     this.iconBackground.SetActive(hasIcon);
     this.iconImage.enabled = hasIcon;
     if (hasIcon)

@@ -23,21 +23,21 @@ public class ButtonAlphaSpread : MonoBehaviour, IPointerEnterHandler, IPointerEx
 
   private void Awake() => this.button = this.GetComponent<Button>();
 
-  private void Start() => this.SetAlphas(!this.useCustomAlphas ? ((Selectable) this.button).colors.normalColor.a : this.normal);
+  private void Start() => this.SetAlphas(!this.useCustomAlphas ? this.button.colors.normalColor.a : this.normal);
 
   private void LateUpdate()
   {
     if (this.useCustomAlphas)
     {
-      if (!((Selectable) this.button).interactable)
+      if (!this.button.interactable)
         this.SetAlphas(this.disabled);
       else
         this.SetAlphas(this.hovering ? this.highlighted : this.normal);
     }
-    else if (!((Selectable) this.button).interactable)
-      this.SetAlphas(((Selectable) this.button).colors.disabledColor.a);
+    else if (!this.button.interactable)
+      this.SetAlphas(this.button.colors.disabledColor.a);
     else
-      this.SetAlphas(this.hovering ? ((Selectable) this.button).colors.highlightedColor.a : ((Selectable) this.button).colors.normalColor.a);
+      this.SetAlphas(this.hovering ? this.button.colors.highlightedColor.a : this.button.colors.normalColor.a);
   }
 
   public void OnPointerEnter(PointerEventData eventData) => this.hovering = true;

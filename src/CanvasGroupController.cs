@@ -15,10 +15,10 @@ public class CanvasGroupController : MonoBehaviour
 
   public bool interactable
   {
-    get => !((Object) this.canvasGroup != (Object) null) ? false : this.canvasGroup.interactable;
+    get => !(this.canvasGroup != null) ? false : this.canvasGroup.interactable;
     set
     {
-      if (!((Object) this.canvasGroup != (Object) null))
+      if (!(this.canvasGroup != null))
         return;
       this.canvasGroup.interactable = value;
     }
@@ -26,10 +26,10 @@ public class CanvasGroupController : MonoBehaviour
 
   public bool blocksRaycasts
   {
-    get => !((Object) this.canvasGroup != (Object) null) ? false : this.canvasGroup.blocksRaycasts;
+    get => !(this.canvasGroup != null) ? false : this.canvasGroup.blocksRaycasts;
     set
     {
-      if (!((Object) this.canvasGroup != (Object) null))
+      if (!(this.canvasGroup != null))
         return;
       this.canvasGroup.blocksRaycasts = value;
     }
@@ -48,7 +48,7 @@ public class CanvasGroupController : MonoBehaviour
   {
     if (!this.fadeActive)
       return;
-    if ((bool) (Object) this.canvasGroup)
+    if (this.canvasGroup)
       this.canvasGroup.alpha = this.fadeState == CanvasGroupController.FadeState.In ? this.fadeTimer.GetPercentDone() : 1f - this.fadeTimer.GetPercentDone();
     if (!this.fadeTimer.AddTime(this.GetAppropriateDeltaTime()))
       return;
@@ -61,7 +61,7 @@ public class CanvasGroupController : MonoBehaviour
 
   public void Show(float p_fadeInTime = 0f)
   {
-    if ((bool) (Object) this.canvasGroup)
+    if (this.canvasGroup)
     {
       this.shown = true;
       if (this.automaticControlInteraction)
@@ -69,7 +69,7 @@ public class CanvasGroupController : MonoBehaviour
         this.canvasGroup.interactable = true;
         this.canvasGroup.blocksRaycasts = true;
       }
-      if ((double) p_fadeInTime == 0.0)
+      if (p_fadeInTime == 0.0)
       {
         this.fadeActive = false;
         this.canvasGroup.alpha = 1f;
@@ -97,7 +97,7 @@ public class CanvasGroupController : MonoBehaviour
 
   public void Hide(float p_fadeOutTime = 0f)
   {
-    if ((bool) (Object) this.canvasGroup)
+    if (this.canvasGroup)
     {
       this.shown = false;
       if (this.automaticControlInteraction)
@@ -105,7 +105,7 @@ public class CanvasGroupController : MonoBehaviour
         this.canvasGroup.interactable = false;
         this.canvasGroup.blocksRaycasts = false;
       }
-      if ((double) p_fadeOutTime == 0.0)
+      if (p_fadeOutTime == 0.0)
       {
         this.fadeActive = false;
         this.fadeState = CanvasGroupController.FadeState.Out;

@@ -25,7 +25,7 @@ public class Changelog : MonoBehaviour
 
   private void UpdateVerticalSize(Text text)
   {
-    RectTransform rectTransform = (RectTransform) text.rectTransform;
+    RectTransform rectTransform = text.rectTransform;
     Vector2 sizeDelta = rectTransform.sizeDelta;
     sizeDelta.y = text.preferredHeight + this.heightMargin;
     rectTransform.sizeDelta = sizeDelta;
@@ -33,7 +33,7 @@ public class Changelog : MonoBehaviour
 
   private void UpdateHorizontalSize(Text text)
   {
-    RectTransform rectTransform = (RectTransform) text.rectTransform;
+    RectTransform rectTransform = text.rectTransform;
     Vector2 sizeDelta = rectTransform.sizeDelta;
     sizeDelta.x = text.preferredWidth;
     rectTransform.sizeDelta = sizeDelta;

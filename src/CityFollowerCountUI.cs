@@ -8,7 +8,7 @@ public class CityFollowerCountUI : MonoBehaviour
   public Text cityName;
   public TargetCityButton cityButton;
 
-  public Func<int, string> CountFormat { get; set; } = (Func<int, string>) (n => n.ToString());
+  public Func<int, string> CountFormat { get; set; } = n => n.ToString();
 
   public City City
   {

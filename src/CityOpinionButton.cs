@@ -59,7 +59,7 @@ public class CityOpinionButton : MonoBehaviour
   private void SetDispositionSprite()
   {
     if (this.cityOpinionShown.theirCity.isRazed || this.cityOpinionShown.ourCity.isRazed)
-      Object.Destroy((Object) ((Component) this).gameObject);
+      Object.Destroy(this.gameObject);
     if (this.IsOutOfReach())
     {
       this.SetAsOutOfReach();
@@ -71,7 +71,7 @@ public class CityOpinionButton : MonoBehaviour
       else if (this.cityOpinionShown.allianceActive)
         this.relationSprite.sprite = this.allianceSprite;
       else
-        this.relationSprite.sprite = (Sprite) null;
+        this.relationSprite.sprite = null;
       string text = string.Empty;
       Color color = Color.white;
       switch (this.cityOpinionShown.GetCurrentFeeling())
@@ -79,7 +79,7 @@ public class CityOpinionButton : MonoBehaviour
         case CityFeelings.Dislike:
           text = "DISLIKE";
           color = this.dislikeColor;
-          if ((Object) this.relationSprite.sprite == (Object) null)
+          if (this.relationSprite.sprite == null)
           {
             this.relationSprite.sprite = this.dislikeFaceSprite;
             break;
@@ -88,7 +88,7 @@ public class CityOpinionButton : MonoBehaviour
         case CityFeelings.Hate:
           text = "HATE";
           color = this.hateColor;
-          if ((Object) this.relationSprite.sprite == (Object) null)
+          if (this.relationSprite.sprite == null)
           {
             this.relationSprite.sprite = this.dislikeFaceSprite;
             break;
@@ -97,7 +97,7 @@ public class CityOpinionButton : MonoBehaviour
         case CityFeelings.Indifference:
           text = "INDIFFERENT";
           color = this.indifferentColor;
-          if ((Object) this.relationSprite.sprite == (Object) null)
+          if (this.relationSprite.sprite == null)
           {
             this.relationSprite.sprite = this.indifferentFaceSprite;
             break;
@@ -106,7 +106,7 @@ public class CityOpinionButton : MonoBehaviour
         case CityFeelings.Like:
           text = "LIKE";
           color = this.likeColor;
-          if ((Object) this.relationSprite.sprite == (Object) null)
+          if (this.relationSprite.sprite == null)
           {
             this.relationSprite.sprite = this.likeFaceSprite;
             break;
@@ -115,7 +115,7 @@ public class CityOpinionButton : MonoBehaviour
         case CityFeelings.Love:
           text = "LOVE";
           color = this.loveColor;
-          if ((Object) this.relationSprite.sprite == (Object) null)
+          if (this.relationSprite.sprite == null)
           {
             this.relationSprite.sprite = this.likeFaceSprite;
             break;
@@ -154,6 +154,6 @@ public class CityOpinionButton : MonoBehaviour
   {
     City ourCity = this.cityOpinionShown.ourCity;
     City theirCity = this.cityOpinionShown.theirCity;
-    return (Object) ourCity.island != (Object) theirCity.island && (!ourCity.HasHarbor || !theirCity.HasHarbor);
+    return ourCity.island != theirCity.island && (!ourCity.HasHarbor || !theirCity.HasHarbor);
   }
 }

@@ -36,7 +36,7 @@ public class Expertise
         }
     }
 
-    public float PercentUntilFullLevel => levelGoals.FindLast().Select(goal => (float)this.progress / (float)goal).FromMaybe(0);
+    public float PercentUntilFullLevel => levelGoals.FindLast().Select(goal => (float)this.progress / goal).FromMaybe(0);
     public int CurrentLevelSpan => Level < levelGoals.Length - 1 ? levelGoals[Level + 1] - levelGoals[Level] : 0;
 
     [ProtoMember(3, IsPacked = true)]

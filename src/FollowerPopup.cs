@@ -290,7 +290,7 @@ public class FollowerPopup : MonoBehaviour
         FollowerValues values = Values.follower;
         float storedFood = selectedFollower.food / Follower.MaxFood;
 
-        int amountOfStoredFood = (int)Mathf.RoundToInt((float)FoodStorageSymbols.Length * storedFood);
+        int amountOfStoredFood = Mathf.RoundToInt((float)FoodStorageSymbols.Length * storedFood);
 
         for (int i = 0; i < FoodStorageSymbols.Length; i++)
         {

@@ -12,7 +12,7 @@ public class TargetCityButton : MonoBehaviour
   {
     get
     {
-      if ((Object) this.button == (Object) null)
+      if (this.button == null)
         this.button = this.GetComponent<Button>();
       return this.button;
     }

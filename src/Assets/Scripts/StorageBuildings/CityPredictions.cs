@@ -252,7 +252,7 @@ public class CityPredictions : MonoBehaviour
 
                     if (reproducePossible)
                     {
-                        int agesUntilBabyMakeable = Mathf.CeilToInt(((float)Values.follower.fertilityPop - fol.fertility) * Values.follower.fertilityChangePerTurn);
+                        int agesUntilBabyMakeable = Mathf.CeilToInt((Values.follower.fertilityPop - fol.fertility) * Values.follower.fertilityChangePerTurn);
                         int ageUntilOldBaby = agesUntilBabyMakeable + Values.follower.ageToMoveOut;
 
                         if (ageUntilOldBaby < ageUntilReproducing)

@@ -1109,7 +1109,7 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable
         if (partner)
         {
             fromTile = partner.centerTile;
-            int matingTimeUnits = (int)(randiness / aValues.randinessDecreaseDuringMating);
+            int matingTimeUnits = randiness / aValues.randinessDecreaseDuringMating;
             var claim = new MultiClaimable(2);
             claim.Add(this);
             claim.Add(partner);
