@@ -73,7 +73,7 @@ public class BulletinMessage
       return;
     SFXPlayer.Instance.PlayOneShot(this.audioClip, 1f);
     this.soundOnCooldown = true;
-    this.soundCooldownTimer.delay = 2f;
+    this.soundCooldownTimer.delay = BulletinBoard.SoundEffectCooldown;
     this.soundCooldownTimer.Reset();
   }
 

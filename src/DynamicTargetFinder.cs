@@ -136,7 +136,7 @@ public class DynamicTargetFinder : MonoBehaviour {
             case DynamicTarget.FirstIslandAnimal:
                 var animals = Smooth.Pools.ListPool<Animal>.Instance.Borrow();
                 var island = World.GetInstance().islands[0];
-                for (int t = 0; t < 5; t++) {
+                for (int t = 0; t < (int)AnimalType.Count; t++) {
                     AnimalType type = (AnimalType)t;
                     foreach (var habitat in Map.current.GetHabitatsByAnimalType(type)) {
                         if (habitat.island != island) continue;

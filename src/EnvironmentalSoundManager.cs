@@ -127,7 +127,7 @@ public class EnvironmentalSoundManager : GameTimeSystem, ITimeUpdate {
 		
 		float linVolGround = volumeRolloffOnZoom.Evaluate(vertNormalised);
 		float logVolGround = 20f * Mathf.Log10(linVolGround);
-		logVolGround = Mathf.Max(-80f, logVolGround);
+		logVolGround = Mathf.Max(AudioVolume.MIN, logVolGround);
 		masterMixer.SetFloat("GroundLevelVolume", logVolGround);
 
 		windSound.targetVolume = windVolumeOnZoom.Evaluate(vertNormalised);

@@ -13,7 +13,7 @@ public class AnimalPredictions : GameTimeSystem, IAgeUpdate
         bool doPrediction = ++ageCounter % Values.calendar.animalsPredictAgeInterval == 0;
         if(doPrediction)
         {
-            int count = 5;
+            int count = (int)AnimalType.Count;
             for (int i = 0; i < count; i++)
             {
                 AnimalType type = (AnimalType)i;

@@ -35,7 +35,7 @@ public class SaveFileLocal : SaveFile
                 continue;
 
             var header = LoadHeader(file.FullName);
-            if (SaveData.IsSupported(header) != 0)
+            if (SaveData.IsSupported(header) != SaveData.SupportResult.Supported)
                 continue;
 
             int index;
@@ -67,7 +67,7 @@ public class SaveFileLocal : SaveFile
                 continue;
 
             var header = LoadHeader(file.FullName);
-            if (SaveData.IsSupported(header) != 0)
+            if (SaveData.IsSupported(header) != SaveData.SupportResult.Supported)
                 continue;
 
             return true;
