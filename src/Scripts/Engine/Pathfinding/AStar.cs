@@ -147,11 +147,10 @@ public class AStar {
       result.Reserve(resultNodeCount);
       for (int i = 0; i < resultNodeCount; i++) { result.Add(default(Point)); }     // Increase size for assignment
 
-      float pathCost = 0;
+      float pathCost = goal.gCost;
       int index = result.Count;
       int j = 0;
       for (node = goal; node != null; node = node.parent) {
-         if (node == goal) { pathCost = node.gCost; }
          result[index - ++j] = node.point;
       }
       return pathCost;
