@@ -45,7 +45,7 @@ namespace Crest.Host
 				var delete = Build.Button("Delete", go.transform, "Delete");
 				var statistics = Build.Label("Statistics", go.transform, "{0} followers, {1} cities, {3} cycles, played {2}");
 				Build.Add<GraveyardMenuButton>(go, "loadButton", load, "deleteButton", delete,
-					"heading", Build.Label("Heading", go.transform, "{0}."),
+					"heading", Build.Label("Heading", go.transform, "{0}. Died {1}"),
 					"title", Build.Label("Title", go.transform, "World {0}"),
 					"statistics", statistics,
 					"faders", new List<CanvasRenderer> { Build.Add<CanvasRenderer>(delete.gameObject), Build.Add<CanvasRenderer>(statistics.gameObject) },

@@ -134,7 +134,7 @@ namespace Crest.Tests
 			ChroniclerSaveData.Save(record, new ChroniclerSaveData.Data
 			{
 				header = new ChroniclerSaveData.Header { major = 1, minor = 2, date = DateTime.Now.ToBinary(), secondsPlayed = 600,
-					followerCount = 12, cityCount = 3, cycleCount = 2, screenshot = new Color32[150 * 150] },
+					followerCount = 12, cityCount = 3, cycleCount = 2, lastDeath = CauseOfDeath.Drowned, screenshot = new Color32[150 * 150] },
 				body = new ChroniclerSaveData.Body { historyEvents = new HistoryEvents.HistoryEvent[0], statistics = new StatisticsData() },
 			});
 			var broken = Path.Combine(folder, "broken.grv");
@@ -147,6 +147,7 @@ namespace Crest.Tests
 
 				Assert.False(File.Exists(broken));
 				Assert.StartsWith("12 followers, 3 cities, 2 cycles", Text("Canvas/Graveyard/Records/Record(Clone)/Statistics"));
+				Assert.Equal("1. Died in the water", Text("Canvas/Graveyard/Records/Record(Clone)/Heading"));
 
 				play.Frames(6);
 

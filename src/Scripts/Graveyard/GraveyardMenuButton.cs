@@ -92,7 +92,7 @@ public class GraveyardMenuButton : MonoBehaviour, IPointerEnterHandler, IPointer
 		FileInfo = info;
 		HeaderData = data;
         
-		heading.text    = String.Format(HeadingFormat, number);
+		heading.text    = String.Format(HeadingFormat, number, LocalizationUtility.GetTextValue("DEATHCAUSE_" + data.lastDeath.ToString().ToUpper()));
 		title.text      = String.Format(TitleFormat, data.playthrough);
 		statistics.text = String.Format(StatisticsFormat, data.followerCount, data.cityCount, System.TimeSpan.FromSeconds(data.secondsPlayed), data.cycleCount);
         
