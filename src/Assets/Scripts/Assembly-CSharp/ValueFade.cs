@@ -113,11 +113,10 @@ public abstract class ValueFade : MonoBehaviour
 		}
 		value = goal;
 		OnEndFade(goal);
+		fadeRoutine = null;
 
 		if (onDone != null)
 			{onDone();}
-		
-		fadeRoutine = null;
 	}
 	
 	protected virtual void Init(){}
